@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CreateProjectConfirmPopup : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,6 @@
+using System.IO.Compression;
+using UnityEngine;
+
+public class ExporterBase : MonoBehaviour
+{
+}

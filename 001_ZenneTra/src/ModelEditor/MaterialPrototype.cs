@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ModelEditor
+{
+    public class MaterialPrototype : MonoBehaviour
+    {
+        public MaterialData Data;
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections;
+
+using UnityEngine;
+using ZenneTra.Extensions;
+
+public abstract class TutorialBase : MonoBehaviour
+{
+    public string tutorialName;
+    public abstract IEnumerator TutorialFunction();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZenneTra.Creator.NodeLibraryEditor {
+    public abstract class BasicUiHandler : MonoBehaviour {
+        public virtual void DoAction() {
+            NodeLibraryUtilities.Refresh();
+        }
+    }
+}

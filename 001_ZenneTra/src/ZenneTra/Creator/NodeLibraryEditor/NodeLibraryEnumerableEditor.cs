@@ -1,0 +1,11 @@
+using UnityEngine;
+using ZenneTra.Logic;
+using UnityEngine.UI;
+
+namespace ZenneTra.Creator.NodeLibraryEditor
+{
+    public class NodeLibraryEnumerableEditor : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using System;
+using GalvoVo.Utils;
+
+namespace GalvoVo.Actions
+{
+    public class GetAngularVelocity : BasicAction
+    {
+        private const string OBJECT   = "Object";
+        private const string VELOCITY = "AngularVelocity";
+        
+        private GameObject[]   _targetObjects;
+
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+            
+            string object_id = parameters.GetSocketData(OBJECT, parentCondition);
+
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, object_id);
+
+            if (_targetObjects != null && _targetObjects.Length > 0)
+            {
+                MeshObject obj = _targetObjects[0].GetComponent<MeshObject>();
+
+                if (obj != null)
+                {
+                    parameters.SetSocketData(VELOCITY, obj.GetAngularVelocity().ToString("F4"));
+                }
+                else
+                {
+                    Console.Log("Invalid target object", this);
+                }
+            }
+            else
+            {
+                Console.Log("Could not find target object", this);
+            }
+
+            DoNext(mainEvent);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using GalvoVo.Objects;
+using AssetBundles;
+
+namespace GalvoVo.Actions
+{
+    public class GetMainTexture : BasicAction
+    {
+        #region inputs
+        private const string ASSET = "AssetId";
+        private const string OBJECT = "Object";
+        private const string MATERIAL = "MaterialName";
+
+        #endregion
+
+        #region outputs
+        #endregion
+
+        private GameObject[] _targetObjects;
+
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+
+            string _inputCollection = parameters.GetSocketData(OBJECT, parentCondition);
+            string _material = parameters.GetSocketData(MATERIAL);
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, _inputCollection);
+
+            if (_targetObjects != null)
+            {
+                for (int i = 0; i < _targetObjects.Length; i++)
+                {
+                    if (_targetObjects[i].GetComponent<MeshObject>() != null)
+                    {
+                        MeshObject meshObject = _targetObjects[i].GetComponent<MeshObject>();
+                        parameters.SetSocketData(ASSET, meshObject.GetMainTextureSerialized(_material));
+                    }
+                }
+            }
+
+            DoNext(mainEvent);
+        }
+    }
+}

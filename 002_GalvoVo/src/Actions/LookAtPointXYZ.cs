@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace GalvoVo.Actions
+{
+    public class LookAtPointXYZ : BasicAction
+    {
+        private const string X = "X";
+        private const string Y = "Y";
+        private const string Z = "Z";
+        private const string EYE = "Eye";
+
+        private GameObject[] _targetObjects;
+        private Vector3? _destination = null;
+
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+
+            // Get actual values
+            float x = Expressions.StringToFloat(parameters.GetSocketData(X, null));
+            float y = Expressions.StringToFloat(parameters.GetSocketData(Y, null));
+            float z = Expressions.StringToFloat(parameters.GetSocketData(Z, null));
+
+            _destination = new Vector3(x, y, z);
+
+            string eyeValue = parameters.GetSocketData(EYE, parentCondition);
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, eyeValue);
+
+            if (_targetObjects != null
+                && _destination.HasValue)
+            {
+                for(int i = 0; i < _targetObjects.Length; i++)
+                {
+                    _targetObjects[i].transform.LookAt(_destination.Value);
+                }
+            }
+
+            DoNext(mainEvent);
+        }
+
+    }
+}

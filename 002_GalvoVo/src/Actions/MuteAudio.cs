@@ -1,0 +1,35 @@
+namespace GalvoVo.Actions
+{
+  using UnityEngine;
+
+  public class MuteAudio : BasicAction
+  {
+    private const string OBJECT = "Target";
+    private GameObject[] _targetObjects = null;
+
+    public override void DoAction(BasicCondition parentCondition)
+    {
+      base.DoAction(parentCondition);
+
+      string objectRef = parameters.GetSocketData(OBJECT, parentCondition);
+      _targetObjects = LogicUtilities.GetValidObjects(parentCondition, objectRef);
+
+      if (_targetObjects != null)
+      {
+        for (int i = 0; i < _targetObjects.Length; i++)
+        {
+          if (_targetObjects[i].GetComponent<SoundObject>() != null)
+          {
+            _targetObjects[i].GetComponent<SoundObject>().Mute();
+          }
+          else
+          {
+            Console.Log("No audio source on object " + _targetObjects[i].gameObject.name, this);
+          }
+        }
+      }
+
+      DoNext(mainEvent);
+    }
+  }
+}

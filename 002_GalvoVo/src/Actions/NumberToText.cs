@@ -1,0 +1,22 @@
+namespace GalvoVo.Actions
+{
+	public class NumberToText : BasicAction
+	{
+		#region Inputs
+		private const string OBJECT = "Number";
+		#endregion
+
+		#region Outputs
+		private const string RESULT = "Text";
+		#endregion
+
+		public override void DoAction(BasicCondition parentCondition)
+		{
+			base.DoAction (parentCondition);
+
+			parameters.SetSocketData (RESULT, parameters.GetSocketData (OBJECT));
+
+			DoNext (mainEvent);
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System;
+using UnityEngine;
+
+namespace GalvoVo.Actions
+{
+    /// <summary>
+    /// SetRotation
+    /// </summary>
+    public class SetRotation : BasicAction
+    {
+        private const string OBJECT = "Object";
+        private const string VECTORTYPE = "VectorType";
+        private const string WORLDSPACE = "WorldSpace";
+        private const string X = "X";
+        private const string Y = "Y";
+        private const string Z = "Z";
+        private const string VECTOR = "Rotation";
+        private const string GET_OBJECT = "GetObject";
+
+        private GameObject[] _targetObjects;
+        private Vector3? _destination = null;
+
+        /// <summary>
+        /// DoAction
+        /// </summary>
+        /// <param name="parentCondition">parentCondition</param>
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+
+            string socketObject = parameters.GetSocketData(OBJECT, parentCondition);
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, socketObject);
+
+            _destination = null;
+            Space worldSpace = Expressions.StringToWorldSpace(parameters.GetSocketData(WORLDSPACE));
+            VectorType vectorType = Expressions.StringToVectorType(parameters.GetSocketData(VECTORTYPE));
+
+		 switch (vectorType)
+			{
+				case VectorType.Object:
+					string objectNameSocket = parameters.GetSocketData(GET_OBJECT, parentCondition);
+
+					GameObject[] objectObjects = LogicUtilities.GetValidObjects(parentCondition, objectNameSocket);
+
+					if (objectObjects != null && objectObjects.Length > 0)
+					{
+					if (worldSpace == Space.Self )
+					{
+						_destination = objectObjects[0].transform.localEulerAngles;
+					}
+					else
+					{
+						_destination = objectObjects[0].transform.eulerAngles;
+					}
+					}
+					break;
+
+				case VectorType.XYZ:
+					float x = Expressions.StringToFloat(parameters.GetSocketData(X));
+					float y = Expressions.StringToFloat(parameters.GetSocketData(Y));
+					float z = Expressions.StringToFloat(parameters.GetSocketData(Z));
+					_destination = new Vector3(x, y, z);
+					break;
+
+				case VectorType.Vector:
+					_destination = Expressions.StringToVector3(parameters.GetSocketData(VECTOR));
+					break;
+			 }
+
+            if (_targetObjects != null && _targetObjects.Length > 0 && _destination.HasValue)
+            {
+                for (int i = 0; i < _targetObjects.Length; i++)
+                {
+					if (_targetObjects[i].GetComponent<iTween>() != null) {
+						iTween.Stop(_targetObjects[i], "LookTo");
+						iTween.Stop(_targetObjects[i], "Rotate");
+					}
+					if (worldSpace == Space.Self )
+					{
+						 _targetObjects[i].transform.localEulerAngles = _destination.Value;
+					}
+					else
+					{
+						  _targetObjects[i].transform.eulerAngles = _destination.Value; 
+					}
+                }
+            }
+
+            DoNext(mainEvent);
+        }
+    }
+}

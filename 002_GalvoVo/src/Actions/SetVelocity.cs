@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+
+namespace GalvoVo.Actions
+{
+    public class SetVelocity : BasicAction
+    {
+		private const string OBJECT     = "Object";
+        private const string VELOCITY   = "Velocity";
+        
+        private GameObject[] _targetObjects;
+
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+            string _socket = parameters.GetSocketData(OBJECT, parentCondition);
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, _socket);
+
+            if (_targetObjects != null && _targetObjects.Length > 0)
+            {
+                var mo = _targetObjects[0].GetComponent<MeshObject>();
+                if (mo != null)
+                {
+                    mo.SetVelocity(Expressions.StringToVector3(parameters.GetSocketData(VELOCITY, parentCondition)));    
+                }
+                else
+                {
+                    Console.Log("Invalid target object", this);
+                }          
+            }
+            else
+            {
+                Console.Log("Could not find target object", this);
+            }
+
+            DoNext(mainEvent);
+        }
+    }
+}

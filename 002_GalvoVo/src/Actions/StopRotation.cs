@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+
+namespace GalvoVo.Actions
+{
+    /// <summary>
+    /// StopRotation
+    /// </summary>
+    public class StopRotation : BasicAction
+    {
+        private const string OBJECT = "Object";
+        private GameObject[] _targetObjects;
+
+        /// <summary>
+        /// DoAction
+        /// </summary>
+        /// <param name="parentCondition">parentCondition</param>
+        public override void DoAction(BasicCondition parentCondition)
+        {
+            base.DoAction(parentCondition);
+
+            string socketObject = parameters.GetSocketData(OBJECT, parentCondition);
+            _targetObjects = LogicUtilities.GetValidObjects(parentCondition, socketObject);
+
+            if (_targetObjects != null)
+            {
+                for (int i = 0; i < _targetObjects.Length; i++)
+                {
+					if (_targetObjects[i].GetComponent<iTween>() != null) {
+						iTween.Stop(_targetObjects[i], "Rotate");
+						iTween.Stop(_targetObjects[i], "Look");
+					}
+                }
+            }
+
+            DoNext(mainEvent);
+        }
+    }
+}

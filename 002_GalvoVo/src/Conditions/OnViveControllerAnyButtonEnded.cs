@@ -1,0 +1,23 @@
+namespace GalvoVo.Conditions
+{
+	public class OnViveControllerAnyButtonEnded : BasicCondition
+	{
+		private const string CONTROLLER = "ControllerIndex";
+		private const string BUTTON = "ButtonName";
+
+		public override void InitCondition ()
+		{
+			base.InitCondition ();
+		}
+
+		public override bool RunEvent(BasicObject sender, object data1 = null, bool data2 = false)
+		{
+			string[] array = data1.ToString ().Split (new char[]{ ',' });
+
+			parameters.SetSocketData (CONTROLLER, array [0], this);
+			parameters.SetSocketData (BUTTON, array [1], this); 
+
+			return DoAction ();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace GalvoVo
+{
+    public interface IWABarcodeScannerHandler
+    {
+		void StartScanning();
+		void StopScanning();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace GalvoVo{
+    public class LightObject : BasicObject {
+        void Awake()
+        {
+            isDoneLoading = true;
+        }
+    }
+
+}

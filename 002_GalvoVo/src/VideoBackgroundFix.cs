@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GalvoVo
+{
+	public class VideoBackgroundFix : MonoBehaviour
+	{
+		public ParticleSystem parts;
+	}
+}
