@@ -483,7 +483,7 @@ public class AssetManager : MonoBehaviour
     public const string UNITY_BUNDLE_VERSION = "5";
     public const string TYPE_PREFS_KEY = "BuildType";
     public bool overrideLinksForChina = false;
-    public GalvoVo.ProjectType projectType = ProjectType.Entiti;
+    public GalvoVo.ProjectType projectType = ProjectType.Both;
     public EntitiBuildType buildType = EntitiBuildType.Production;
     public string debugOsName = "ios";
 
@@ -900,11 +900,11 @@ public class AssetManager : MonoBehaviour
     {
         switch (type)
         {
-            case ProjectType.ARPicture3D:
+            case ProjectType.AugmentedReality:
                 return "0";
-            case ProjectType.ARPicture2D:
+            case ProjectType.VirtualReality:
                 return "1";
-            case ProjectType.Entiti:
+            case ProjectType.Both:
                 return "10";
             default:
                 return "10";
@@ -1362,7 +1362,7 @@ public class AssetManager : MonoBehaviour
     // Public Interface functions
     // --
 
-    public void DownloadPromotedCategories(ProjectType filter = ProjectType.Entiti)
+    public void DownloadPromotedCategories(ProjectType filter = ProjectType.Both)
     {
         string[] parameters = { EscapeArgument(GetProjectTypeID(filter)), EscapeArgument(GetProjectTypeID(filter)) };
         string generatedUrl = string.Format(_servicePromotedCategoriesUrl, parameters[0], parameters[1]);
@@ -1411,7 +1411,7 @@ public class AssetManager : MonoBehaviour
     public void SearchByKeywords(string keywords, float lat, float lng, float radius)
     {
         string[] parameters = { EscapeArgument(keywords), EscapeArgument(lat.ToString()), EscapeArgument(lng.ToString()),
-                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Entiti)), EscapeArgument(GetDeviceID())
+                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Both)), EscapeArgument(GetDeviceID())
                                                                };
         string generatedUrl = string.Format(_serviceSearchByKeywordUrl, parameters[0], parameters[1], parameters[2], parameters[3], parameters[4], parameters[5], parameters[6], parameters[7]);
 
@@ -1429,7 +1429,7 @@ public class AssetManager : MonoBehaviour
     public void SearchByTargetImage(string targetId, float lat, float lng, float radius)
     {
         string[] parameters = { EscapeArgument(targetId), EscapeArgument(lat.ToString()), EscapeArgument(lng.ToString()),
-                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Entiti)), EscapeArgument(GetDeviceID())
+                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Both)), EscapeArgument(GetDeviceID())
                                                                };
         string generatedUrl = string.Format(_serviceSearchByTargetUrl, parameters[0], parameters[1], parameters[2], parameters[3], parameters[4], parameters[5], parameters[6], parameters[7]);
 

@@ -10,7 +10,7 @@ public class CameraMaster : CameraObject
 
 	public override void Init()
 	{
-		cameraType = ProjectType.Master;
+		cameraType = ProjectType.AugmentedReality;
 		base.Init();
 	}
 

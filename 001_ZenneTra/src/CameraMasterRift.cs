@@ -5,7 +5,7 @@ public class CameraMasterRift : CameraObject
 {
     public override void Init()
     {
-        cameraType = ProjectType.Rift;
+        cameraType = ProjectType.VirtualReality;
         base.Init();
     }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GalvoVo;
+using Conditions = GalvoVo.Conditions;
 
 public class HardcodedControllerBehaviour : MonoBehaviour {
 

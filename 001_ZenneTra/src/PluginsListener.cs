@@ -50,7 +50,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
     {
         string url = Expressions.MakeLocalLinkFile(PlatformManager.projectData.GetItemByIdAndType(obj.assetID, ".ogv").storageLink);
 
-        Console.Log("Video URL " + url, this, LogLevel.INFO);
+        Console.Log("Video URL " + url, this, LogLevel.Engine);
 
         WWW www = new WWW(url);
 

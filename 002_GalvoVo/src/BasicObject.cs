@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;//used for dictionaryparameters
 using GalvoVo.Conditions;
 using GalvoVo.Actions;
-using PlatformDataModel;
 
 
 

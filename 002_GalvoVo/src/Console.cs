@@ -46,7 +46,7 @@ namespace GalvoVo
 
         public static void LogWarning(string line, object o = null)
         {
-            if (OMap.Get<PlatformManager>().debugMode < LogLevel.Verbose) return;
+            if (OMap.Get<PlatformManager>().debugMode < LogLevel.Warning) return;
 
             var toLog = string.Empty;
 
@@ -68,7 +68,7 @@ namespace GalvoVo
 
         public static void LogError(string line, object o = null)
         {
-            if (OMap.Get<PlatformManager>().debugMode < LogLevel.ErrorsOnly) return;
+            if (OMap.Get<PlatformManager>().debugMode < LogLevel.Error) return;
 
             var toLog = string.Empty;
 
@@ -146,7 +146,7 @@ namespace GalvoVo
                  
                     if (methodInfo != null)
                     {
-                      var myObj =  OMap.TryAndCache(myT);
+                      var myObj =  OMap.Get(myT);
                         try
                         {
                             methodInfo.Invoke(myObj, null);
@@ -173,7 +173,7 @@ namespace GalvoVo
                 Type myT = Type.GetType("GalvoVo." + args[0]);
                 if (myT != null)
                 {
-                    var myObj = OMap.TryAndCache(myT);
+                    var myObj = OMap.Get(myT);
                     Console.ConsoleLog(myT.GetField(args[1]).GetValue(myObj).ToString());
 
                 }

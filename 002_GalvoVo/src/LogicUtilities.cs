@@ -95,7 +95,7 @@ namespace GalvoVo
                 Console.Log("Successfuly added logic of node: " + action.ToString(), "[LogicUtilities]", LogLevel.Engine);
                 AddAction(action);
             }
-            else if (nodeInfo.nodeType == NodeType.Condition)
+            else if (nodeInfo.nodeType == NodeType.Event)
             {
                 string idName = Expressions.ParseClassString(TrimSpaces(nodeInfo.nodeName));
                 BasicCondition e = (BasicCondition)System.Activator.CreateInstance(System.Type.GetType("GalvoVo.Conditions." + idName));

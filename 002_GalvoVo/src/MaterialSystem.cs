@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
 using System;
-using GalvoVo.VisualDataBinding;
 
 namespace GalvoVo
 {

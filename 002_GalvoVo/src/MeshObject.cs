@@ -4,7 +4,6 @@ using GalvoVo.MaterialSystem;
 using System;
 using System.Collections.Generic;
 using GalvoVo.Conditions;
-using GalvoVo.Tasks;
 
 namespace GalvoVo
 {

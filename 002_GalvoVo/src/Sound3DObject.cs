@@ -1,5 +1,4 @@
 using UnityEngine;
-using PlatformDataModel;
 using GalvoVo.Conditions;
 
 namespace GalvoVo{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using PlatformDataModel;
 using GalvoVo.Conditions;
 
 

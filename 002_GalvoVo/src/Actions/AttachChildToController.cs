@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoVo.Objects;
 
 namespace GalvoVo.Actions
 {
@@ -19,7 +18,7 @@ namespace GalvoVo.Actions
 
             int _controllerIndex = Mathf.RoundToInt(Expressions.StringToFloat(parameters.GetSocketData(CONTROLLER)));
 
-            ControllerObject[] _controllers = FindObjectsOfType<ControllerObject>();
+            ControllerObject[] _controllers = GameObject.FindObjectsOfType<ControllerObject>();
             ControllerObject _target = null;
 
             Console.Log("Looking for controller", this, LogLevel.Everything);

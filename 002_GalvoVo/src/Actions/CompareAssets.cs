@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoVo.Objects;
 
 namespace GalvoVo.Actions
 {

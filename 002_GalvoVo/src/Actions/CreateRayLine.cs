@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GalvoVo.Utils;
 
 namespace GalvoVo.Actions
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GalvoVo.Utils;
 
 namespace GalvoVo.Actions
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using GalvoVo.Objects;
-using AssetBundles;
 
 namespace GalvoVo.Actions
 {

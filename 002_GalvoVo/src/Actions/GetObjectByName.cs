@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoVo.Utils;
 
 namespace GalvoVo.Actions
 {

@@ -30,8 +30,8 @@ namespace GalvoVo.Actions
 			temporaryTarget.transform.position = Expressions.StringToVector3(parameters.GetSocketData(TARGET));
 			temporaryParent.transform.LookAt(temporaryTarget.transform.position);
 			Vector3 lookZero = temporaryParent.transform.localEulerAngles;
-			Destroy(temporaryParent);
-			Destroy(temporaryTarget);
+			GameObject.Destroy(temporaryParent);
+			GameObject.Destroy(temporaryTarget);
 						
 			string x = lookZero.x.ToString("F6");
 			string y = lookZero.y.ToString("F6");

@@ -20,7 +20,7 @@ namespace GalvoVo.Actions {
 
                 for (int i = 0; i < _targetObjects.Length; i++) {
                     if(_targetObjects[i].GetComponent<VideoObject>() != null) {
-                        if(_targetObjects[i].GetComponent<VideoObject>().status == VideoState.Playing) {
+                        if(_targetObjects[i].GetComponent<VideoObject>().status == VideoStatus.Playing) {
                             chosenSelector = "y";
                             LogicUtilities.AddReferencedObject(parentCondition, _targetObjects[i].gameObject);
                         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoVo.Utils;
 using System.Collections.Generic;
 using System;
 

@@ -1,0 +1,11 @@
+namespace GarriRo
+{
+	// The unit NativeHelpUtil.GetFreeSpace reports the free space in.
+	public enum SizeOption
+	{
+		BYTES,
+		KILOBYTES,
+		MEGABYTES,
+		GIGABYTES
+	}
+}
