@@ -122,6 +122,7 @@ public class AssetManager : MonoBehaviour
     {
         public string itemType = String.Empty;
         public string itemID = String.Empty;
+        public string itemName = String.Empty;
         public string checksum = String.Empty;
         public string version = String.Empty;
         public string link = String.Empty;

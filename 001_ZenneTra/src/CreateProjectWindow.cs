@@ -1,14 +1,11 @@
 using UnityEngine;
 using System.Collections;
-using ZenneTra.CustomBehaviours.Rendering;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using Creator.Localisation;
-using ZenneTra.ProjectGallery;
 using UnityEngine.UI;
 using ZenneTra.Serialization;
-using ZenneTra.Assets;
 
 public class CreateProjectWindow : PopupBase
 {
@@ -38,7 +35,7 @@ public class CreateProjectWindow : PopupBase
 	{
 		get
 		{
-			return augmentedRealityToggle.isOn ? ProjectType.AugmentedReality : ProjectType.GearVR;
+			return augmentedRealityToggle.isOn ? ProjectType.AugmentedReality : ProjectType.VirtualReality;
 		}
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ZenneTra.CustomBehaviours.Rendering;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ZenneTra.Logic;
 using ZenneTra.GUI;
-using ZenneTra.Integration;
 using Creator.Localisation;
 using UnityEngine.UI;
 

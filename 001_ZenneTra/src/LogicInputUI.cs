@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ZenneTra.Logic;
-using ZenneTra.External;
 
 public class LogicInputUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Linq;
 using ZenneTra.Logic;
-using ZenneTra.External;
 
 public class LogicInput_Asset : LogicInput_Base
 {

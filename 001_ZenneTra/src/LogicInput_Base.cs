@@ -2,7 +2,6 @@ using UnityEngine;
 using ZenneTra.Logic;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using ZenneTra.External;
 
 public abstract class LogicInput_Base : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra.Logic;
-using ZenneTra.External;
 
 public class LogicInput_Color : LogicInput_Base
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenneTra.External;
 using ZenneTra.Logic;
 
 public class LogicInput_Object : LogicInput_Base

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using ZenneTra.Library;
-using ZenneTra.Creator.RegionDefinitions;
+using static ZenneTra.Creator.RegionDefinitions;
 using Creator.Localisation;
 using ZenneTra;
 using ZenneTra.Creator;

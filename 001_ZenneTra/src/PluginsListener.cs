@@ -65,7 +65,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
         }
 
         MovieTexture movie = www.movie;
-        obj.GetComponent<Renderer>().material.mainTexture = movie;
+        obj.material.mainTexture = movie;
 
         while (!movie.isReadyToPlay)
         {
@@ -79,7 +79,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
 
     public void PlayVideo(VideoObject obj)
     {
-        MovieTexture movie = obj.GetComponent<Renderer>().material.mainTexture as MovieTexture;
+        MovieTexture movie = obj.material.mainTexture as MovieTexture;
 
         movie.Play();
 
@@ -94,7 +94,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
 
     public void PauseVideo(VideoObject obj)
     {
-        MovieTexture movie = obj.GetComponent<Renderer>().material.mainTexture as MovieTexture;
+        MovieTexture movie = obj.material.mainTexture as MovieTexture;
         movie.Pause();
 
         obj.GetComponent<AudioSource>().Pause();
@@ -105,7 +105,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
 
     public void StopVideo(VideoObject obj)
     {
-        MovieTexture movie = obj.GetComponent<Renderer>().material.mainTexture as MovieTexture;
+        MovieTexture movie = obj.material.mainTexture as MovieTexture;
         movie.Stop();
         
         obj.GetComponent<AudioSource>().Stop();

@@ -1,4 +1,3 @@
-using Creator.Analytics;
 using Creator.Localisation;
 using Newtonsoft.Json;
 using System;

@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using Newtonsoft.Json;
 using ZenneTra.Creator;
-using Creator.UI;
 
 public class ProjectExporter : ExporterBase
 {
@@ -178,7 +177,7 @@ public class ProjectExporter : ExporterBase
             throw new System.Exception("Error when trying to get project data: " + www.error);
         }
 
-        ProjectData projectData = JsonConvert.DeserializeObject<ProjectData>(www.text);
+        AssetManager.ProjectData projectData = JsonConvert.DeserializeObject<AssetManager.ProjectData>(www.text);
         projectData.id = OMap.Get<ProjectManager>().projectID;
 
         string cachePath = _savePath + "/" + OMap.Get<ProjectManager>().projectDetails.Name + "/Base_Data/StreamingAssets/cache/" + OMap.Get<ProjectManager>().projectID;
@@ -190,7 +189,7 @@ public class ProjectExporter : ExporterBase
 
         System.IO.Directory.CreateDirectory(cachePath);
 
-        foreach (ProjectItem item in projectData.items)
+        foreach (AssetManager.ProjectItem item in projectData.items)
         {
             www = new WWW(item.link);
 

@@ -9,15 +9,12 @@ using ZenneTra;
 using ZenneTra.Serialization;
 
 using Newtonsoft.Json;
-using Creator.Popups;
 using Creator.Localisation;
 
 using MainMenus = ZenneTra.MainMenus;
 using Newtonsoft.Json.Bson;
 using ZenneTra.Logic;
-using Creator.FlowComponents;
 using ZenneTra.ImageTargetLibrary;
-using MobileCreatorClassLibrary;
 using UnityStandardAssets.CinematicEffects;
 using UnityStandardAssets.ImageEffects;
 using Bloom = UnityStandardAssets.CinematicEffects.Bloom;
@@ -51,7 +48,7 @@ public class ProjectManager : MonoBehaviour
     private ProjectPublishedStatus _projectPublishStatus;
     private Project _projectDetails;
     private FullProjectData _fullProjectData;
-    private ProjectData _projectData;
+    private AssetManager.ProjectData _projectData;
     #endregion
     #region Public Properties
     /// <summary>
@@ -85,7 +82,7 @@ public class ProjectManager : MonoBehaviour
     {
         get { return _fullProjectData; }
     }
-    public ProjectData projectData {
+    public AssetManager.ProjectData projectData {
         get { return _projectData; }
         set {
             _projectData = value;

@@ -9,7 +9,6 @@ using UnityEngine.UI;
 
 using ZenneTra.GUI;
 using ZenneTra.Serialization;
-using ZenneTra.Utils;
 using Creator.Localisation;
 
 public class ProjectSettings : MonoBehaviour

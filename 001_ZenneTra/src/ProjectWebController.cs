@@ -7,9 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using ZenneTra;
-using ZenneTra.AppStudioScene;
 using ZenneTra.ImageTargetLibrary;
-using ZenneTra.ImageTargetLibrary.ImageTargetControl.ImageImporter;
 using ZenneTra.Serialization;
 
 public class ProjectWebController : WebControllerBase 

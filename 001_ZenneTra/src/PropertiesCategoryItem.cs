@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Creator.Localisation;
 using UnityEngine;
 using UnityEngine.UI;
+using GalvoVo;
 
 public class PropertiesCategoryItem : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using ZenneTra.GUI;
 
 using UnityEngine;
+using GalvoVo;
 
 public class SceneSettings : MonoBehaviour
 {

@@ -18,4 +18,29 @@ public static class SerializationUpgrader
 
         return data;
     }
+
+    public static ZenneTra.Serialization.FullProjectData UpgradeFullProjectData(ZenneTra.Serialization.FullProjectData data)
+    {
+        if (data.scenes == null)
+        {
+            data.scenes = new List<ZenneTra.Serialization.SceneData>();
+        }
+
+        if (data.flows == null)
+        {
+            data.flows = new List<ZenneTra.Logic.FlowData>();
+        }
+
+        if (data.customNodes == null)
+        {
+            data.customNodes = new List<ZenneTra.Logic.FlowData>();
+        }
+
+        if (data.customNodeInfo == null)
+        {
+            data.customNodeInfo = new List<ZenneTra.Logic.NodeInfo>();
+        }
+
+        return data;
+    }
 }

@@ -617,7 +617,7 @@ public class StageManager : MonoBehaviour {
 
   public void DisplayFirstTimeTutorial( ProjectType projectType )
   {
-    if(projectType == ProjectType.Ar)
+    if(projectType == ProjectType.AugmentedReality)
     {
       _tutorialOverlayAR.gameObject.SetActive(true);
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ZenneTra;
-using ZenneTra.Utils;
 
 /// <summary>
 /// The tooltip shown in the world

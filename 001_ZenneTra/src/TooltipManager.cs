@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ZenneTra.Extensions;
 
 /// <summary>
 /// Handle control and referencing of tooltips

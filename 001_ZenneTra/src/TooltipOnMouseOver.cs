@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using ZenneTra.Framework;
 using Creator.Localisation;
 
 [AddComponentMenu("ZenneTra/Tooltip on mouse over")]

@@ -1,7 +1,6 @@
 using System.Collections;
 
 using UnityEngine;
-using ZenneTra.Extensions;
 
 public abstract class TutorialBase : MonoBehaviour
 {

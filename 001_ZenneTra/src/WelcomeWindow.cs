@@ -1,4 +1,3 @@
-using Creator.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra;

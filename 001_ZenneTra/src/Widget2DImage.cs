@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Utils2;
 using ZenneTra.Serialization;
-using ZenneTra.SceneEditor.GUIComponents;
 using Creator.Localisation;
 
 public class Widget2DImage : Widget2DObject {

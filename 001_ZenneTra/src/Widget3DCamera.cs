@@ -6,6 +6,7 @@ using UnityStandardAssets.CinematicEffects;
 using UnityStandardAssets.ImageEffects;
 
 using Bloom = UnityStandardAssets.CinematicEffects.Bloom;
+using GalvoVo;
 
 public class Widget3DCamera : Widget3DObject
 {

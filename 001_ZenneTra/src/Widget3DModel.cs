@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using ZenneTra.Serialization;
 using ZenneTra.Library;
 using ModelEditor;
+using RGBColor = GalvoVo.RGBColor;
 
 public class Widget3DModel : Widget3DObject {
 	public Sprite colliderNone;

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Creator.Localisation;
-using ManifestInterpreterV2;
 using ZenneTra.Serialization;
+using GalvoVo;
 
 public class WidgetDirectionalLight : Widget3DObject
 {

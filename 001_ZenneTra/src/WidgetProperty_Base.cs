@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra;
 using ZenneTra.Serialization;
-using IMM;
 
 [RequireComponent(typeof(RectTransform))]
 public class WidgetProperty_Base : MonoBehaviour

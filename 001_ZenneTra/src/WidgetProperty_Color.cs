@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra.GUI;
 using ZenneTra.Serialization;
+using RGBColor = GalvoVo.RGBColor;
 
 /// <summary>
 /// All the properties that can be used must derive from the base class

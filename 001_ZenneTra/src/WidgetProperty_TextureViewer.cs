@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra;
 using ZenneTra.Serialization;
-using IMM;
 
 public class WidgetProperty_TextureViewer : WidgetProperty_Base
 {

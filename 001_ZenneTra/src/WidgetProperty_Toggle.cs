@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra;
 using ZenneTra.Serialization;
-using IMM;
 
 public class WidgetProperty_Toggle : WidgetProperty_Base
 {

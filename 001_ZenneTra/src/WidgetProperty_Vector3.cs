@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenneTra;
 using ZenneTra.Serialization;
-using IMM;
 using Newtonsoft.Json;
 
 public class WidgetProperty_Vector3 : WidgetProperty_Base

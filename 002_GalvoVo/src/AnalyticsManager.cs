@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace GalvoVo
 {
-    // Sends the project's analytics events as GET requests to the analytics API; the returned helper reports the server's answer.
+    // Sends the project's analytics events as GET requests to the analytics API (PlayerPrefs "ANALYTICS_URL", else the constant); the returned helper reports the server's answer.
     public static class AnalyticsManager
     {
         public static AnalyticsDelayHelper SetEntitiEvent(string eventName)
@@ -10,7 +10,7 @@ namespace GalvoVo
             string sessionId = PlatformManager.NativeHandler != null ? PlatformManager.NativeHandler.GetSessionId() : string.Empty;
 
             AnalyticsDelayHelper helper = new GameObject("analytics_" + eventName).AddComponent<AnalyticsDelayHelper>();
-            helper.url = Constants.API_ADDRESS_ANALYTICS + "SetEntitiEvent"
+            helper.url = PlayerPrefs.GetString("ANALYTICS_URL", Constants.API_ADDRESS_ANALYTICS) + "SetEntitiEvent"
                 + "?projectId=" + OMap.Get<PlatformManager>().targetProject.projectId.PerformPercentEncoding()
                 + "&deviceId=" + SystemInfo.deviceUniqueIdentifier.PerformPercentEncoding()
                 + "&sessionId=" + sessionId.PerformPercentEncoding()

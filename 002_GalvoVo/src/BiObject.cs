@@ -51,6 +51,7 @@ namespace GalvoVo
 				yield return 0;
             Console.Log("Csv loaded successfully. ", this, LogLevel.Scene);
 			CreateBiMesh();
+			SetVisibilty(isVisible.ToString());
 			isDoneLoading=true;	
 		}
 

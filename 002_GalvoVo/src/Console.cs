@@ -106,7 +106,7 @@ namespace GalvoVo
 
         public static void RemoveFirstLine()
         {
-            text = text.Substring(text.IndexOf(Environment.NewLine) + Environment.NewLine.Length);
+            text = text.Substring(text.IndexOf(Environment.NewLine, Environment.NewLine.Length));
         }
 
         public static string GetLastLine()

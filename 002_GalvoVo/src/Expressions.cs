@@ -81,7 +81,7 @@ namespace GalvoVo
         public static Color StringToColor(string rawColor)
         {
             if (string.IsNullOrEmpty(rawColor)) return Color.white;
-            rawColor =  rawColor.Substring(1, rawColor.Length - 2);
+            rawColor = rawColor.Substring(rawColor.IndexOf('(') + 1).TrimEnd(')');
 
             string[] values = rawColor.Split(',');
 

@@ -50,6 +50,7 @@ namespace GalvoVo
             }
 
             GetComponent<RawImage>().enabled = true;
+            SetVisibilty(isVisible.ToString());
 
         }
 

@@ -52,6 +52,7 @@ namespace GalvoVo
                 _stereoscopicChild.GetComponent<Renderer>().enabled = true;
             }
             GetComponent<Renderer>().enabled = true;
+            SetVisibilty(isVisible.ToString());
         }
 
         public override void OnStart()

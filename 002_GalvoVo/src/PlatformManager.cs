@@ -234,6 +234,7 @@ namespace GalvoVo
         void Awake()
         {
             activityStatus = EngineActivityStatus.Initializing;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             OMap.Set(typeof(PlatformManager), this);
             Expressions.InitClassStrings();
             basicObjects = new Dictionary<string, Dictionary<int, BasicObject>>();
@@ -328,8 +329,8 @@ namespace GalvoVo
                         activityStatus = EngineActivityStatus.Running;
                         if (condition._action != null)
                         {
-                            condition._action.DoAction(condition);
                             breakPoint = String.Empty;
+                            condition._action.DoAction(condition);
                         }
                         return;
                     }
@@ -339,8 +340,8 @@ namespace GalvoVo
                     if (action.parameters.nodeGuid.ToString() == breakPoint)
                     {
                         activityStatus = EngineActivityStatus.Running;
-                        action.DoNextNoBreakpoint(action.mainEvent);
                         breakPoint = String.Empty;
+                        action.DoNextNoBreakpoint(action.mainEvent);
                         return;
                     }
                 }
@@ -378,10 +379,10 @@ namespace GalvoVo
             StopCoroutine(CheckLoadingProgress());
             LogicUtilities.RunConditionsOfType<Conditions.BeforeStart>(null);
             CameraUtilities.SetCamera(projectType);
-            ForceObjectsActivation(true);
             Console.Log("Finished Loading", this, LogLevel.Engine);
             yield return 0;
             activityStatus = EngineActivityStatus.Running;
+            ForceObjectsActivation(true);
             monitorConditions = true;
 
             if (OnEntitiStartedPlaying != null)

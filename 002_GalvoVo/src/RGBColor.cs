@@ -12,6 +12,23 @@ namespace GalvoVo
         public float b;
         public float a;
 
+        public RGBColor()
+        {
+        }
+
+        public RGBColor(float r, float g, float b)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            a = 1f;
+        }
+
+        public RGBColor(Color color)
+        {
+            FromUnityColor(color);
+        }
+
         public void FromStringWithAlpha(string value)
         {
             string[] values = value.Split(';');
@@ -22,9 +39,27 @@ namespace GalvoVo
             a = Expressions.StringToFloat(values[3]);
         }
 
+        public string ToStringWithAlpha()
+        {
+            return r + ";" + g + ";" + b + ";" + a;
+        }
+
+        public void FromUnityColor(Color color)
+        {
+            r = color.r;
+            g = color.g;
+            b = color.b;
+            a = color.a;
+        }
+
         public Color ToUnityColor()
         {
             return new Color(r, g, b, a);
+        }
+
+        public Color ToUnityColorWithAlpha(float alpha)
+        {
+            return new Color(r, g, b, alpha);
         }
     }
 }

@@ -20,6 +20,7 @@ namespace GalvoVo
                 yield return 0;
 
             GetComponent<RawImage>().enabled = true;
+            SetVisibilty(isVisible.ToString());
         }
 		
         public override void OnStart () {

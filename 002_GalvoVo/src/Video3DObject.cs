@@ -25,6 +25,7 @@ namespace GalvoVo
                 _stereoscopicChild.GetComponent<Renderer>().enabled = true;
             }
 			GetComponent<Renderer>().enabled = true;
+			SetVisibilty(isVisible.ToString());
 		}
 
 		public override void OnStart ()

@@ -16,6 +16,7 @@ public static class PlayerStart
         CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Application.streamingAssetsPath);
         PlayerPrefs.SetString(AssetManager.TYPE_PREFS_KEY, "Custom");
         PlayerPrefs.SetString("CUSTOM_URL", serverUrl);
+        PlayerPrefs.SetString("ANALYTICS_URL", serverUrl + "/AnalyticsAPI/");
 
         GameObject engine = new GameObject("GalvoVo");
         PlatformManager platformManager = engine.AddComponent<PlatformManager>();
@@ -24,10 +25,22 @@ public static class PlayerStart
         new GameObject("AssetManager").AddComponent<AssetManager>();
         new GameObject("PluginsListener").AddComponent<PluginsListener>();
 
-        GameObject cameraRig = new GameObject("CameraMaster");
-        new GameObject("Camera", typeof(Camera)).transform.SetParent(cameraRig.transform, false);
-        cameraRig.transform.GetChild(0).tag = "MainCamera";
+        // The camera is on CameraMaster's own object: the camera nodes set its transform and read usedCamera's.
+        GameObject cameraRig = new GameObject("CameraMaster", typeof(Camera));
+        cameraRig.tag = "MainCamera";
         cameraRig.AddComponent<CameraMaster>();
+        // The VR rig's two Vive controllers (SteamVR devices 1 and 2), an Xbox pad and the barcode scanner.
+        for (int i = 1; i <= 2; i++)
+        {
+            GameObject controller = new GameObject("Controller " + i, typeof(SteamVR_TrackedObject), typeof(ControllerObject), typeof(HardcodedControllerBehaviour), typeof(SphereCollider));
+            controller.GetComponent<SteamVR_TrackedObject>().index = (SteamVR_TrackedObject.EIndex)i;
+            controller.GetComponent<SphereCollider>().radius = 0.05f;
+            controller.GetComponent<SphereCollider>().isTrigger = true;
+            controller.transform.SetParent(cameraRig.transform, false);
+            new GameObject("Model").transform.SetParent(controller.transform, false);
+        }
+        new GameObject("Xbox Controller", typeof(ControllerObject), typeof(Devices.XboxPad));
+        PlatformManager.barcodeScannerHandler = new Devices.BarcodeScanner();
 
         EngineTestUnit testUnit = new GameObject("EngineTestUnit").AddComponent<EngineTestUnit>();
         testUnit.projectIds = new[] { projectId };

@@ -20,6 +20,7 @@
 //                                          category's methodName is the path after /api/promotedcategory/ (with its own query, if any);
 //                                          that call lists the published projects whose categoryName is the category's name, by rank.
 //   log/sessions.jsonl, log/scans.jsonl    one JSON line per setsessionstarted / setsessionstopped / addscanlogbytargetid call.
+//   log/analytics.jsonl                    one JSON line per /AnalyticsAPI/SetEntitiEvent call (projectId, deviceId, sessionId, eventName).
 // Kept for the Creator's calls (to be added in the same folders, without changing the above; their paths are the strings the start
 // examples give the web controllers, so /api/project/getprojectdata stays the player's):
 //   projects/<projectId>/project.json      the Creator's Project record (Id, Name, Description, Type, Owner, Category, Keywords, Published,
@@ -208,6 +209,8 @@ app.MapGet("/api/project/getprojectdata", (HttpRequest r) =>
 app.MapGet("/api/project/setsessionstarted", (HttpRequest r) => Log("sessions.jsonl", r, "started"));
 app.MapGet("/api/project/setsessionstopped", (HttpRequest r) => Log("sessions.jsonl", r, "stopped"));
 app.MapGet("/api/project/addscanlogbytargetid", (HttpRequest r) => Log("scans.jsonl", r, "scan"));
+// AnalyticsManager.SetEntitiEvent (PlayerPrefs "ANALYTICS_URL" points it here): one line per event in log/analytics.jsonl.
+app.MapGet("/AnalyticsAPI/SetEntitiEvent", (HttpRequest r) => Log("analytics.jsonl", r, "entitievent"));
 app.MapGet("/api/project/addview", (HttpRequest r) => ChangeSearchItem(Q(r, "entitiid"), s =>
 {
     s["viewCount"] = ((long?)s["viewCount"] ?? 0) + 1;

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using GalvoVo;
 
 namespace ModelEditor
 {

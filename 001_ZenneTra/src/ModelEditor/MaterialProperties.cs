@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using GalvoVo;
 
 namespace ModelEditor
 {

@@ -22,7 +22,7 @@ namespace GalvoVo.Actions {
             string targetValue = parameters.GetSocketData(TARGET, parentCondition);
             GameObject[] targetObjects = LogicUtilities.GetValidObjects(parentCondition, targetValue);
 
-            _sourceObject = targetObjects[0];
+            _sourceObject = targetObjects != null ? targetObjects[0] : null;
 
             string objectValue = parameters.GetSocketData(OBJECT, parentCondition);
             _targetObjects = LogicUtilities.GetValidObjects(parentCondition, objectValue);

@@ -26,11 +26,7 @@ namespace GalvoVo.Actions
                 _b = Expressions.StringToFloat(number);
             }
 
-            float r = 1f;
-            for (int i = 0; i < _b; i++) 
-            {
-                r *= _a;
-            }
+            float r = UnityEngine.Mathf.Pow(_a, _b);
 
             parameters.SetSocketData(SET, r.ToString());
 

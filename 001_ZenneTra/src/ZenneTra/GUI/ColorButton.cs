@@ -1,9 +1,8 @@
 using UnityEngine;
 using ZenneTra;
-using ZenneTra.Exceptions;
 using UnityEngine.UI;
 using System;
-using Creator.Logger;
+using GalvoVo;
 
 namespace ZenneTra.GUI
 {

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
-using Paroxe.PdfRenderer;
-using ZenneTra.Core;
 using ZenneTra.Library;
 using UnityEngine.UI;
-using OMapComponents;
-using ZenneTra.Security;
-using SharpKit.JavaScript;
 using System.Text.RegularExpressions;
 using UnityEngine.Networking;
 using Creator.Localisation;
@@ -161,7 +156,7 @@ namespace ZenneTra.Library
             {
                 if (string.IsNullOrEmpty(libraryDownloader.error) && string.IsNullOrEmpty(projectDataDownloader.error))
                 {
-                    ProjectData projectData = JsonConvert.DeserializeObject<ProjectData>(projectDataDownloader.text);
+                    AssetManager.ProjectData projectData = JsonConvert.DeserializeObject<AssetManager.ProjectData>(projectDataDownloader.text);
                     ProjectMedia files = JsonConvert.DeserializeObject<ProjectMedia>(libraryDownloader.text);
                     LoadLibrary(projectData, files);
                 }
@@ -190,7 +185,7 @@ namespace ZenneTra.Library
         {
         }
 
-        public void LoadLibrary(ProjectData projectData, ProjectMedia files) 
+        public void LoadLibrary(AssetManager.ProjectData projectData, ProjectMedia files) 
         {
             OMap.Get<ProjectManager>().projectData = projectData;
             
@@ -256,7 +251,7 @@ namespace ZenneTra.Library
                 {
                     status = (DataAsset.StatusType)Enum.Parse(typeof(DataAsset.StatusType), item.FileStatus.ToLower());
                 }
-                ProjectItem projectItem = OMap.Get<ProjectManager>().projectData[id];
+                AssetManager.ProjectItem projectItem = OMap.Get<ProjectManager>().projectData[id];
                 var asset = new DataAsset(item.FileName, id, type, status, projectItem.version, string.Empty, projectItem.additionalData);
                 
                 _assets.Add(id, asset);

@@ -1,4 +1,3 @@
-using Piwi.VR;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

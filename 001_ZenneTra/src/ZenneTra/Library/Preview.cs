@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Paroxe.PdfRenderer;
 using UnityEngine.EventSystems;
-using ZenneTra.Core;
 using ZenneTra.GUI;
-using Kalagaan;
-using OMapComponents;
 using Newtonsoft.Json;
 
 namespace ZenneTra.Library

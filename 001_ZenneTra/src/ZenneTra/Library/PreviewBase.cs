@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZenneTra.Core;
 using ZenneTra.GUI;
 
 namespace ZenneTra.Library

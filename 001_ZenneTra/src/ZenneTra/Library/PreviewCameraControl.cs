@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Kalagaan;
-using Paroxe.PdfRenderer;
 using UnityEngine.EventSystems;
-using ZenneTra.Core;
 using ZenneTra.GUI;
 
 namespace ZenneTra.Library

@@ -1,9 +1,5 @@
 using UnityEngine.UI;
-using OMapComponents;
-using ZenneTra.Core;
 using ZenneTra.Library;
-using ZenneTra.Security;
-using Paroxe.PdfRenderer;
 
 namespace ZenneTra.Library
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Creator.Localisation;
-using ZenneTra.SceneEditor.GUIComponents;
 
 namespace ZenneTra.SceneEditor {
   public class View : MonoBehaviour {

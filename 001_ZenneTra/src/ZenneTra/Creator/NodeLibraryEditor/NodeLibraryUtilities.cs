@@ -109,7 +109,7 @@ namespace ZenneTra.Creator.NodeLibraryEditor
          if (string.IsNullOrEmpty(nodeLibraryActive.socketDataTypes.values))
          {
             Debug.LogWarning( "Node library doens't contain socket data types, upgrading..." );
-            nodeLibraryActive.socketDataTypes.values = GetSocketDataTypes().ToCSV();
+            nodeLibraryActive.socketDataTypes.values = GetSocketDataTypes().ToCSV(',');
          }
 
          if (string.IsNullOrEmpty(nodeLibraryActive.projectTypes.values))
