@@ -100,6 +100,12 @@ public class ControllerObject : MonoBehaviour {
 	public static void ControllerTouch(string type, int index, float x, float y, string touchPhase) {
 		if(!PlatformManager.monitorConditions) return;
 		string data = string.Format("{0},{1},{2},{3},{4}", index.ToString(), x, y, touchPhase, type);
+		string position = string.Format("{0},{1}", index.ToString(), new Vector3(x, y, 0).ToString());
+		switch(touchPhase){
+		case "Started": LogicUtilities.RunConditionsOfType<Conditions.OnControllerTouchStarted>(position); break;
+		case "OnGoing": LogicUtilities.RunConditionsOfType<Conditions.OnControllerTouch>(position); break;
+		case "Ended": LogicUtilities.RunConditionsOfType<Conditions.OnControllerTouchEnded>(position); break;
+		}
 		switch(type){
 		case "Vive":
 			LogicUtilities.RunConditionsOfType<Conditions.OnViveControllerTouch>(data);

@@ -483,9 +483,9 @@ namespace GalvoVo
                 return;
             }
 
-            if (other.gameObject.GetComponent<MeshObject>() != null)
+            if (other.gameObject.GetComponent<MeshObjectCollider>() != null)
             {
-                LogicUtilities.RunConditionsOfType<CollisionStarted>(this, other);
+                LogicUtilities.RunConditionsOfType<CollisionStarted>(this, (object)other);
             }
         }
 
@@ -505,9 +505,9 @@ namespace GalvoVo
                 return;
             }
 
-            if (other.gameObject.GetComponent<MeshObject>() != null)
+            if (other.gameObject.GetComponent<MeshObjectCollider>() != null)
             {
-                LogicUtilities.RunConditionsOfType<CollisionEnded>(this, other);
+                LogicUtilities.RunConditionsOfType<CollisionEnded>(this, (object)other);
             }
         }
 
@@ -531,7 +531,7 @@ namespace GalvoVo
                 return;
             }
 
-            if (other.gameObject.GetComponent<MeshObject>() != null)
+            if (other.gameObject.GetComponent<MeshObjectCollider>() != null)
             {
                 foreach (Colliding coll in _collisionStayEvents)
                 {

@@ -61,6 +61,7 @@ namespace Tests
             Assert.Equal("Running", Out(statusRunning, "Status"));
             Assert.Equal("Stopped", Out(statusStopped, "Status"));
             Assert.Equal(LocationServiceStatus.Stopped, Input.location.status);
+            Input.location.hostEnabledByUser = false;
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -69,6 +69,7 @@ namespace Tests
 
             device.pressedButtons = SteamVR_Controller.ButtonMask.Trigger;
             Engine.RunFrames(1);
+            Assert.Equal("-", Text(released));
             device.pressedButtons = 0;
             Engine.RunFrames(1);
 
@@ -83,6 +84,33 @@ namespace Tests
             Assert.Equal(("released", "-"), (Text(released), Text(xbox)));
             device.deviceClass = ETrackedDeviceClass.Invalid;
             device.velocity = Vector3.zero;
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // Touching the Vive touchpad runs the Vive touch condition (phase, X, Y) and the generic controller touch conditions (a position vector).
+        [Fact]
+        public void ViveTouchpadRunsControllerTouchConditions()
+        {
+            var project = new ProjectBuilder();
+            var vive = project.Node("On Vive Controller Touch", ("TouchPhase", "Started"));
+            var started = project.Node("On Controller Touch Started");
+            var touching = project.Node("On Controller Touch");
+            var ended = project.Node("On Controller Touch Ended");
+
+            Player.Play(server, project);
+            var device = SteamVR_Controller.Input(2);
+            device.axes[EVRButtonId.k_EButton_SteamVR_Touchpad] = new Vector2(0.5f, -0.5f);
+            device.touchedButtons = SteamVR_Controller.ButtonMask.Touchpad;
+            Engine.RunFrames(1);
+            Assert.Equal(("2", "0.5", "-0.5"), (Out(vive, "ControllerIndex"), Out(vive, "X"), Out(vive, "Y")));
+            Assert.Equal(("2", "(0.5, -0.5, 0.0)", ""), (Out(started, "ControllerIndex"), Out(started, "TouchPosition"), Out(ended, "TouchPosition")));
+            device.axes[EVRButtonId.k_EButton_SteamVR_Touchpad] = new Vector2(0f, 1f);
+            Engine.RunFrames(1);
+            Assert.Equal("(0.0, 1.0, 0.0)", Out(touching, "TouchPosition"));
+            device.touchedButtons = 0;
+            Engine.RunFrames(1);
+            Assert.Equal("(0.0, 1.0, 0.0)", Out(ended, "TouchPosition"));
+            device.axes.Clear();
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -148,7 +176,9 @@ namespace Tests
             Chain(project.Node("On Touch Started", ("Touched", other.guid)), project.Node("Set Text", ("Object", other.guid), ("Text", "wrong")));
             var held = project.Node("On Touch", ("Touched", button.guid));
             Chain(held, project.Node("Set Text", ("Object", holding.guid), ("Text", "held")));
-            ShowOn(project, project.Node("On Touch Screen Started"), "Position", screen);
+            var screenStarted = project.Node("On Touch Screen Started");
+            ShowOn(project, screenStarted, "Position", screen);
+            var screenEnded = project.Node("On Touch Screen Ended");
             var ballTouched = project.Node("On Touch Started", ("Touched", ball.guid));
 
             Player.Play(server, project);
@@ -166,6 +196,15 @@ namespace Tests
             Engine.RunFrames(2);
             Pointer(new Vector2(Screen.width / 2, Screen.height / 2), false);
             Assert.Equal(new Vector3(0, 0, 2.5f).ToString(), Out(ballTouched, "Position"));
+
+            // A finger on a touch screen: the screen conditions give its position as a vector.
+            Input.SetTouches(new Touch { position = new Vector2(100, 200), phase = TouchPhase.Began });
+            Engine.RunFrames(1);
+            Input.SetTouches(new Touch { position = new Vector2(120, 200), phase = TouchPhase.Ended });
+            Engine.RunFrames(1);
+            Input.SetTouches();
+            Assert.Equal(new Vector3(100, 200, 0), Expressions.StringToVector3(Out(screenStarted, "Position")));
+            Assert.Equal(new Vector3(120, 200, 0), Expressions.StringToVector3(Out(screenEnded, "Position")));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -195,23 +234,29 @@ namespace Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // Keys move a body (non-kinematic, box collider) into a kinematic box and out again: the physics stand-in's contact messages
-        // reach each MeshObject, and each collision condition runs only for the object it names.
+        // Keys move a model with a body (non-kinematic, solid box collider) into a kinematic solid box, then out of it into a trigger box:
+        // the physics stand-in's collision and trigger messages reach each MeshObject, and each collision condition runs only for the object it names.
         [Fact]
-        public void CollisionConditionsBetweenTwoModelsMovedByKeys()
+        public void CollisionConditionsBetweenModelsMovedByKeys()
         {
-            const string box = "{\"type\":\"box\",\"size\":{\"x\":1,\"y\":1,\"z\":1}}";
             var project = new ProjectBuilder();
-            var mover = project.Widget("Widget3DModel", "Mover", ("object", "visible", "true"), ("position", "position", V(-3, 0, 10)), ("scale", "scale", V(1, 1, 1)),
-                ("physics", "colliderData", box), ("physics", "kinematic", "false"), ("physics", "gravity", "false"), ("physics", "mass", "1"));
-            var wall = project.Widget("Widget3DModel", "Wall", ("object", "visible", "true"), ("position", "position", V(0, 0, 10)), ("scale", "scale", V(1, 1, 1)),
-                ("physics", "colliderData", box), ("physics", "kinematic", "true"), ("physics", "gravity", "false"), ("physics", "mass", "1"));
+            project.AddItem("m1", ".wa", new byte[] { 1, 2, 3 });
+            WidgetData Box(string name, float x, bool kinematic, bool trigger)
+            {
+                return project.Widget("Widget3DModel", name, ("object", "visible", "true"), ("position", "position", V(x, 0, 10)), ("scale", "scale", V(1, 1, 1)), ("model", "model", "m1"),
+                    ("physics", "colliderData", "{\"type\":\"box\",\"isTrigger\":" + (trigger ? "true" : "false") + ",\"size\":" + V(1, 1, 1) + "}"),
+                    ("physics", "kinematic", kinematic ? "true" : "false"), ("physics", "gravity", "false"), ("physics", "mass", "1"));
+            }
+            var mover = Box("Mover", -3, false, false);
+            var wall = Box("Wall", 0, true, false);
+            var zone = Box("Zone", -6, true, true);
             Chain(project.Node("On Button", ("Button", "Space")), project.Node("Set Position", ("Object", mover.guid), ("VectorType", "XYZ"), ("WorldSpace", "Global"), ("X", "-0.5"), ("Z", "10")));
-            Chain(project.Node("On Button", ("Button", "Return")), project.Node("Set Position", ("Object", mover.guid), ("VectorType", "XYZ"), ("WorldSpace", "Global"), ("X", "-3"), ("Z", "10")));
+            Chain(project.Node("On Button", ("Button", "Return")), project.Node("Set Position", ("Object", mover.guid), ("VectorType", "XYZ"), ("WorldSpace", "Global"), ("X", "-6"), ("Z", "10")));
             var started = project.Node("Collision Started", ("Object", mover.guid));
             var colliding = project.Node("Colliding", ("Object", mover.guid));
             var ended = project.Node("Collision Ended", ("Object", mover.guid));
             var wallStarted = project.Node("Collision Started", ("Object", wall.guid));
+            var zoneStarted = project.Node("Collision Started", ("Object", zone.guid));
 
             Player.Play(server, project);
             Engine.RunFrames(3);
@@ -221,14 +266,58 @@ namespace Tests
             Input.SetKey(KeyCode.Space, false);
             Engine.RunFrames(1);
             Assert.Equal((wall.guid, new Vector3(-0.25f, 0, 10).ToString()), (Out(started, "Other"), Out(started, "Point")));
-            Assert.Equal(mover.guid, Out(wallStarted, "Other"));
-            Assert.Equal(wall.guid, Out(colliding, "Other"));
-            Assert.Equal("", Out(ended, "Other"));
+            Assert.Equal((mover.guid, wall.guid, "", ""), (Out(wallStarted, "Other"), Out(colliding, "Other"), Out(ended, "Other"), Out(zoneStarted, "Other")));
+
             Input.SetKey(KeyCode.Return, true);
             Engine.RunFrames(2);
             Input.SetKey(KeyCode.Return, false);
-
             Assert.Equal(wall.guid, Out(ended, "Other"));
+            Assert.Equal((zone.guid, new Vector3(-6, 0, 10).ToString()), (Out(started, "Other"), Out(started, "Point")));
+            Assert.Equal((mover.guid, new Vector3(-6, 0, 10).ToString()), (Out(zoneStarted, "Other"), Out(zoneStarted, "Point")));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // An .ogv of the given length (an 8 kHz Vorbis identification page, then a page with the end granule).
+        static byte[] Ogv(float seconds)
+        {
+            var s = new System.IO.MemoryStream();
+            var w = new System.IO.BinaryWriter(s);
+            var id = new byte[30];
+            id[0] = 1; System.Text.Encoding.ASCII.GetBytes("vorbis").CopyTo(id, 1); id[11] = 1; System.BitConverter.GetBytes(8000).CopyTo(id, 12);
+            foreach (var (granule, body) in new[] { (0L, id), ((long)(seconds * 8000), new byte[1]) })
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("OggS")); w.Write((short)0); w.Write(granule); w.Write(7); w.Write(0L);
+                w.Write((byte)1); w.Write((byte)body.Length); w.Write(body);
+            }
+            return s.ToArray();
+        }
+
+        // A sound and a video played from the flow raise AudioStarted/VideoStarted, and AudioEnded/VideoEnded when they play out.
+        [Fact]
+        public void MediaConditionsFollowSoundAndVideoPlayback()
+        {
+            var project = new ProjectBuilder();
+            project.AddItem("s1", ".wav", PlayProjectTests.Wav());
+            project.AddItem("v1", ".ogv", Ogv(0.5f));
+            var sound = project.Widget("Widget2DSound", "Music", ("object", "visible", "true"), ("audio", "Auto play", "false"), ("audio", "sound", "s1"), ("audio", "volume", "1"), ("audio", "pitch", "1"));
+            var video = project.Widget("Widget2DVideo", "Clip", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),
+                ("video", "Auto play", "false"), ("video", "transparent", "false"), ("video", "video", "v1"));
+            var labels = new[] { "AudioStarted", "AudioEnded", "VideoStarted", "VideoEnded" }.Select((name, i) => Label(project, name, i * 250 - 400)).ToArray();
+            var audioStarted = project.Node("Audio Started");
+            ShowOn(project, audioStarted, "Object", labels[0]);
+            ShowOn(project, project.Node("Audio Ended"), "Object", labels[1]);
+            ShowOn(project, project.Node("Video Started"), "Object", labels[2]);
+            ShowOn(project, project.Node("Video Ended"), "Object", labels[3]);
+            Chain(project.Node("On Start"), project.Node("Wait For Seconds", ("Seconds", "0.2")));
+            Then(project.Flow.nodeList.Last(), project.Node("Play Audio", ("Target", sound.guid)), "done");
+            Then(project.Flow.nodeList.Last(), project.Node("Play Video", ("Target", video.guid)));
+
+            Player.Play(server, project);
+            Engine.RunFrames(20);
+            Assert.Equal(new[] { "Music", "-", "Clip", "-" }, labels.Select(Text));
+            Assert.Equal((sound.guid, "False"), (Out(audioStarted, "EngineObject"), Out(audioStarted, "Frompause")));
+            Engine.RunFrames(60);
+            Assert.Equal(new[] { "Music", "Music", "Clip", "Clip" }, labels.Select(Text));
             Assert.Empty(Engine.Exceptions);
         }
     }

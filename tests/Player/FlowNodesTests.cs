@@ -27,22 +27,30 @@ namespace Tests
         public void RepeatWaitAndTimers()
         {
             var project = new ProjectBuilder();
-            var repeat = project.Node("Repeat X Times", ("Repeat", "3"));
-            Chain(project.Node("On Start"), repeat, Counter(project, "loops"));
+            // Repeat 5 times, with a loop body that sets the Break flag once it has counted 2.
+            var repeat = project.Node("Repeat X Times", ("Repeat", "5"));
+            var stop = project.Variable("Flag", "stop", "False");
+            var loop = Counter(project, "loops");
+            var enough = project.Node("A >= B?", ("B", "2"));
+            var setStop = project.Node("Set Flag", ("Flag", "True"));
+            Chain(project.Node("On Start"), repeat, loop, enough);
+            Then(enough, setStop, "y");
+            Wire(loop, "Result", enough, "A");
+            Wire(setStop, "Set", stop, "Flag");
+            Wire(project.Variable("Flag", "stop", ""), "Flag", repeat, "Break");
             var wait = project.Node("Wait For Seconds", ("Seconds", "0.5"));
             Chain(project.Node("On Start"), wait);
             Then(wait, Counter(project, "waited"), "done");
             Chain(project.Node("Do Every", ("Interval", "0.25")), Counter(project, "ticks"));
-            var frames = Counter(project, "frames");
-            Chain(project.Node("On Frame Update"), frames);
+            Chain(project.Node("On Frame Update"), Counter(project, "frames"));
             var loops = project.Variable("Number", "loops", "");
             var waited = project.Variable("Number", "waited", "");
             var ticks = project.Variable("Number", "ticks", "");
             var frameCount = project.Variable("Number", "frames", "");
 
             Player.Play(server, project);
-            Engine.RunFrames(2);
-            Assert.Equal(("3", "2"), (Data(loops, "Number"), Data(repeat, "Index")));
+            Engine.RunFrames(20);
+            Assert.Equal(("2", "1"), (Data(loops, "Number"), Data(repeat, "Index")));
             Assert.Equal("0", Data(waited, "Number"));
             float before = float.Parse(Data(frameCount, "Number")), ticksBefore = float.Parse(Data(ticks, "Number"));
             Engine.RunFrames(60);

@@ -126,7 +126,8 @@ namespace Tests
             var toText = project.Node("Vector To Text");
             var setText = project.Node("Set Text", ("Object", label.guid));
             Chain(start, xyz, set, add, sub, cross, dot, distance, magnitude, normalize, toText, setText);
-            Wire(xyz, "Set", set, "From");
+            Wire(xyz, "Set", project.Variable("Vector", "position", "(0.0, 0.0, 0.0)"), "Vector");
+            Wire(project.Variable("Vector", "position", ""), "Vector", set, "From");
             Wire(set, "To", add, "Vector1");
             Wire(add, "Result", sub, "Vector1");
             Wire(xyz, "Set", dot, "Vector1");

@@ -33,6 +33,7 @@ namespace Tests
             Chain(deviceId, projectId, internet, open, analytics);
             var console = new StringWriter();
             var stdout = System.Console.Out;
+            var reachability = Application.hostInternetReachability;
             Application.hostInternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
             System.Console.SetOut(console);
             try
@@ -45,7 +46,7 @@ namespace Tests
             finally
             {
                 System.Console.SetOut(stdout);
-                Application.hostInternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                Application.hostInternetReachability = reachability;
             }
 
             Assert.Contains("\"projectId\":\"" + project.Id + "\"", Data(found, "Response"));

@@ -24,7 +24,7 @@ namespace GalvoVo.Conditions
 		#region API functions
 		public override bool RunEvent (BasicObject sender, object data1 = null, bool data2 = false)
 		{
-			string[] parts = data1.ToString ().Split (","[0]);
+			string[] parts = data1.ToString ().Split (new char[]{ ',' }, 2);
 
 			parameters.SetSocketData (CONTROLLER, parts [0], this);
 			parameters.SetSocketData (VECTOR, parts [1], this);

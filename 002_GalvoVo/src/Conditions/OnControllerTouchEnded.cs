@@ -12,7 +12,7 @@ namespace GalvoVo.Conditions
 
 		public override bool RunEvent(BasicObject sender, object data1 = null, bool data2 = false)
 		{
-			string[] array = data1.ToString().Split (new char[]{ ',' });
+			string[] array = data1.ToString().Split (new char[]{ ',' }, 2);
 
 			parameters.SetSocketData (CONTROLLER, array [0], this);
 			parameters.SetSocketData (VECTOR, array [1], this); 

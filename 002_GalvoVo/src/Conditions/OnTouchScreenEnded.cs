@@ -18,7 +18,7 @@ namespace GalvoVo.Conditions
 			}
 
 			if (Input.touchCount > 0 && Input.touches [Input.touchCount - 1].phase == TouchPhase.Ended) {
-				parameters.SetSocketData (POSITION, Input.touches [Input.touchCount - 1].position.ToString (), null);
+				parameters.SetSocketData (POSITION, ((Vector3)Input.touches [Input.touchCount - 1].position).ToString (), null);
 				return DoAction ();
 			}
 
