@@ -29,6 +29,12 @@ public static class PlayerStart
         GameObject cameraRig = new GameObject("CameraMaster", typeof(Camera));
         cameraRig.tag = "MainCamera";
         cameraRig.AddComponent<CameraMaster>();
+        // The camera's image effects, which the scene's camera widget switches through PostProcessEffectsHandler.
+        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.Bloom>().enabled = false;
+        cameraRig.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
+        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.AmbientOcclusion>().enabled = false;
+        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.AntiAliasing>().enabled = false;
+        new GameObject("PostProcessEffectsHandler").AddComponent<PostProcessEffectsHandler>().handledCameras = new[] { cameraRig.GetComponent<Camera>() };
         // The VR rig's two Vive controllers (SteamVR devices 1 and 2), an Xbox pad and the barcode scanner.
         for (int i = 1; i <= 2; i++)
         {

@@ -90,7 +90,9 @@ namespace Tests
             var light = project.Widget("WidgetDirectionalLight", "Sun", ("object", "visible", "true"), ("position", "position", V(0, 10, 0)), ("rotation", "rotation", V(50, 0, 0)),
                 ("light", "color", "1;0.5;0;1"), ("light", "intensity", "2"), ("light", "Light Type", "Spot"), ("light", "Light Range", "7"), ("light", "Light Angle", "30"));
             project.Widget("Widget3DCamera", "Camera", ("position", "position", V(0, 1.5f, -4)), ("rotation", "rotation", V(10, 20, 0)), ("preview", "gaze_crosshair", "i1"),
-                ("skybox", "Skybox Type", "SolidColor"), ("skybox", "SolidColor Color", "0;0;1;1"));
+                ("skybox", "Skybox Type", "SolidColor"), ("skybox", "SolidColor Color", "0;0;1;1"),
+                ("postprocess", "Bloom Active", "true"), ("postprocess", "Bloom Intensity", "0.8"), ("postprocess", "Bloom Radius", "2"), ("postprocess", "SunShafts Active", "false"),
+                ("postprocess", "AmbientOcclution Active", "false"), ("postprocess", "AntiAliasing Active", "true"));
             var cloud = project.Widget("ZenneTra.Creator.Widget3DPointCloud", "Cloud", ("object", "visible", "true"), ("position", "position", V(0, 0, 1)), ("inputs", "dataset", "c1"));
 
             Player.Play(server, project);
@@ -138,6 +140,8 @@ namespace Tests
             Assert.Equal(new Vector3(0, 1.5f, -4), rig.transform.localPosition);
             Assert.True(rig.transform.localEulerAngles == new Vector3(10, 20, 0));
             Assert.Equal((CameraClearFlags.SolidColor, new Color(0, 0, 1, 1)), (rig.usedCamera.clearFlags, rig.usedCamera.backgroundColor));
+            var bloom = rig.GetComponent<UnityStandardAssets.CinematicEffects.Bloom>();
+            Assert.Equal((true, 0.8f, 2f, true), (bloom.enabled, bloom.settings.intensity, bloom.settings.radius, rig.GetComponent<UnityStandardAssets.CinematicEffects.AntiAliasing>().enabled));
             Assert.True(rig.cursor.activeSelf);
             Assert.Equal(64, rig.cursor.GetComponent<Renderer>().material.mainTexture.width);
 
