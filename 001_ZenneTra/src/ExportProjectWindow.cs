@@ -20,7 +20,7 @@ public class ExportProjectWindow : PopupBase
 
 	public void SetTargetHeadset(ProjectExporter.HeadsetType headsetType)
 	{
-		if (headsetType == ProjectExporter.HeadsetType.Vive)
+		if (headsetType == ProjectExporter.HeadsetType.HTCVive)
 			_viveToggle.isOn = true;
 		else
 			_oculusToggle.isOn = true;
@@ -49,7 +49,7 @@ public class ExportProjectWindow : PopupBase
 			{
 				String exportPath = folderSystemInfo[0].FullName;
 				String splashScreenPath = _splashScreenFile == null ? string.Empty : _splashScreenFile.FullName;
-				OMap.Get<ProjectExporter>().Export(_viveToggle.isOn ? ProjectExporter.HeadsetType.Vive : ProjectExporter.HeadsetType.Oculus, exportPath, splashScreenPath, _syncToggle.isOn);
+				OMap.Get<ProjectExporter>().Export(_viveToggle.isOn ? ProjectExporter.HeadsetType.HTCVive : ProjectExporter.HeadsetType.OculusRift, exportPath, splashScreenPath, _syncToggle.isOn);
 			};
 
 		List<AssetType> assetTypes = new List<AssetType>();

@@ -200,7 +200,7 @@ public class HistoryRecSocketAttrColor : HistoryRecBase
             ((Socket.NumberData)node.attributes[1].data).number = ((Socket.ColorData)node.attributes[0].data).color.r;
             ((Socket.NumberData)node.attributes[2].data).number = ((Socket.ColorData)node.attributes[0].data).color.g;
             ((Socket.NumberData)node.attributes[3].data).number = ((Socket.ColorData)node.attributes[0].data).color.b;
-            ((Socket.NumberData)node.attributes[3].data).number = ((Socket.ColorData)node.attributes[0].data).color.a;
+            ((Socket.NumberData)node.attributes[4].data).number = ((Socket.ColorData)node.attributes[0].data).color.a;
         }
     }
 

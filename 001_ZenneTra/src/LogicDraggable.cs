@@ -2,7 +2,6 @@ using UnityEngine;
 using Creator.Localisation;
 using UnityEngine.UI;
 using ZenneTra.Logic;
-using ZenneTra.Serialization.Data;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using System;

@@ -40,7 +40,7 @@ public class LogicNodeSearchWindow : GenericSearchWindow
             return;
         }
 
-        LogicModule.inst.nodeSearch.AddSearchItem(widget.widgetName, new string[] { "Scene", "Object" }, widget);
+        LogicModule.inst.nodeSearch.AddSearchItem(widget.widgetName, new string[] { "Scene", "Object" }, widget, widget.widgetName);
     }
 
     public void OnSceneObjectRemoved(WidgetBase widget)

@@ -153,9 +153,11 @@ public class MainManager : MonoBehaviour
         {
             if (ViewingYourEntitiWindow.shouldShowPopup && !OMap.Get<ProjectManager>().isLoadingProject)
             {
-                OMap.Get<PopupManager>().CreatePopup<ViewingYourEntitiWindow>(true, null);
+                OMap.Get<PopupManager>().CreatePopup<ViewingYourEntitiWindow>(true);
             }
         };
+
+        OMap.Get<ProjectManager>().onProjectLoaded += () => StartCoroutine(RefreshPublishStatus());
 
         if (PlayerPrefs.HasKey("region"))
         {
@@ -165,7 +167,7 @@ public class MainManager : MonoBehaviour
         else
         {
             OMap.Get<EditorSettings>().onRegionSelected += SetupByRegion;
-            OMap.Get<PopupManager>().CreatePopup<RegionSelectionWindow>(true, null);
+            OMap.Get<PopupManager>().CreatePopup<RegionSelectionWindow>(true);
         }
     }
 

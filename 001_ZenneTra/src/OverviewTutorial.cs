@@ -97,10 +97,10 @@ public class OverviewTutorial : TutorialBase
 
 		// Wait for project to be loaded (it takes about 1 second after opening it)
 		_waitForProjectToBeLoaded = true;
-		MainManager.instance.onProjectLoaded += _OnProjectLoaded;
+		OMap.Get<ProjectManager>().onProjectLoaded += _OnProjectLoaded;
 		while (_waitForProjectToBeLoaded)
 			yield return new WaitForEndOfFrame ();
-		MainManager.instance.onProjectLoaded -= _OnProjectLoaded;
+		OMap.Get<ProjectManager>().onProjectLoaded -= _OnProjectLoaded;
 
 		// Scene editor overview
 		yield return StartCoroutine (SceneEditorOverview ());

@@ -139,7 +139,7 @@ public class PopupManager : MonoBehaviour {
         return window;
     }
 
-    public void ShowBinaryChooseTextboxDialog(string title, string message, string optionOneText, string optionTwoText, Action<object,string> optionOneCallback, Action<object,string> optionTwoCallback, object arg1 = null, object arg2 = null)
+    public void ShowBinaryChooseTextboxDialog(string title, string message, string optionOneText, string optionTwoText, Action<object,string> optionOneCallback, Action<object,string> optionTwoCallback = null, object arg1 = null, object arg2 = null)
     {
         BinaryChooseTextboxWindow window = CreatePopup<BinaryChooseTextboxWindow>();
         window.title.text = title;

@@ -22,6 +22,9 @@ public class ProjectExporter : ExporterBase
     private HeadsetType _headsetType;
     private string _savePath;
 
+    [SerializeField]
+    private string _getViewerApiUrl = "https://viewer.example/api/systemmessages/getserver?country={0}";
+
     public void Export(HeadsetType headsetType, string savePath, string splashScreenPath, bool isSync)
     {
         StartCoroutine(_ExportCoroutine(headsetType, savePath, splashScreenPath, isSync));
@@ -49,7 +52,7 @@ public class ProjectExporter : ExporterBase
 
         ViewingYourEntitiWindow.forceHide = true;
 
-        projectManager.PublishCurrentProject( projectManager.projectDetails.ProjectPassword, projectManager.projectDetails.IsPasswordProtected, (resultWWW) =>
+        projectManager.PublishCurrentProject( projectManager.projectDetails.ProjectPassword, !projectManager.projectDetails.IsPasswordProtected, (resultWWW) =>
         {
 
             saveError = resultWWW.error;
@@ -111,7 +114,7 @@ public class ProjectExporter : ExporterBase
 
 
 
-        string getViewerApiDomainUrl = "https://viewer.example/api/systemmessages/getserver?country=" + OMap.Get<EditorSettings>().regionList[PlayerPrefs.GetInt("region")].regionCode;
+        string getViewerApiDomainUrl = string.Format(_getViewerApiUrl, OMap.Get<EditorSettings>().regionList[PlayerPrefs.GetInt("region")].regionCode);
         WWW www = new WWW(getViewerApiDomainUrl);
         yield return www;
 
@@ -251,7 +254,7 @@ public class ProjectExporter : ExporterBase
 
         OMap.Get<AnalyticsWebController>().NotifyHeadsetExport(OMap.Get<ProjectManager>().projectID, headsetType.ToString(), null);
 
-        System.Diagnostics.Process.Start(finalDestinationPath);
+        Application.OpenURL("file://" + finalDestinationPath);
 
         OMap.Get<PopupManager>().Hide(LoadingPopup.instance);
         OMap.Get<PopupManager>().ShowAlertDialog(OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(196, "Finised exporting", -1), OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(197, "Finished exporting project to:\n", -1) + finalDestinationPath, OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(63, "Ok", -1), null, null, TextAnchor.UpperCenter);

@@ -146,7 +146,7 @@ public class ProjectManager : MonoBehaviour
             Debug.LogError("Failed parsing full project data received from the server!");
             Debug.LogException(ex);
 
-            OMap.Get<PopupManager>().CreatePopup<RestoreProjectWindow>(ignoreCancel: true);
+            OMap.Get<PopupManager>().CreatePopup<RestoreProjectWindow>(true);
             PopupManager.instance.ShowAlertDialog(OMap.Get<LocalisationDatabase>().Get(198, "Error Loading Project"), OMap.Get<LocalisationDatabase>().Get(199, "There was an error while trying to load the project. Please select a former backup."), OMap.Get<LocalisationDatabase>().Get(63, "Ok"));
         }
     }

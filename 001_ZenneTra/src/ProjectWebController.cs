@@ -175,7 +175,7 @@ public class ProjectWebController : WebControllerBase
         form.AddField(saveAsBackup ? "projectDataBackup" : "projectData", data);
         form.AddField("projectdataviewer", viewerExport);
         form.AddField("nodecount", nodeCount);
-        form.AddField("creatorVersion", ZenneTra.LogicModule.inst.nodeLibrary.version);
+        form.AddField("creatorVersion", LogicModule.inst.nodeLibrary.version);
 
         return _comManager.AuthorizedZenneTraRequest(_serviceURL + "/" + saveProjectURL + "?id=" + projectID, form,
             (www) =>
@@ -257,7 +257,7 @@ public class ProjectWebController : WebControllerBase
         form.AddField("name", projectName);
         form.AddField("description", string.Empty);
         form.AddField("type", (int)projectType);
-        form.AddField("creatorVersion", ZenneTra.LogicModule.inst.nodeLibrary.version);
+        form.AddField("creatorVersion", LogicModule.inst.nodeLibrary.version);
 
 		string url = string.Format("{0}/{1}?templateId={2}", _serviceURL, createProjectURL, templateID);
         
@@ -281,7 +281,7 @@ public class ProjectWebController : WebControllerBase
         form.AddField("name", projectName);
         form.AddField("description", string.Empty);
         form.AddField("type", (int)projectType);
-        form.AddField("creatorVersion", ZenneTra.LogicModule.inst.nodeLibrary.version);
+        form.AddField("creatorVersion", LogicModule.inst.nodeLibrary.version);
 
         string url = string.Format("{0}/{1}?templateId={2}", _serviceURL, createProjectWithJsonFileURL, templateID);
 

@@ -94,7 +94,7 @@ public class PropertiesCategoryItem : MonoBehaviour
         return null;
     }
 
-    public WidgetProperty_Label AddLabelProperty(string propertyName, string title, int localisationId)
+    public WidgetProperty_Label AddLabelProperty(string propertyName, string title, int localisationId = -1)
     {
         var label = (WidgetProperty_Label)_CreateProperty(ownerWidget, StageManager.instance.propertiesGuiManager.widgetProperty_Label_Prefab);
 
@@ -105,7 +105,7 @@ public class PropertiesCategoryItem : MonoBehaviour
         return label;
     }
 
-    public WidgetProperty_Asset AddSubItemAsAsset(string propertyName, AssetType assetType, System.Action<DataAsset> onChangeCallback)
+    public WidgetProperty_Asset AddSubItemAsAsset(string propertyName, AssetType assetType, System.Action<DataAsset> onChangeCallback = null)
 	{
         var prop = (WidgetProperty_Asset)_CreateProperty(ownerWidget, StageManager.instance.propertiesGuiManager.widgetProperty_Asset_Prefab);
 
@@ -114,7 +114,7 @@ public class PropertiesCategoryItem : MonoBehaviour
 		return prop;
 	}
 
-	public WidgetProperty_Toggle AddSubItemAsToggle(string propertyName, string displayText, int localisationId, System.Action<bool> onChangeCallback)
+	public WidgetProperty_Toggle AddSubItemAsToggle(string propertyName, string displayText, int localisationId, System.Action<bool> onChangeCallback = null)
 	{
 		var prop = (WidgetProperty_Toggle)_CreateProperty(ownerWidget, StageManager.instance.propertiesGuiManager.widgetProperty_Toggle_Prefab);
 
@@ -147,7 +147,7 @@ public class PropertiesCategoryItem : MonoBehaviour
 		return prop;
 	}
 
-	public WidgetProperty_Color AddSubItemAsColor(string propertyName, string displayName, int localisationId, System.Action<RGBColor, string> onColorChange, System.Action<RGBColor, RGBColor> onCancel, System.Action<RGBColor, RGBColor> onOK, RGBColor defaultColor)
+	public WidgetProperty_Color AddSubItemAsColor(string propertyName, string displayName, int localisationId, System.Action<RGBColor, string> onColorChange, System.Action<RGBColor, RGBColor> onCancel, System.Action<RGBColor, RGBColor> onOK, RGBColor defaultColor = null)
 	{
         var prop = (WidgetProperty_Color)_CreateProperty(ownerWidget, StageManager.instance.propertiesGuiManager.widgetProperty_Color_Prefab);
 

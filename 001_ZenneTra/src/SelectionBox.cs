@@ -460,7 +460,7 @@ public class SelectionBox : MonoBehaviour
 				if (overlapped.gameObject.name == FlowCreator.socketName)
 				{
 					float newSeparation = inSeparation;
-					if (socket.info.type == ZenneTra.Logic.Socket.SocketType.Out || overlapped.gameObject.GetComponent<ZenneTra.Logic.Socket>().info.type == ZenneTra.Logic.Socket.SocketType.Out)
+					if (socket.info.direction == ZenneTra.Logic.SocketDirection.Out || overlapped.gameObject.GetComponent<ZenneTra.Logic.Socket>().info.direction == ZenneTra.Logic.SocketDirection.Out)
 					{
 						newSeparation = outSeparation;
 					}
@@ -470,7 +470,7 @@ public class SelectionBox : MonoBehaviour
 				} else
 				{
 					float newSeparation2 = inSeparation2;
-					if (socket.info.type == ZenneTra.Logic.Socket.SocketType.Out)
+					if (socket.info.direction == ZenneTra.Logic.SocketDirection.Out)
 					{
 						newSeparation2 = outSeparation2;
 					}

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 using ZenneTra;
 using ZenneTra.GUI;
-using ZenneTra.Utils;
-using ZenneTra.Extensions;
 using ZenneTra.Serialization;
 
 /// <summary>
@@ -54,6 +52,7 @@ public class SettingsWindow : TabsWindow
         instance = this;
 
         editorSettings.LoadEditorSettings(editorSettings.GetEditorSettings());
+        sceneSettings.Initialize();
     }
 
     // settings methods

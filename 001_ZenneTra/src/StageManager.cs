@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Utils2;
 using Object = UnityEngine.Object;
 using ZenneTra.Serialization;
 using ZenneTra;
 using ZenneTra.SceneEditor;
-using ZenneTra.SceneEditor.GUIComponents;
 using UnityEngine.UI;
 
 

@@ -99,6 +99,7 @@ public class TutorialManager : MonoBehaviour {
 	public void StopTutorial()
 	{
 		StopCoroutine (_currentTutorial);
+		_currentTutorial = null;
 
 		// Destroy all current tooltips and clear the container.
 		foreach (KeyValuePair<string, Tooltip> tooltip in _tooltips)

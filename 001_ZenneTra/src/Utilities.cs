@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Small helpers the editor's windows, gizmos and logic editor share.
 /// </summary>
-public static class Utilities
+public static partial class Utilities
 {
 	/// <summary>
 	/// True while the user types in an input field, so that key shortcuts are left alone.

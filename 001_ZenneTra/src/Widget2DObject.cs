@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using ZenneTra;
 using ZenneTra.Serialization;
-using IMM;
 using Newtonsoft.Json;
 
 public class Widget2DObject : WidgetBase

@@ -21,7 +21,7 @@ public static class PlayerStart
         GameObject engine = new GameObject("GalvoVo");
         PlatformManager platformManager = engine.AddComponent<PlatformManager>();
         platformManager.debugMode = logLevel;
-        engine.AddComponent<NodeLibrary>();
+        engine.AddComponent<GalvoVo.NodeLibrary>();
         new GameObject("AssetManager").AddComponent<AssetManager>();
         new GameObject("PluginsListener").AddComponent<PluginsListener>();
 

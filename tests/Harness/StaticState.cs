@@ -8,7 +8,7 @@ namespace Tests
     // The program keeps much state in static fields (a Unity process plays one session); tests put them back between runs.
     static class StaticState
     {
-        static readonly List<(FieldInfo field, object value)> initial = new List<(FieldInfo, object)>();
+        static readonly List<(FieldInfo field, object value, object[] items)> initial = new List<(FieldInfo, object, object[])>();
 
         static StaticState()
         {
@@ -19,16 +19,17 @@ namespace Tests
                         if (f.IsLiteral || f.Name.Contains("<")) continue;
                         object value;
                         try { value = f.GetValue(null); } catch { continue; }
-                        initial.Add((f, value is UnityEngine.Object ? null : value));
+                        initial.Add((f, value is UnityEngine.Object ? null : value, value is System.Collections.IList list && !(value is Array) ? list.Cast<object>().ToArray() : null));
                     }
         }
 
         public static void Reset()
         {
-            foreach (var (f, value) in initial)
+            foreach (var (f, value, items) in initial)
             {
                 var clear = value?.GetType().GetMethod("Clear", Type.EmptyTypes);
                 if (clear != null && !(value is Array)) clear.Invoke(value, null);
+                if (items != null) foreach (object item in items) ((System.Collections.IList)value).Add(item); // a list's first items come back
                 if (!f.IsInitOnly) f.SetValue(null, value);
             }
         }

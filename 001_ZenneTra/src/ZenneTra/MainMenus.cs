@@ -162,7 +162,7 @@ namespace ZenneTra
 		    }
 
 		    if (OMap.Get<MainManager>().currentActiveState() == OMap.Get<MainManager>().logicModule) {
-			    OMap.Get<Toolbox>().PasteFlow();
+			    OMap.Get<LogicCamera>().DeleteSelectedNodes();
 		    }
 
             if (OMap.Get<MainManager>().currentActiveState() == OMap.Get<MainManager>().libraryModule && !Utilities.AnyInputFocused()) {

@@ -161,6 +161,13 @@ namespace UnityEngine
                 foreach (var item in (IList)value) copy.Add(CopyValue(item, vt.GetGenericArguments()[0], map));
                 return copy;
             }
+            if (vt.IsClass && vt.IsSerializable && !(vt.Namespace ?? "").StartsWith("System") && vt.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object copy = Activator.CreateInstance(vt);
+                foreach (var f in vt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsNotSerialized && !f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(value), f.FieldType, map));
+                return copy;
+            }
             return value;
         }
         #endregion

@@ -17,7 +17,7 @@ namespace UnityEngine
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
         volatile float downloaded, sent;
-        byte[] data = new byte[0];
+        byte[] body = new byte[0];
         string errorText;
         Texture2D tex;
         AssetBundle bundle;
@@ -38,15 +38,17 @@ namespace UnityEngine
         public float progress => done ? 1f : downloaded;
         public float uploadProgress => done ? 1f : sent;
         public string error => done ? errorText : null;
-        public byte[] bytes => done ? data : new byte[0];
+        public byte[] bytes => done ? body : new byte[0];
+        public int size => bytes.Length;
         public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
+        public string data => text;
 
         public Texture2D texture
         {
             get
             {
                 if (!done) return new Texture2D(2, 2);
-                if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(data); }
+                if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(body); }
                 return tex;
             }
         }
@@ -85,7 +87,7 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 {
-                    data = await File.ReadAllBytesAsync(LocalPath(url), cancel.Token);
+                    body = await File.ReadAllBytesAsync(LocalPath(url), cancel.Token);
                 }
                 else
                 {
@@ -117,7 +119,7 @@ namespace UnityEngine
                                 if (length > 0) downloaded = Math.Min(1f, (float)buffer.Length / length);
                             }
                         }
-                        data = buffer.ToArray();
+                        body = buffer.ToArray();
                         if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
                     }
                 }

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // C7: the settings window: the project's name, description, category, keywords and banner saved to the server (a one-letter name
+    // refused), the scene's ambient colour from the colour picker, and the editor's region settings.
+    [Collection("server")]
+    public class SettingsTests
+    {
+        readonly ServerFixture server;
+        public SettingsTests(ServerFixture server) { this.server = server; }
+
+        const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==";
+
+        static void Type(ProjectSettings settings, string field, string text) { ((InputField)CreatorStart.Get(settings, field)).text = text; }
+
+        [Fact]
+        public void ProjectSceneAndEditorSettings()
+        {
+            MainManager main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            string id = CreatorApp.CreateProject("Settings demo", true).projectID;
+            var window = OMap.Get<SettingsWindow>();
+            var settings = window.projectSettings;
+            Assert.Equal(server.Url, window.editorSettings.regionList[0].serverDomain);
+
+            main.settingsTab.isOn = true;
+            Assert.True(CreatorApp.Shown(window) && settings.gameObject.activeSelf && !window.sceneSettings.gameObject.activeSelf);
+            Assert.Equal("Settings demo", ((InputField)CreatorStart.Get(settings, "_entitiNameField")).text);
+            Type(settings, "_entitiNameField", "X");
+            settings.SaveSettingsToServer();
+            Assert.Equal("Please enter a project name that is 2 or more characters long", CreatorApp.Alert());
+            CreatorApp.CloseAlert();
+
+            Type(settings, "_entitiNameField", "Harbour walk");
+            Type(settings, "_descriptionField", "A walk by the sea");
+            ((Dropdown)CreatorStart.Get(settings, "_categoryDropdown")).value = 2;
+            Type(settings, "_keywordsField", "sea harbour");
+            var banner = ((System.Collections.Generic.List<EditorSettingsBanner>)CreatorStart.Get(settings, "_banners"))[0];
+            string picture = Path.Combine(Directory.CreateTempSubdirectory("banner-").FullName, "banner.png");
+            File.WriteAllBytes(picture, Convert.FromBase64String(Png));
+            var texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(picture));
+            banner.file = new FileInfo(picture);
+            banner.SetImage(texture);
+            settings.SaveSettingsToServer();
+            CreatorApp.Run(() => CreatorApp.Alert() != null, "the settings were not saved");
+            Assert.Equal("Settings updated succesfully", CreatorApp.Alert());
+            CreatorApp.CloseAlert();
+            Assert.False(CreatorApp.Shown(window));
+            var record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
+            Assert.Equal(("Harbour walk", "A walk by the sea", "Entertainment", "sea harbour"),
+                ((string)record["Name"], (string)record["Description"], (string)record["Category"], (string)record["Keywords"]));
+            Assert.Equal(Convert.FromBase64String(Png), File.ReadAllBytes(Path.Combine(server.DataFolder, "projects", id, "screenshots", "1.png")));
+            Assert.Equal("Harbour walk", main.projectText.text);
+
+            // The scene tab: the ambient colour from the colour picker, kept in the scene that is saved.
+            window.OpenSceneSettings();
+            Assert.True(window.sceneSettings.gameObject.activeSelf && !settings.gameObject.activeSelf);
+            ((ZenneTra.GUI.ColorButton)CreatorStart.Get(window.sceneSettings, "colorButton")).OnClick();
+            ColorPicker.instance.redSlider.value = 0.25f;
+            ColorPicker.instance.greenSlider.value = 0.5f;
+            ColorPicker.instance.blueSlider.value = 0.75f;
+            ColorPicker.instance.OnOK();
+            Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1f), RenderSettings.ambientLight);
+            CreatorApp.Save();
+            Assert.Equal("0.25;0.5;0.75;1", (string)JObject.Parse(CreatorApp.ServerFile(server, id, "projectdata.json"))["scenes"][0]["ambientColor"]);
+
+            // The editor tab's region settings are written back when the editor closes.
+            window.OpenEditorSettings();
+            Assert.True(window.editorSettings.gameObject.activeSelf);
+            window.editorSettings.regionList[2].websiteDomain = "http://web.example";
+            main.CloseApplication();
+            string saved = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "RegionDefinitions.json"));
+            Assert.Equal("http://web.example", (string)JArray.Parse(saved)[2]["websiteDomain"]);
+            Assert.True(Application.quitRequested);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
