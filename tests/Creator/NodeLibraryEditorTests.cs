@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,148 +9,106 @@ using ZenneTra.Logic;
 
 namespace Tests
 {
-    // T1: the node library editor loads the shipped library, edits a node and a socket, refuses to save a broken node, and saves.
+    // T1: the node library editor, from its start, loads the shipped library, edits a node, refuses to save a broken node, and saves;
+    // the saved library loads again in the tool and in the player.
     public class NodeLibraryEditorTests
     {
-        static T Part<T>(string name, Component parent = null) where T : Component
+        static NodeLibraryLoader Start(string folder)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        static InputField Field(Component parent)
-        {
-            var field = Part<InputField>("Field", parent);
-            field.textComponent = Part<Text>("Text", field);
-            return field;
-        }
-
-        static Dropdown List(Component parent)
-        {
-            var list = Part<Dropdown>("Dropdown", parent);
-            list.captionText = Part<Text>("Caption", list);
-            return list;
-        }
-
-        static T Entry<T>(Transform prefabs) where T : ListEntry
-        {
-            var entry = Part<T>(typeof(T).Name);
-            entry.transform.SetParent(prefabs, false);
-            entry.label = Part<Text>("Label", entry);
-            entry.selectedMark = new GameObject("Selected");
-            entry.selectedMark.transform.SetParent(entry.transform, false);
-            return entry;
-        }
-
-        static string LibraryFile { get { return FileUtility.nodeFilePath + FileUtility.nodeLibraryFile + FileUtility.nodeLibraryFileExtention; } }
-
-        // The tool's scene on a copy of the shipped library; NodeLibraryLoader starts it.
-        static NodeLibraryLoader Tool()
-        {
-            LocalisationDatabaseTests.Create();
-            Directory.CreateDirectory(FileUtility.nodeFilePath);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Libraries", "0.001", "NodeLibrary.nib"), LibraryFile);
-            // The tool reads its file from the streaming assets, which are the test's own folder here.
-            NodeLibraryUtilities.filePath = LibraryFile;
-
-            var prefabs = new GameObject("Prefabs").transform;
-            prefabs.gameObject.SetActive(false);
-
-            var popups = Part<PopupManager>("Popups");
-            popups.PopupParent = Part<RectTransform>("Parent", popups);
-            popups.background = Part<Image>("Background", popups);
-            var alert = Part<PopupAlert>("Alert");
-            alert.transform.SetParent(prefabs, false);
-            alert.message = Part<Text>("Message", alert);
-            var confirm = Part<ConfirmPopup>("Confirm");
-            confirm.transform.SetParent(prefabs, false);
-            popups.PopupPrefabs = new List<PopupBase> { alert, confirm };
-
-            var nodeEntry = Entry<NodeEntry>(prefabs);
-            nodeEntry.warning = Part<Image>("Warning", nodeEntry);
-            var category = Part<CategoryAccordion>("Category");
-            category.transform.SetParent(prefabs, false);
-            category.titleText = Part<Text>("Title", category);
-            category.contentRoot = Part<RectTransform>("Content", category);
-            category.nodeEntryPrefab = nodeEntry;
-            var nodeList = Part<NodeListContainer>("NodeList");
-            nodeList.contentRoot = Part<RectTransform>("Content", nodeList);
-            nodeList.categoryPrefab = category;
-
-            var editor = Part<NodeInfoEditor>("NodeEditor");
-            (editor.newNodeNameInput, editor.displayNameInput, editor.classNameInput, editor.toolTipInput) = (Field(editor), Field(editor), Field(editor), Field(editor));
-            (editor.newSocketNameInput, editor.newSelectorNameInput, editor.projectTypeInput) = (Field(editor), Field(editor), Field(editor));
-            editor.warningInput = Part<Toggle>("Warning", editor);
-            (editor.categoryDropdown, editor.nodeTypeDropdown) = (List(editor), List(editor));
-            (editor.socketListContentRoot, editor.selectorListContentRoot, editor.projectTypesContentRoot) = (Part<RectTransform>("Sockets", editor), Part<RectTransform>("Selectors", editor), Part<RectTransform>("ProjectTypes", editor));
-            (editor.socketEntryPrefab, editor.selectorEntryPrefab) = (Entry<ListEntry>(prefabs), Entry<ListEntry>(prefabs));
-            var projectType = Part<ProjectTypeEntry>("ProjectType");
-            projectType.transform.SetParent(prefabs, false);
-            projectType.label = Part<Text>("Label", projectType);
-            projectType.toggle = Part<Toggle>("Toggle", projectType);
-            editor.projectListEntryPrefab = projectType;
-
-            var sockets = Part<SocketEditor>("SocketEditor");
-            (sockets.displayNameInput, sockets.tooltipInput, sockets.attributeName, sockets.defaultValueInput) = (Field(sockets), Field(sockets), Field(sockets), Field(sockets));
-            (sockets.socketTypeDdl, sockets.dataTypeDdl, sockets.dependantSocketDdl, sockets.dependantValueDdl) = (List(sockets), List(sockets), List(sockets), List(sockets));
-            editor.socketEditor = sockets;
-            var selectors = Part<SelectorEditor>("SelectorEditor");
-            (selectors.selectorName, selectors.tooltipInput) = (Field(selectors), Field(selectors));
-            selectors.delayToggle = Part<Toggle>("Delay", selectors);
-            editor.selectorEditor = selectors;
-
-            var loaderObject = new GameObject("Loader");
-            loaderObject.SetActive(false);
-            var loader = loaderObject.AddComponent<NodeLibraryLoader>();
-            loader.versionInput = Field(loaderObject.transform);
-            loader.count = Part<Text>("Count", loaderObject.transform);
-            loaderObject.SetActive(true);
+            Engine.Reset();
+            StaticState.Reset();
+            NodeLibraryLoader loader = NodeLibraryEditorStart.Create(folder);
             Engine.RunFrames(1);
             return loader;
         }
 
-        static NodeInfo Saved(string nodeName)
+        static void Click(Component owner, string button)
         {
-            return new NodeLibraryData(File.ReadAllText(LibraryFile)).nodes.Single(n => n.nodeName == nodeName);
+            owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+            Engine.RunFrames(1);
+        }
+
+        static void Type(InputField field, string text)
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+            Engine.RunFrames(1);
+        }
+
+        static void Choose(Dropdown dropdown, string option)
+        {
+            dropdown.value = dropdown.options.FindIndex(o => o.text == option);
+            Engine.RunFrames(1);
+        }
+
+        static void Select(Transform list, string label)
+        {
+            list.GetComponentsInChildren<ListEntry>().First(e => e.label.text == label).OnPointerClick(null);
+            Engine.RunFrames(1);
         }
 
         [Fact]
-        public void EditedNodeAndSocketAreSavedOnceNoNodeIsBroken()
+        public void EditedNodeIsSavedOnceNoNodeIsBrokenAndLoadsAgain()
         {
-            var loader = Tool();
+            string folder = Directory.CreateTempSubdirectory("nib-").FullName;
+            NodeLibraryLoader loader = Start(folder);
+            string file = NodeLibraryUtilities.filePath;
             var editor = OMap.Get<NodeInfoEditor>();
+            var menu = OMap.Get<NodeLibraryMainMenu>();
             Assert.Equal("Node Count: 294", loader.count.text);
             Assert.Equal("0.001", loader.versionInput.text);
 
-            OMap.Get<NodeListContainer>().GetEntry(NodeLibraryUtilities.GetNodeByName("A > B?")).OnPointerClick(null);
-            Assert.Equal("A > B?", editor.classNameInput.text);
+            Select(OMap.Get<NodeListContainer>().contentRoot, "A > B?");
             Assert.Equal("Logic", editor.categoryDropdown.captionText.text);
-            editor.toolTipInput.text = "Goes on by y when A is greater.";
-            editor.UpdateTooltip();
+            Type(editor.classNameInput, "A greater than B?");
+            Type(editor.toolTipInput, "Goes on by yes when A is greater.");
+            Choose(editor.categoryDropdown, "Math");
 
-            editor.socketListContentRoot.GetComponentsInChildren<ListEntry>().First(e => e.label.text == "B").OnPointerClick(null);
-            Assert.Equal("0", editor.socketEditor.defaultValueInput.text);
-            editor.socketEditor.defaultValueInput.text = "7";
-            editor.socketEditor.UpdateDefaultValue();
+            SocketEditor socket = editor.socketEditor;
+            Select(editor.socketListContentRoot, "B");
+            Assert.Equal("0", socket.defaultValueInput.text);
+            Type(socket.attributeName, "Limit");
+            Choose(socket.dataTypeDdl, "WorldSpace");
+            Choose(socket.socketTypeDdl, "Variable");
+            Type(socket.defaultValueInput, "Local");
+
+            SelectorEditor selector = editor.selectorEditor;
+            Select(editor.selectorListContentRoot, "y");
+            Type(selector.selectorName, "yes");
+            selector.delayToggle.isOn = true;
+            Engine.RunFrames(1);
+
+            // An enumerable: a project type added to the library's list, and the node marked for it.
+            editor.projectTypeInput.text = "Mixed";
+            Click(editor, "Create Project Type");
+            editor.projectTypesContentRoot.GetComponentsInChildren<ProjectTypeEntry>().First(e => e.label.text == "Mixed").toggle.isOn = true;
+            Engine.RunFrames(1);
 
             // A new node left without a name is refused, and nothing is written; once it is deleted the library saves.
             editor.newNodeNameInput.text = "Broken";
-            editor.CreateNode();
-            editor.classNameInput.text = string.Empty;
-            editor.UpdateClassName();
-            var menu = new GameObject("Menu").AddComponent<NodeLibraryMainMenu>();
-            menu.Save();
-            Assert.StartsWith("There are some broken nodes", OMap.Get<PopupManager>().PopupParent.GetComponentInChildren<PopupAlert>().message.text);
-            Assert.NotEqual("Goes on by y when A is greater.", Saved("A > B?").nodeToolTip);
+            Click(editor, "Create Node");
+            Type(editor.classNameInput, "");
+            Click(menu, "Save");
+            Assert.StartsWith("There are some broken nodes", CreatorApp.Open<PopupAlert>().message.text);
+            Assert.Contains(new NodeLibraryData(File.ReadAllText(file)).nodes, n => n.nodeName == "A > B?");
+            Click(editor, "Delete Node");
+            CreatorApp.Open<ConfirmPopup>().OnOkClick();
+            Click(menu, "Save");
+            Assert.Empty(Engine.Exceptions);
 
-            editor.DeleteNode();
-            OMap.Get<PopupManager>().PopupParent.GetComponentInChildren<ConfirmPopup>().OnOkClick();
-            menu.Save();
-            NodeInfo saved = Saved("A > B?");
-            Assert.Equal("Goes on by y when A is greater.", saved.nodeToolTip);
-            Assert.Equal("7", saved.attributes.Single(a => a.name == "B").defaultValue);
-            Assert.Equal(294, new NodeLibraryData(File.ReadAllText(LibraryFile)).nodes.Count);
+            loader = Start(folder);
+            Assert.Equal("Node Count: 294", loader.count.text);
+            NodeInfo node = NodeLibraryUtilities.GetNodeByName("A greater than B?");
+            Assert.Equal(("Goes on by yes when A is greater.", "Math", "avm"), (node.nodeToolTip, node.category, node.ProjectTypeFilter));
+            AttributeInfo limit = node.attributes.Single(a => a.name == "Limit");
+            Assert.Equal((SocketType.Attribute_Options, "WorldSpace", SocketDirection.Variable, "Local"), (limit.type, limit.parameter, limit.direction, limit.defaultValue));
+            Assert.True(node.connectionOutSelectors.Single(s => s.name == "yes").delay);
+            Assert.Equal(new[] { "AR", "VR", "Mixed" }, NodeLibraryUtilities.nodeLibraryActive.projectTypes.GetValues());
+
+            var library = new GameObject("GalvoVo", typeof(GalvoVo.PlatformManager), typeof(PluginsListener)).AddComponent<GalvoVo.NodeLibrary>();
+            library.LoadFiles();
+            CreatorApp.Run(library.isNodeLibraryLoaded, "the player did not load the saved library");
+            Assert.Equal(new[] { "yes", "n" }, library.GetNodeInfo("A greater than B?").connectionOutSelectors.Select(s => s.name));
             Assert.Empty(Engine.Exceptions);
         }
     }
