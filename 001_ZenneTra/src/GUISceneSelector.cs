@@ -70,7 +70,7 @@ public class GUISceneSelector : MonoBehaviour
 		scene.guid = Guid.NewGuid();
 		scene.sceneName = sceneName;
 		scene.ambientColor = DEFAULT_AMBIENT_COLOR;
-		FlowData flow = new FlowData();
+		FlowData flow = new FlowData { fileName = sceneName };
 
 		FullProjectData project = OMap.Get<ProjectManager>().fullProjectData;
 		project.scenes.Add(scene);

@@ -349,7 +349,7 @@ public class LogicCamera : MonoBehaviour
 
 	void OnMouseMove()
 	{
-		if(RectTransformUtility.RectangleContainsScreenPoint(workspace, Input.mousePosition, Camera.main))
+		if(RectTransformUtility.RectangleContainsScreenPoint(workspace, Input.mousePosition, null))
 		{
 			if(!isMouseInsideWorkspace)
 			{

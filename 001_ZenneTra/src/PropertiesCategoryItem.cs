@@ -195,7 +195,7 @@ public class PropertiesCategoryItem : MonoBehaviour
 	{
         var prop = (WidgetProperty_Button)_CreateProperty(ownerWidget, StageManager.instance.propertiesGuiManager.widgetProperty_Button_Prefab);
 
-        prop.Initialize(propertyName, displayName, onPressCallback, onValueChange);
+        prop.Initialize(propertyName, displayName, onPressCallback, onValueChange, onValueChange != null);
 
 		prop.GetComponentInChildren<LocalisedText>().recordIndex = localisationId;
 

@@ -204,6 +204,7 @@ public void updateColliderOffset(Vector3 pos)
 	}
 	
 	public void OnMaterialsChanged(string val) {
+		if(string.IsNullOrEmpty(val)) return;
 		string assetId = GetPropertyInCategory("model", "model").data.mainData;
 		
 		// If the ID is not in the Library, don't do the material types

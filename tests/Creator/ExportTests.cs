@@ -47,7 +47,8 @@ namespace Tests
             var cache = JObject.Parse(File.ReadAllText(Path.Combine(assets, "cache", id, "cache.obj")));
             Assert.Equal("/cache/" + id + "/" + id + "viewer.obj", (string)cache["items"].Single(i => (string)i["itemType"] == "viewer.obj")["storageLink"]);
             Assert.Contains("In the headset", File.ReadAllText(Path.Combine(assets, "cache", id, id + "viewer.obj")));
-            Assert.Contains("\"headset\":\"HTCVive\"", File.ReadAllText(Path.Combine(server.DataFolder, "log", "creator.jsonl")));
+            string log = Path.Combine(server.DataFolder, "log", "creator.jsonl");
+            CreatorApp.Run(() => File.Exists(log) && File.ReadAllText(log).Contains("\"headset\":\"HTCVive\""), "the headset export was not reported");
             Assert.Empty(Engine.Exceptions);
         }
     }

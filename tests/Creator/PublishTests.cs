@@ -17,7 +17,7 @@ namespace Tests
         readonly ServerFixture server;
         public PublishTests(ServerFixture server) { this.server = server; }
 
-        static void Publish(bool isPublic, string password)
+        internal static void Publish(bool isPublic, string password)
         {
             OMap.Get<MainMenus>().publishButton.onClick.Invoke();
             var window = OMap.Get<PublishProjectWindow>();

@@ -114,5 +114,66 @@ namespace Tests
             string path = Path.Combine(server.DataFolder, "projects", projectId, file);
             return File.Exists(path) ? File.ReadAllText(path) : null;
         }
+
+        // In the file browser that the upload button opened: agrees to the upload terms the first time, types the folder in the
+        // address bar, clicks the file and confirms.
+        public static void PickFile(string folder, string file)
+        {
+            Open<BinaryChooseWindow>()?.InvokeCallback1();
+            var browser = Open<FileBrowserWindow>();
+            browser.addressBar.text = folder;
+            browser.OnAddressBarChange();
+            Engine.RunFrames(1);
+            browser.fileExplorerContent.GetComponentsInChildren<FileBrowserButton>().Single(f => f.FileNameLabel.text == file).OnClick();
+            browser.Confirm();
+        }
+
+        // Moves the mouse, then presses or lets go of its left button, a frame each.
+        public static void Mouse(Vector3 position, bool? pressed = null)
+        {
+            Input.SetMousePosition(position);
+            Engine.RunFrames(1);
+            if (!pressed.HasValue) return;
+            Input.SetMouseButton(0, pressed.Value);
+            Engine.RunFrames(1);
+        }
+
+        // Presses the widget's tool left of the stage, drags it onto the stage and lets it go at (x, y); the new widget is then selected.
+        public static T AddWidget<T>(float x, float y) where T : WidgetBase
+        {
+            GUI_Toolset toolset = StageManager.instance.widgetToolset;
+            WidgetBase[] before = StageManager.instance.stageWidgets;
+            Mouse(new Vector3(100, 400));
+            Input.SetMouseButton(0, true);
+            toolset.toolButtons[Array.FindIndex(toolset.toolWidgets, w => w is T)].GetComponent<Button>().onClick.Invoke();
+            Engine.RunFrames(1);
+            Mouse(new Vector3(x, y), false);
+            var widget = (T)StageManager.instance.stageWidgets.Single(w => !before.Contains(w));
+            Select(widget);
+            return widget;
+        }
+
+        // Selects the widget through its entry in the scene's widget list.
+        public static void Select(WidgetBase widget)
+        {
+            OMap.Get<GUI_SceneView>().scrollRect.content.GetComponentsInChildren<Toggle>().Single(e => e.GetComponentInChildren<Text>().text == widget.widgetName).isOn = true;
+            Assert.Equal(widget, StageManager.instance.selectedWidget);
+        }
+
+        // The selected widget's property as the property panel shows it.
+        public static T Property<T>(string category, string property) where T : WidgetProperty_Base
+        {
+            return StageManager.instance.propertiesGuiManager.propertiesListParent.GetComponentsInChildren<PropertiesCategoryItem>()
+                .Where(c => c.categorySerializationName == category).Select(c => c.GetProperty(property)).OfType<T>().Single();
+        }
+
+        // Picks a library asset for the selected widget's asset property in the asset window that the property opens.
+        public static void ChooseAsset(string category, string property, string assetName)
+        {
+            Property<WidgetProperty_Asset>(category, property).OpenSelectAssetWindow();
+            var window = Open<AssetExplorerWindow>();
+            window.container.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == assetName).onClick.Invoke();
+            window.OnConfirm();
+        }
     }
 }

@@ -12,7 +12,12 @@ namespace Tests
     {
         public static PlatformManager Play(ServerFixture server, ProjectBuilder project)
         {
-            string id = project.Publish(server);
+            return Play(server, project.Publish(server));
+        }
+
+        // Plays a project published on the server (by the Creator or a ProjectBuilder).
+        public static PlatformManager Play(ServerFixture server, string id)
+        {
             Engine.Reset();
             StaticState.Reset();
             PlatformManager platformManager = PlayerStart.Create(id, server.Url, Directory.CreateTempSubdirectory("player-").FullName, LogLevel.Nothing);

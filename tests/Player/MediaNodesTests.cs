@@ -101,7 +101,7 @@ namespace Tests
             var start = project.Node("On Start");
             var get1 = project.Node("Get Video", ("Target", clip.guid));
             var set = project.Node("Set Video", ("Target", clip.guid), ("AssetId", "v2"));
-            var wait = project.Node("Wait For Seconds", ("Seconds", "0.2"));
+            var wait = project.Node("Wait For Seconds", ("Seconds", "1"));
             var get2 = project.Node("Get Video", ("Target", clip.guid));
             var play = project.Node("Play Video", ("Target", clip.guid));
             var playing = project.Node("Is Video Playing?", ("Video", clip.guid));
@@ -123,7 +123,7 @@ namespace Tests
             Chain(waitVideo, get3);
 
             Player.Play(server, project);
-            Engine.RunFrames(30);
+            Engine.RunUntil(() => Out(get3, "AssetId") == "v2", 10f);
 
             var video = Player.Object<Video2DObject>(clip);
             Assert.Equal(("v1", "True", "v2"), (Out(get1, "AssetId"), Out(get1, "Result"), Out(get2, "AssetId")));

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW and WWWForm (real HTTP with HttpClient on a background task; file:// URLs read from disk).
+// Stand-in for Unity's WWW and WWWForm (real HTTP with HttpClient on a background task; file:// URLs read from disk at once).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +27,8 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            Task.Run(() => Fetch(postData, headers));
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) Fetch(postData, headers).GetAwaiter().GetResult();
+            else Task.Run(() => Fetch(postData, headers));
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);

@@ -26,6 +26,7 @@ namespace ZenneTra.Creator {
         }
 
         void OnDatasetSelected(DataAsset obj) {
+            if (obj == null) return;
             Debug.Log($"Selected data set file: {obj.name}");
             string csv = (string)dataManager.GetAsset(obj.id, gameObject, OnCsvDownloaded);
 

@@ -1,0 +1,180 @@
+using System.Linq;
+using GalvoVo;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZenneTra.Creator;
+
+namespace Tests
+{
+    // C8 from the Creator's start: in a new scene, a widget of each type is dragged from the toolset onto the stage and one of its
+    // properties changed in the property panel; a widget is selected and dragged, undone and redone, copied, pasted and deleted; the
+    // template's scene is removed; the saved project is published and the player builds the widgets with the changed properties.
+    [Collection("server")]
+    public class SceneEditorJobTests
+    {
+        readonly ServerFixture server;
+        public SceneEditorJobTests(ServerFixture server) { this.server = server; }
+
+        static void Keys(params KeyCode[] keys)
+        {
+            foreach (KeyCode key in keys) UnityEngine.Input.SetKey(key, true);
+            Engine.RunFrames(1);
+            foreach (KeyCode key in keys) UnityEngine.Input.SetKey(key, false);
+            Engine.RunFrames(1);
+        }
+
+        // What each control's own event calls: an input field's end of edit, a toggle's or a slider's change.
+        static void Type(string category, string property, string text)
+        {
+            var field = CreatorApp.Property<WidgetProperty_TextField>(category, property);
+            field.textField.text = text;
+            field.OnValueChange();
+        }
+
+        static void Tick(string category, string property)
+        {
+            var toggle = CreatorApp.Property<WidgetProperty_Toggle>(category, property);
+            toggle.toggle.isOn = !toggle.toggle.isOn;
+            toggle.OnValueChange();
+        }
+
+        static void Slide(string category, string property, float value)
+        {
+            var slider = CreatorApp.Property<WidgetProperty_Slider>(category, property);
+            slider.slider.value = value;
+            slider.OnValueChange();
+        }
+
+        static void TypeVector(string category, string property, Vector3 value)
+        {
+            var vector = CreatorApp.Property<WidgetProperty_Vector3>(category, property);
+            (vector.vector3X.text, vector.vector3Y.text, vector.vector3Z.text) = (value.x.ToString(), value.y.ToString(), value.z.ToString());
+            vector.OnValueChange();
+        }
+
+        static void ChooseScene(string name, bool delete = false)
+        {
+            StageManager.instance.sceneSelector.OpenSceneList();
+            var list = CreatorApp.Open<SceneSelectWindow>();
+            list.Container.GetComponentsInChildren<ListSelectorItem>().Single(i => i.Title.text == name).OnClick();
+            if (!delete) list.OnConfirmCallback();
+            else
+            {
+                list.DeleteItem();
+                CreatorApp.Open<BinaryChooseWindow>().InvokeCallback2();
+            }
+            Engine.RunFrames(1);
+        }
+
+        [Fact]
+        public void AddEachWidgetEditMoveUndoCopyDeleteAndPlay()
+        {
+            MainManager main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            ProjectManager projects = CreatorApp.CreateProject("Scene editor job");
+            main.logicTab.isOn = true;
+            main.sceneEditorTab.isOn = true;
+            Engine.RunFrames(1);
+            var stage = StageManager.instance;
+
+            stage.sceneSelector.OpenNewSceneDialog();
+            var dialog = CreatorApp.Open<BinaryChooseTextboxWindow>();
+            dialog.textBox.text = "Stage";
+            dialog.InvokeCallback1();
+            Assert.Equal(("Stage", 0), (stage.sceneSelector.currentSceneLabel.text, stage.stageWidgets.Length));
+
+            var image2D = CreatorApp.AddWidget<Widget2DImage>(400, 600);
+            Type("rotation", "rotation", "30");
+            var sound2D = CreatorApp.AddWidget<Widget2DSound>(500, 600);
+            Slide("audio", "volume", 0.8f);
+            var text2D = CreatorApp.AddWidget<Widget2DText>(700, 400);
+            Type("text", "text", "Hello stage");
+            var video2D = CreatorApp.AddWidget<Widget2DVideo>(900, 600);
+            Tick("video", "transparent");
+            var image3D = CreatorApp.AddWidget<Widget3DImage>(500, 300);
+            Tick("image", "stereoscopic");
+            var video3D = CreatorApp.AddWidget<Widget3DVideo>(600, 300);
+            Tick("video", "transparent");
+            var model = CreatorApp.AddWidget<Widget3DModel>(700, 300);
+            Tick("light", "shadow cast");
+            var sound3D = CreatorApp.AddWidget<Widget3DSound>(800, 300);
+            Type("audio", "range", "12");
+            var text3D = CreatorApp.AddWidget<Widget3DText>(900, 300);
+            Type("text", "text", "Hello space");
+            var camera = CreatorApp.AddWidget<Widget3DCamera>(950, 300);
+            TypeVector("position", "position", new Vector3(0, 1.6f, -3));
+            var light = CreatorApp.AddWidget<WidgetDirectionalLight>(1000, 300);
+            Type("light", "intensity", "2.5");
+            var cloud = CreatorApp.AddWidget<Widget3DPointCloud>(1100, 300);
+            TypeVector("rotation", "rotation", new Vector3(0, 45, 0));
+
+            // The 2D text is clicked on the stage and dragged; Ctrl+Z puts it back, Ctrl+Y moves it again.
+            CreatorApp.Mouse(new Vector3(700, 400), true);
+            Assert.Equal(text2D, stage.selectedWidget);
+            CreatorApp.Mouse(new Vector3(720, 420));
+            CreatorApp.Mouse(new Vector3(750, 450), false);
+            Assert.Equal(new Vector3(750, 450), text2D.transform.position);
+            Assert.Equal(("-67", "75"), (CreatorApp.Property<WidgetProperty_TextField>("position", "X").textField.text, CreatorApp.Property<WidgetProperty_TextField>("position", "Y").textField.text));
+            Keys(KeyCode.LeftControl, KeyCode.Z);
+            Assert.Equal(new Vector3(700, 400), text2D.transform.position);
+            Keys(KeyCode.LeftControl, KeyCode.Y);
+            Assert.Equal(new Vector3(750, 450), text2D.transform.position);
+
+            // Copied and pasted from the edit menu, the copy is deleted; undo brings it back and redo deletes it again.
+            var menus = OMap.Get<ZenneTra.MainMenus>();
+            menus.OnCopyButtonClicked();
+            menus.OnPasteButtonClicked();
+            Engine.RunFrames(1);
+            WidgetBase copy = stage.selectedWidget;
+            Assert.NotEqual(text2D, copy);
+            Assert.Equal(("Hello stage", 13), (copy.GetComponent<Text>().text, stage.stageWidgets.Length));
+            menus.OnDeleteButtonClicked();
+            Engine.RunFrames(1);
+            Assert.DoesNotContain(copy, stage.stageWidgets);
+            Keys(KeyCode.LeftControl, KeyCode.Z);
+            Assert.Contains(copy, stage.stageWidgets);
+            Keys(KeyCode.LeftControl, KeyCode.Y);
+            Assert.Equal(12, stage.stageWidgets.Length);
+
+            // The template's scene is chosen, the new one chosen again with its widgets, and the template's scene removed.
+            ChooseScene("My First Scene");
+            Assert.Equal(new[] { "Widget3DCamera" }, stage.stageWidgets.Select(w => w.GetType().Name));
+            ChooseScene("Stage");
+            Assert.Equal("Hello stage", stage.stageWidgets.OfType<Widget2DText>().Single().GetComponent<Text>().text);
+            ChooseScene("My First Scene", delete: true);
+            Assert.Equal(new[] { "Stage" }, stage.sceneSelector.getSceneDataList.Select(s => s.sceneName));
+
+            CreatorApp.Save();
+            var saved = JObject.Parse(CreatorApp.ServerFile(server, projects.projectID, "projectdata.json"));
+            Assert.Equal(("Stage", 12, 1), ((string)saved["scenes"].Single()["sceneName"], saved["scenes"][0]["widgetsOnStage"].Count(), saved["flows"].Count()));
+            var savedCamera = saved["scenes"][0]["widgetsOnStage"].Single(w => (string)w["guid"] == camera.guid.ToString())["properties"];
+            var cameraPosition = JsonConvert.DeserializeObject<Vector3>((string)savedCamera.Single(c => (string)c["categoryName"] == "position")["properties"][0]["data"]["mainData"]);
+            Assert.True(Vector3.Distance(new Vector3(0, 1.6f, -3), cameraPosition) < 1e-4f);
+            Assert.Empty(Engine.Exceptions);
+
+            // Published and played: the player's scene has each widget with its changed property.
+            string id = projects.projectID;
+            var guids = new WidgetBase[] { image2D, sound2D, text2D, video2D, image3D, video3D, model, sound3D, text3D, light, cloud }.Select(w => w.guid.ToString()).ToArray();
+            PublishTests.Publish(true, "");
+            CreatorApp.Run(() => projects.projectPublishStatus == ProjectManager.ProjectPublishedStatus.Published && !CreatorApp.Shown(LoadingPopup.instance), "the project was not published");
+            Player.Play(server, id);
+            Engine.RunFrames(3);
+            T Played<T>(int i) where T : BasicObject => Object.FindObjectsOfType<T>().Single(o => o.objectId == guids[i] && !o.isPrototype);
+            Assert.Equal(30f, Played<Picture2DObject>(0).transform.localEulerAngles.z, 3);
+            Assert.Equal(0.8f, Played<SoundObject>(1).GetComponent<AudioSource>().volume, 3);
+            Assert.Equal(("Hello stage", new Vector3(-67, 75)), (Played<Text2DObject>(2).GetComponent<Text>().text, Played<Text2DObject>(2).transform.localPosition));
+            Assert.True(Played<Video2DObject>(3).isTransparent);
+            Assert.True(Played<Picture3DObject>(4).isStereoscopic);
+            Assert.True(Played<Video3DObject>(5).isTransparent);
+            Assert.False(Played<MeshObject>(6).castShadows);
+            Assert.Equal(12f, Played<Sound3DObject>(7).GetComponent<AudioSource>().minDistance);
+            Assert.Equal("Hello space", Played<Text3DObject>(8).GetText());
+            Assert.Equal(2.5f, Played<LightObject>(9).GetComponent<Light>().intensity);
+            Assert.Equal(45f, Played<BiObject>(10).transform.localEulerAngles.y, 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
