@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -58,7 +59,7 @@ namespace Tests
                 settings.ChangeFileName();
                 settings.EndEditFileName();
             }
-            Engine.RunFrames(30);
+            CreatorApp.Run(() => Listed(newName) != null && !CreatorApp.Shown(LoadingPopup.instance), name + " was not renamed");
         }
 
         static JObject Saved(ServerFixture server, string id, string file) { return JObject.Parse(CreatorApp.ServerFile(server, id, file)); }
@@ -93,6 +94,7 @@ namespace Tests
             CreatorApp.Open<BinaryChooseWindow>().InvokeCallback1();
             CreatorApp.Run(() => Library.assets.Count == 1 && Listed("points") == null && !CreatorApp.Shown(LoadingPopup.instance), "the file was not deleted");
 
+            CreatorApp.Run(() => { try { return Saved(server, id, "library.json").ToString().Contains("brand.png"); } catch (Exception) { return false; } }, "the server did not keep the rename");
             var library = Saved(server, id, "library.json");
             Assert.Equal("Photos", (string)library["Dirs"].Single()["DirName"]);
             Assert.Equal("brand.png", (string)library["Files"].Single()["FileName"]);
