@@ -36,10 +36,12 @@ namespace BestHTTP
                 delegator = go.AddComponent<HTTPUpdateDelegator>();
             }
             if (client == null) client = new HttpClient(new SocketsHttpHandler { MaxConnectionsPerServer = MaxConnectionPerServer }) { Timeout = Timeout.InfiniteTimeSpan };
+            request.owner = delegator;
             Task.Run(() => request.Run(client));
         }
 
-        internal static void Post(Action callback) { mainThread.Enqueue(callback); }
+        // A request sent before the host reset the engine calls back no more: the objects it would call are gone.
+        internal static void Post(HTTPRequest request, Action callback) { mainThread.Enqueue(() => { if (ReferenceEquals(request.owner, delegator)) callback(); }); }
 
         // One callback at a time: if one throws, the engine reports it and the rest wait for the next frame.
         internal static void OnUpdate() { while (mainThread.TryDequeue(out Action callback)) callback(); }
@@ -52,6 +54,7 @@ namespace BestHTTP
 
     public class HTTPRequest
     {
+        internal object owner;
         readonly OnRequestFinishedDelegate callback;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool aborted;
@@ -85,7 +88,7 @@ namespace BestHTTP
 
         internal async Task Run(HttpClient client)
         {
-            HTTPManager.Post(() => { if (!aborted) State = HTTPRequestStates.Processing; });
+            HTTPManager.Post(this, () => { if (!aborted) State = HTTPRequestStates.Processing; });
             HTTPResponse response = null;
             cancel.CancelAfter(Timeout);
             try
@@ -114,7 +117,7 @@ namespace BestHTTP
                         data.Write(buffer, 0, read);
                         downloaded += read;
                         int done = downloaded, total = length < 0 ? downloaded : (int)length;
-                        HTTPManager.Post(() => { if (!aborted) OnProgress?.Invoke(this, done, total); });
+                        HTTPManager.Post(this, () => { if (!aborted) OnProgress?.Invoke(this, done, total); });
                         while (UseStreaming && data.Length >= StreamFragmentSize)
                         {
                             var fragment = Cut(data, StreamFragmentSize);
@@ -144,7 +147,7 @@ namespace BestHTTP
         // Each callback sees the fragments and the end flag that it was queued with.
         void Queue(HTTPResponse response, List<byte[]> fragments, bool last, HTTPRequestStates end)
         {
-            HTTPManager.Post(() =>
+            HTTPManager.Post(this, () =>
             {
                 if (aborted) { if (last) callback?.Invoke(this, null); return; }
                 if (response != null) { response.fragments = fragments; response.IsStreamingFinished = last; }
