@@ -57,8 +57,8 @@ namespace Tests
             CreatorApp.LogIn();
             string id = CreatorApp.CreateProject("Image target job", ar: true).projectID;
             string disk = Directory.CreateTempSubdirectory("targets-").FullName;
-            File.WriteAllBytes(Path.Combine(disk, "poster.png"), LibraryTests.Png(64));
-            File.WriteAllBytes(Path.Combine(disk, "flyer.png"), LibraryTests.Png(48));
+            File.WriteAllBytes(Path.Combine(disk, "poster.png"), TestAssets.Png(64, 64));
+            File.WriteAllBytes(Path.Combine(disk, "flyer.png"), TestAssets.Png(48, 48));
 
             OMap.Get<MainMenus>().OpenImageTarget();
             Assert.True(CreatorApp.Shown(Library));

@@ -18,15 +18,6 @@ namespace Tests
         readonly ServerFixture server;
         public LibraryTests(ServerFixture server) { this.server = server; }
 
-        // A PNG signature and IHDR size: all the image loader reads.
-        internal static byte[] Png(int width)
-        {
-            var b = new byte[33];
-            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
-            b[19] = (byte)width; b[23] = (byte)width;
-            return b;
-        }
-
         static LibraryManager Library { get { return OMap.Get<LibraryManager>(); } }
 
         static ExplorerButton Listed(string name)
@@ -71,7 +62,7 @@ namespace Tests
             CreatorApp.LogIn();
             string id = CreatorApp.CreateProject("Library job").projectID;
             string disk = Directory.CreateTempSubdirectory("pictures-").FullName;
-            File.WriteAllBytes(Path.Combine(disk, "logo.png"), Png(32));
+            File.WriteAllBytes(Path.Combine(disk, "logo.png"), TestAssets.Png(32, 32));
             File.WriteAllText(Path.Combine(disk, "points.csv"), "x,y,z\n1,2,3\n");
             main.libraryTab.isOn = true;
             Engine.RunFrames(1);

@@ -74,6 +74,9 @@ namespace Tests
             return node;
         }
 
+        // A vector property's value as the Creator writes it (JSON).
+        public static string V(float x, float y, float z) { return "{\"x\":" + x + ",\"y\":" + y + ",\"z\":" + z + "}"; }
+
         public static void Link(SocketData from, SocketData to)
         {
             from.outGuids.Add(to.guid);

@@ -18,8 +18,6 @@ namespace Tests
         readonly ServerFixture server;
         public EventConditionsTests(ServerFixture server) { this.server = server; }
 
-        static string V(float x, float y, float z) { return "{\"x\":" + x + ",\"y\":" + y + ",\"z\":" + z + "}"; }
-
         // A 3D model widget with no model asset: its cube is its collider.
         static WidgetData Model(ProjectBuilder project, string name, Vector3 position)
         {
@@ -277,28 +275,13 @@ namespace Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // An .ogv of the given length (an 8 kHz Vorbis identification page, then a page with the end granule).
-        static byte[] Ogv(float seconds)
-        {
-            var s = new System.IO.MemoryStream();
-            var w = new System.IO.BinaryWriter(s);
-            var id = new byte[30];
-            id[0] = 1; System.Text.Encoding.ASCII.GetBytes("vorbis").CopyTo(id, 1); id[11] = 1; System.BitConverter.GetBytes(8000).CopyTo(id, 12);
-            foreach (var (granule, body) in new[] { (0L, id), ((long)(seconds * 8000), new byte[1]) })
-            {
-                w.Write(System.Text.Encoding.ASCII.GetBytes("OggS")); w.Write((short)0); w.Write(granule); w.Write(7); w.Write(0L);
-                w.Write((byte)1); w.Write((byte)body.Length); w.Write(body);
-            }
-            return s.ToArray();
-        }
-
         // A sound and a video played from the flow raise AudioStarted/VideoStarted, and AudioEnded/VideoEnded when they play out.
         [Fact]
         public void MediaConditionsFollowSoundAndVideoPlayback()
         {
             var project = new ProjectBuilder();
-            project.AddItem("s1", ".wav", PlayProjectTests.Wav());
-            project.AddItem("v1", ".ogv", Ogv(0.5f));
+            project.AddItem("s1", ".wav", TestAssets.Wav());
+            project.AddItem("v1", ".ogv", TestAssets.Ogv(0.5f));
             var sound = project.Widget("Widget2DSound", "Music", ("object", "visible", "true"), ("audio", "Auto play", "false"), ("audio", "sound", "s1"), ("audio", "volume", "1"), ("audio", "pitch", "1"));
             var video = project.Widget("Widget2DVideo", "Clip", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),
                 ("video", "Auto play", "false"), ("video", "transparent", "false"), ("video", "video", "v1"));

@@ -20,37 +20,11 @@ namespace Tests
 
         static string Out(NodeData node, string socket) { return PlatformManager.nodes[node.nodeGuid].FindSocketByName(socket).data; }
 
-        // A PNG signature and IHDR size: all the image loader reads.
-        static byte[] Png(int width)
-        {
-            var b = new byte[33];
-            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
-            b[19] = (byte)width; b[23] = (byte)width;
-            return b;
-        }
-
-        // An .ogv whose Vorbis stream lasts the given seconds at 8 kHz.
-        static byte[] Ogv(float seconds)
-        {
-            var s = new MemoryStream();
-            var w = new BinaryWriter(s);
-            void Page(long granule, byte[] body)
-            {
-                w.Write(Encoding.ASCII.GetBytes("OggS")); w.Write((short)0); w.Write(granule); w.Write(7); w.Write(0L);
-                w.Write((byte)1); w.Write((byte)body.Length); w.Write(body);
-            }
-            var id = new byte[30];
-            id[0] = 1; Encoding.ASCII.GetBytes("vorbis").CopyTo(id, 1); id[11] = 1; BitConverter.GetBytes(8000).CopyTo(id, 12);
-            Page(0, id);
-            Page((long)(seconds * 8000), new byte[1]);
-            return s.ToArray();
-        }
-
         [Fact]
         public void AudioNodesPlayPauseAndSetTheSound()
         {
             var project = new ProjectBuilder();
-            project.AddItem("s1", ".wav", PlayProjectTests.Wav(2));
+            project.AddItem("s1", ".wav", TestAssets.Wav(2));
             var music = project.Widget("Widget2DSound", "Music", ("object", "visible", "true"), ("audio", "Auto play", "false"), ("audio", "sound", "s1"), ("audio", "volume", "1"), ("audio", "pitch", "1"));
             var start = project.Node("On Start");
             var play = project.Node("Play Audio", ("Target", music.guid));
@@ -94,8 +68,8 @@ namespace Tests
         public void VideoNodesSetPlayPauseAndStop()
         {
             var project = new ProjectBuilder();
-            project.AddItem("v1", ".ogv", Ogv(5));
-            project.AddItem("v2", ".ogv", Ogv(3));
+            project.AddItem("v1", ".ogv", TestAssets.Ogv(5));
+            project.AddItem("v2", ".ogv", TestAssets.Ogv(3));
             var clip = project.Widget("Widget2DVideo", "Clip", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),
                 ("video", "Auto play", "false"), ("video", "transparent", "false"), ("video", "video", "v1"));
             var start = project.Node("On Start");
@@ -214,8 +188,8 @@ namespace Tests
             var project = new ProjectBuilder();
             project.AddItem("m1", ".wa", new byte[] { 1 });
             project.AddItem("m2", ".wa", new byte[] { 2 });
-            project.AddItem("i1", ".png", Png(64));
-            project.AddItem("i2", ".png", Png(16));
+            project.AddItem("i1", ".png", TestAssets.Png(64, 64));
+            project.AddItem("i2", ".png", TestAssets.Png(16, 16));
             var logo = project.Widget("Widget2DImage", "Logo", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),
                 ("rotation", "rotation", "0"), ("scale", "scale x", "100"), ("scale", "scale y", "100"), ("image", "image", "i1"));
             var statue = ObjectNodesTests.Model(project, "Statue", 0, 0);
@@ -246,7 +220,7 @@ namespace Tests
             // m1's model content: a renderer with the material "Body"; and a picture the device saved as the custom texture "c1"
             var body = new Material(Shader.Find("Standard")) { name = "Body" };
             PlatformManager.instance.prototypeObjects[statue.guid].GetComponent<MeshObject>().asset.AddComponent<MeshRenderer>().sharedMaterial = body;
-            File.WriteAllBytes(Application.persistentDataPath + "/custom.png", Png(8));
+            File.WriteAllBytes(Application.persistentDataPath + "/custom.png", TestAssets.Png(8, 8));
             PlayerPrefs.SetString(project.Id + "_c1", "/custom.png");
 
             Assert.True(Engine.RunUntil(() => body.mainTexture != null, 2f));

@@ -13,7 +13,6 @@ namespace Tests
         readonly ServerFixture server;
         public ObjectNodesTests(ServerFixture server) { this.server = server; }
 
-        static string V(float x, float y, float z) { return "{\"x\":" + x + ",\"y\":" + y + ",\"z\":" + z + "}"; }
         static string Out(NodeData node, string socket) { return PlatformManager.nodes[node.nodeGuid].FindSocketByName(socket).data; }
 
         public static WidgetData Model(ProjectBuilder project, string name, float x, float z, params (string, string, string)[] more)

@@ -14,26 +14,12 @@ namespace Tests
         readonly ServerFixture server;
         public PlayProjectTests(ServerFixture server) { this.server = server; }
 
-        static string V(float x, float y, float z) { return "{\"x\":" + x + ",\"y\":" + y + ",\"z\":" + z + "}"; }
-
-        // A one-second 8 kHz mono 16-bit WAV.
-        public static byte[] Wav(int seconds = 1)
-        {
-            int samples = 8000 * seconds;
-            var s = new MemoryStream();
-            var w = new BinaryWriter(s);
-            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + samples * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(samples * 2); w.Write(new byte[samples * 2]);
-            return s.ToArray();
-        }
-
         [Fact]
         public void PlayerDownloadsBuildsSceneAndRunsFlow()
         {
             var project = new ProjectBuilder();
             project.AddItem("m1", ".wa", new byte[] { 1, 2, 3 });
-            project.AddItem("s1", ".wav", Wav());
+            project.AddItem("s1", ".wav", TestAssets.Wav());
             var model = project.Widget("Widget3DModel", "Statue", ("object", "visible", "true"), ("position", "position", V(1, 2, 3)), ("position", "offset", V(0, 0, 0)),
                 ("rotation", "rotation", V(0, 90, 0)), ("scale", "scale", V(2, 2, 2)), ("model", "model", "m1"), ("physics", "kinematic", "true"), ("physics", "gravity", "false"), ("physics", "mass", "1"));
             var label = project.Widget("Widget2DText", "Label", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),

@@ -41,7 +41,7 @@ namespace Tests
         {
             var project = new ProjectBuilder();
             project.AddItem("m1", ".wa", new byte[] { 1 });
-            project.AddItem("s1", ".wav", PlayProjectTests.Wav(2));
+            project.AddItem("s1", ".wav", TestAssets.Wav(2));
             var log = Label(project, "Log");
             var model = Model(project, "Box");
             var sound = project.Widget("Widget3DSound", "Hum", ("object", "visible", "true"), ("audio", "Auto play", "true"), ("audio", "sound", "s1"), ("audio", "volume", "1"), ("audio", "pitch", "1"), ("audio", "range", "1"));

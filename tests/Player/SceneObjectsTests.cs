@@ -8,6 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Tests.ProjectBuilder;
+
 namespace Tests
 {
     // P2: the scene objects that each widget type builds, played from the player's start.
@@ -17,41 +19,13 @@ namespace Tests
         readonly ServerFixture server;
         public SceneObjectsTests(ServerFixture server) { this.server = server; }
 
-        static string V(float x, float y, float z) { return "{\"x\":" + x + ",\"y\":" + y + ",\"z\":" + z + "}"; }
-
-        // A PNG header (signature and IHDR size) is all the image loader reads.
-        static byte[] Png(int width, int height)
-        {
-            var b = new byte[33];
-            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
-            b[18] = (byte)(width >> 8); b[19] = (byte)width; b[22] = (byte)(height >> 8); b[23] = (byte)height;
-            return b;
-        }
-
-        // An .ogv whose Vorbis stream lasts the given seconds at 8 kHz: an identification-header page, then a page with the end granule.
-        static byte[] Ogv(float seconds)
-        {
-            var s = new MemoryStream();
-            var w = new BinaryWriter(s);
-            void Page(long granule, byte[] body)
-            {
-                w.Write(Encoding.ASCII.GetBytes("OggS")); w.Write((short)0); w.Write(granule); w.Write(7); w.Write(0L);
-                w.Write((byte)1); w.Write((byte)body.Length); w.Write(body);
-            }
-            var id = new byte[30];
-            id[0] = 1; Encoding.ASCII.GetBytes("vorbis").CopyTo(id, 1); id[11] = 1; BitConverter.GetBytes(8000).CopyTo(id, 12);
-            Page(0, id);
-            Page((long)(seconds * 8000), new byte[1]);
-            return s.ToArray();
-        }
-
         static ProjectBuilder WithAssets()
         {
             var project = new ProjectBuilder { ProjectType = "0" };  // augmented reality: the start's CameraMaster is the scene camera
             project.AddItem("m1", ".wa", new byte[] { 1, 2, 3 });
-            project.AddItem("i1", ".png", Png(64, 32));
-            project.AddItem("v1", ".ogv", Ogv(5));
-            project.AddItem("s1", ".wav", PlayProjectTests.Wav());
+            project.AddItem("i1", ".png", TestAssets.Png(64, 32));
+            project.AddItem("v1", ".ogv", TestAssets.Ogv(5));
+            project.AddItem("s1", ".wav", TestAssets.Wav());
             project.AddItem("c1", ".csv", Encoding.UTF8.GetBytes("name,x,y,z,r,g,b\nA,1,2,3,255,0,0\nB,4,5,6,0,255,0\n"));
             return project;
         }
