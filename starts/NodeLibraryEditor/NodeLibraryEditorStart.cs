@@ -18,7 +18,7 @@ public static class NodeLibraryEditorStart
         Engine.DataFolder = dataFolder;
         // The library under the streaming assets of this data folder (the tool keeps the path in a static), the shipped one until the tool has saved its own.
         NodeLibraryUtilities.filePath = FileUtility.nodeFilePath + FileUtility.nodeLibraryFile + FileUtility.nodeLibraryFileExtention;
-        CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Application.streamingAssetsPath);
+        StartFiles.CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Application.streamingAssetsPath, false);
 
         var scene = new Scene();
         var loader = scene.Get<NodeLibraryLoader>();
@@ -81,16 +81,6 @@ public static class NodeLibraryEditorStart
     }
 
     // The streaming assets that ship, but for the files already there (the library that the tool saved).
-    static void CopyFolder(string from, string to)
-    {
-        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(to, Path.GetRelativePath(from, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            if (!File.Exists(target)) File.Copy(file, target);
-        }
-    }
-
     // The tool's scene as Unity's scene file would hold it: one object for each editor class that a field or OMap names, a child object
     // for each other serialized reference, and a prefab for each field named as one. It stays asleep under inactive roots until woken.
     class Scene

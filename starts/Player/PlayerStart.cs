@@ -13,7 +13,7 @@ public static class PlayerStart
     public static PlatformManager Create(string projectId, string serverUrl, string dataFolder, LogLevel logLevel)
     {
         Engine.DataFolder = dataFolder;
-        CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Application.streamingAssetsPath);
+        StartFiles.CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Application.streamingAssetsPath, true);
         PlayerPrefs.SetString(AssetManager.TYPE_PREFS_KEY, "Custom");
         PlayerPrefs.SetString("CUSTOM_URL", serverUrl);
         PlayerPrefs.SetString("ANALYTICS_URL", serverUrl + "/AnalyticsAPI/");
@@ -51,16 +51,6 @@ public static class PlayerStart
         EngineTestUnit testUnit = new GameObject("EngineTestUnit").AddComponent<EngineTestUnit>();
         testUnit.projectIds = new[] { projectId };
         return platformManager;
-    }
-
-    static void CopyFolder(string from, string to)
-    {
-        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(to, Path.GetRelativePath(from, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target, true);
-        }
     }
 
     public static int Main(string[] args)
