@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        class InvokeEntry { public MonoBehaviour target; public string method; public float at; public float repeat; }
+        class InvokeEntry { public MonoBehaviour target; public string method; public float at; }
 
         #region Host
         // Folder under which Application's paths and PlayerPrefs live.
@@ -250,9 +250,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour target, string method)
@@ -271,7 +271,7 @@ namespace UnityEngine
             {
                 if (i.at > Time.time || !invokes.Contains(i)) continue;
                 if (!Alive(i.target) || !i.target.gameObject.activeInHierarchy) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 var m = FindMethod(i.target.GetType(), i.method);
                 if (m != null) Call(i.target, m, null);
             }
@@ -286,8 +286,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 

@@ -34,7 +34,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return activeSelfRaw; } }
         public bool activeInHierarchy
         {
@@ -178,9 +177,7 @@ namespace UnityEngine
             return Engine.gameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.gameObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.gameObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
         #endregion
 
         public static GameObject CreatePrimitive(PrimitiveType type)

@@ -52,7 +52,6 @@ namespace UnityEngine
         }
 
         // Axes named "Mouse ..." are per-frame deltas (cleared by NextFrame); others keep their value.
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         public static void SetTouches(params Touch[] current)
         {

@@ -126,7 +126,6 @@ namespace UnityEngine
         public float startWidth = 1f, endWidth = 1f;
         public Color startColor = Color.white, endColor = Color.white;
 
-        public int positionCount => _positions.Length;
         public Vector3 GetPosition(int index) => _positions[index];
 
         // Like Unity's, fills the existing positions (two by default) from the array.
