@@ -11,12 +11,14 @@ public class CameraMasterRift : CameraObject
 
     public override void Activate()
     {
+        gameObject.SetActive(true);
         if (cursorAssetId != string.Empty)
             SetCursorTexture(cursorAssetId);
     }
     
     public override void Deactivate()
     {
+        gameObject.SetActive(false);
         SetCursorTexture(string.Empty);
         SetCursorActivation(false);
     }

@@ -85,7 +85,8 @@ namespace GalvoVo
             return socket.data;
         }
 
-        // Sets an attribute's value and hands it on to the sockets it is connected to (e.g. a variable).
+        // Sets an attribute's value and hands it on to the sockets it is connected to (e.g. a variable); an input written back
+        // (Replace In Text's Source) reaches the socket that feeds it, the one that GetSocketData reads.
         public void SetSocketData(string name, string value, BasicCondition parentCondition = null)
         {
             SocketData socket = FindSocketByName(name);
@@ -97,6 +98,11 @@ namespace GalvoVo
             }
 
             socket.data = value;
+
+            if (socket.inGuids.Count > 0 && PlatformManager.sockets.ContainsKey(socket.inGuids[0]))
+            {
+                PlatformManager.sockets[socket.inGuids[0]].data = value;
+            }
 
             for (int i = 0; i < socket.outGuids.Count; i++)
             {

@@ -25,16 +25,12 @@ public static class PlayerStart
         new GameObject("AssetManager").AddComponent<AssetManager>();
         new GameObject("PluginsListener").AddComponent<PluginsListener>();
 
-        // The camera is on CameraMaster's own object: the camera nodes set its transform and read usedCamera's.
-        GameObject cameraRig = new GameObject("CameraMaster", typeof(Camera));
-        cameraRig.tag = "MainCamera";
-        cameraRig.AddComponent<CameraMaster>();
-        // The camera's image effects, which the scene's camera widget switches through PostProcessEffectsHandler.
-        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.Bloom>().enabled = false;
-        cameraRig.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
-        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.AmbientOcclusion>().enabled = false;
-        cameraRig.AddComponent<UnityStandardAssets.CinematicEffects.AntiAliasing>().enabled = false;
-        new GameObject("PostProcessEffectsHandler").AddComponent<PostProcessEffectsHandler>().handledCameras = new[] { cameraRig.GetComponent<Camera>() };
+        // The scene's two camera rigs, VR (CameraMasterRift) and AR (CameraMaster), each with its camera on its own object (the camera nodes
+        // set the rig's transform and read usedCamera's) and the image effects that the camera widget switches through PostProcessEffectsHandler.
+        // The VR rig comes first: CameraUtilities.SetCamera switches it off in AR projects, and GetCamera() and Camera.main take the first active rig.
+        GameObject vrRig = CameraRig<CameraMasterRift>();
+        GameObject cameraRig = CameraRig<CameraMaster>();
+        new GameObject("PostProcessEffectsHandler").AddComponent<PostProcessEffectsHandler>().handledCameras = new[] { vrRig.GetComponent<Camera>(), cameraRig.GetComponent<Camera>() };
         // The VR rig's two Vive controllers (SteamVR devices 1 and 2), an Xbox pad and the barcode scanner.
         for (int i = 1; i <= 2; i++)
         {
@@ -42,7 +38,7 @@ public static class PlayerStart
             controller.GetComponent<SteamVR_TrackedObject>().index = (SteamVR_TrackedObject.EIndex)i;
             controller.GetComponent<SphereCollider>().radius = 0.05f;
             controller.GetComponent<SphereCollider>().isTrigger = true;
-            controller.transform.SetParent(cameraRig.transform, false);
+            controller.transform.SetParent(vrRig.transform, false);
             new GameObject("Model").transform.SetParent(controller.transform, false);
         }
         new GameObject("Xbox Controller", typeof(ControllerObject), typeof(Devices.XboxPad));
@@ -51,6 +47,18 @@ public static class PlayerStart
         EngineTestUnit testUnit = new GameObject("EngineTestUnit").AddComponent<EngineTestUnit>();
         testUnit.projectIds = new[] { projectId };
         return platformManager;
+    }
+
+    static GameObject CameraRig<T>() where T : CameraObject
+    {
+        GameObject rig = new GameObject(typeof(T).Name, typeof(Camera));
+        rig.tag = "MainCamera";
+        rig.AddComponent<T>();
+        rig.AddComponent<UnityStandardAssets.CinematicEffects.Bloom>().enabled = false;
+        rig.AddComponent<UnityStandardAssets.ImageEffects.SunShafts>().enabled = false;
+        rig.AddComponent<UnityStandardAssets.CinematicEffects.AmbientOcclusion>().enabled = false;
+        rig.AddComponent<UnityStandardAssets.CinematicEffects.AntiAliasing>().enabled = false;
+        return rig;
     }
 
     public static int Main(string[] args)

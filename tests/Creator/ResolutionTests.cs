@@ -43,7 +43,7 @@ namespace Tests
             Assert.Equal((!hiRes, hiRes ? 0 : 1), (scaler.enabled, PlayerPrefs.GetInt("HI_RES_ENABLED")));
 
             // Bloom switched on in the VR camera widget's properties, published, and played: the player start's PostProcessEffectsHandler
-            // switches it on its camera.
+            // switches it on its VR rig's camera.
             CreatorApp.LogIn();
             ProjectManager projects = CreatorApp.CreateProject("Glowing");
             var camera = StageManager.instance.stageWidgets.OfType<Widget3DCamera>().Single();
@@ -56,7 +56,7 @@ namespace Tests
             Engine.Reset();
             StaticState.Reset();
             PlayerStart.Create(id, server.Url, Directory.CreateTempSubdirectory("player-").FullName, LogLevel.Nothing);
-            var bloom = Object.FindObjectOfType<CameraMaster>().GetComponent<Bloom>();
+            var bloom = Object.FindObjectOfType<CameraMasterRift>().GetComponent<Bloom>();
             Assert.False(bloom.enabled);
             Assert.True(Engine.RunUntil(() => PlatformManager.activityStatus == EngineActivityStatus.Running, 30f), "the project did not play");
             Assert.True(bloom.enabled);

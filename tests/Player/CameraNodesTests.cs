@@ -5,7 +5,7 @@ using static Tests.ProjectBuilder;
 
 namespace Tests
 {
-    // Camera nodes on the player's camera (CameraMaster) in a played project.
+    // The camera widget and the camera nodes on the VR rig (CameraMasterRift) in a played VR project.
     [Collection("server")]
     public class CameraNodesTests
     {
@@ -19,9 +19,14 @@ namespace Tests
         {
             var project = new ProjectBuilder();
             project.AddItem("m1", ".wa", new byte[] { 1 });
+            project.AddItem("i1", ".png", TestAssets.Png(64, 32));
+            project.Widget("Widget3DCamera", "Camera", ("position", "position", V(2, 1.6f, -5)), ("rotation", "rotation", V(0, 30, 0)), ("preview", "gaze_crosshair", "i1"),
+                ("skybox", "Skybox Type", "SolidColor"), ("skybox", "SolidColor Color", "0.6;0.1;0.1;1"));
             var dolly = ObjectNodesTests.Model(project, "Dolly", 10, 0);
             var badge = ObjectNodesTests.Model(project, "Badge", -10, 0);
             var start = project.Node("On Start");
+            var widgetPos = project.Node("Get Camera Position");
+            var widgetAngles = project.Node("Get Camera Orientation");
             var setPos = project.Node("Set Camera Position", ("Position", "(1,2,3)"));
             var movePos = project.Node("Change Camera Position By", ("Delta", "(1,0,0)"));
             var getPos = project.Node("Get Camera Position");
@@ -42,12 +47,16 @@ namespace Tests
             var attachChild = project.Node("Attach Child To Camera", ("Child", badge.guid));
             var detach = project.Node("Detach Camera From Parent");
             var cursor = project.Node("Set Cursor Activation", ("State", "true"));
-            Chain(start, setPos, movePos, getPos, setAngles, turn, globalPos, globalAngles, setFov, getFov, lookAt, getLookAt, getDir, changeDir, getDir2,
+            Chain(start, widgetPos, widgetAngles, setPos, movePos, getPos, setAngles, turn, globalPos, globalAngles, setFov, getFov, lookAt, getLookAt, getDir, changeDir, getDir2,
                 attachCamera, moveDolly, globalPos2, attachChild, detach, cursor);
 
             Player.Play(server, project);
-            var camera = CameraUtilities.GetCamera();
+            var camera = Assert.IsType<CameraMasterRift>(CameraUtilities.GetCamera());
+            Assert.Equal(64, camera.cursor.GetComponent<Renderer>().material.mainTexture.width);
             Engine.RunFrames(3);
+
+            Assert.Equal(("(2.0, 1.6, -5.0)", "(0.0, 30.0, 0.0)"), (Out(widgetPos, "Position"), Out(widgetAngles, "Angles")));
+            Assert.Equal((CameraClearFlags.SolidColor, new Color(0.6f, 0.1f, 0.1f, 1)), (camera.usedCamera.clearFlags, camera.usedCamera.backgroundColor));
 
             Assert.Equal("(2.0, 2.0, 3.0)", Out(getPos, "Position"));
             Assert.Equal("(2.0, 2.0, 3.0)", Out(globalPos, "Position"));

@@ -84,8 +84,9 @@ namespace Tests
             var project = new ProjectBuilder();
             project.AddItem("m1", ".wa", new byte[] { 1 });
             var gun = Model(project, "Gun", 0, 0);
-            var crate = Model(project, "Crate", 0, 5, ("physics", "kinematic", "true"), ("physics", "gravity", "false"), ("physics", "mass", "1"),
-                ("physics", "colliderData", "{\"type\":\"box\",\"size\":" + V(1, 1, 1) + "}"));
+            var solid = new[] { ("physics", "kinematic", "true"), ("physics", "gravity", "false"), ("physics", "mass", "1"), ("physics", "colliderData", "{\"type\":\"box\",\"size\":" + V(1, 1, 1) + "}") };
+            Model(project, "Wall", 0, 12, solid); // made before the crate, behind it on both rays
+            var crate = Model(project, "Crate", 0, 5, solid);
             var start = project.Node("On Start");
             var setParams = project.Node("Set Physics Parameters", ("Object", crate.guid), ("Kinematic", "false"), ("UseGravity", "false"), ("Mass", "4"));
             var getParams = project.Node("Get Physics Parameters", ("Object", crate.guid));
@@ -94,7 +95,7 @@ namespace Tests
             var setSpin = project.Node("Set Angular Velocity", ("Object", crate.guid), ("AngularVelocity", "(0,2,0)"));
             var getSpin = project.Node("Get Angular Velocity", ("Object", crate.guid));
             var ray = project.Node("Ray From Object", ("Object", gun.guid), ("Offset", "(0,0,0)"), ("Distance", "20"));
-            var rayController = project.Node("Ray From Controller", ("ControllerIndex", "1"), ("Offset", "(0,0,0)"), ("Distance", "20"));
+            var rayController = project.Node("Ray From Controller", ("ControllerIndex", "1"), ("Offset", "(0,0,-1)"), ("Distance", "20"));
             var explode = project.Node("Explosion Force", ("Force", "40"), ("Position", "(0,0,4)"), ("Radius", "10"));
             var rayLine = project.Node("Create Ray Line", ("StartPoint", "(0,0,0)"), ("StartWidth", "0.1"), ("EndWidth", "0.2"), ("StartColor", "(1,0,0,1)"), ("EndColor", "(0,0,1,1)"));
             var line = project.Node("Create Line", ("Object", gun.guid), ("Offset", "(0,1,0)"), ("Distance", "2"), ("StartWidth", "1"), ("EndWidth", "1"));
@@ -109,7 +110,7 @@ namespace Tests
             Assert.Equal("(0.0000, 2.0000, 0.0000)", Out(getSpin, "AngularVelocity"));
             Assert.Equal(crate.guid, Out(ray, "Other"));
             Assert.Equal("(0.0000, 0.0000, 4.5000)", Out(ray, "Point"));
-            Assert.Equal((crate.guid, "(0.0000, 0.0000, 4.5000)"), (Out(rayController, "Object"), Out(rayController, "Point"))); // from the start's Vive controller 1 at the origin
+            Assert.Equal((crate.guid, "(0.0000, 0.0000, 4.5000)"), (Out(rayController, "Object"), Out(rayController, "Point"))); // from 1 behind the start's Vive controller 1 at the origin, through the controllers' spheres
             var body = Player.Object<MeshObject>(crate).GetComponent<Rigidbody>();
             Assert.Equal(1f, body.velocity.x, 3);
             Assert.Equal(40f * 0.9f / 60f / 4f, body.velocity.z, 3); // the blast, 1 from the crate in a radius of 10, for one step

@@ -111,6 +111,7 @@ namespace Tests
             Assert.Equal((LightType.Spot, new Color(1, 0.5f, 0, 1), 2f, 7f, 30f), (sun.GetComponent<Light>().type, sun.GetComponent<Light>().color, sun.GetComponent<Light>().intensity, sun.GetComponent<Light>().range, sun.GetComponent<Light>().spotAngle));
 
             var rig = (CameraMaster)CameraUtilities.GetCamera(ProjectType.AugmentedReality);
+            Assert.Same(rig, CameraUtilities.GetCamera()); // the camera nodes' rig: the VR rig is off
             Assert.Equal(new Vector3(0, 1.5f, -4), rig.transform.localPosition);
             Assert.True(rig.transform.localEulerAngles == new Vector3(10, 20, 0));
             Assert.Equal((CameraClearFlags.SolidColor, new Color(0, 0, 1, 1)), (rig.usedCamera.clearFlags, rig.usedCamera.backgroundColor));

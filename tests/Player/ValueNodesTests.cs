@@ -157,7 +157,7 @@ namespace Tests
             var start = project.Node("On Start");
             var combine = project.Node("Combine Texts", ("Text 1", "Hello, "), ("Text 2", "World"));
             var find = project.Node("Find In Text", ("Lookfor", "World"));
-            var replace = project.Node("Replace In Text", ("Source", "a-b-c"), ("From", "-"), ("To", "+"));
+            var replace = project.Node("Replace In Text", ("From", "-"), ("To", "+"));
             var contains = project.Node("Text Contains?", ("LookFor", "lo, W"));
             var substring = project.Node("Text Substring", ("From", "7"), ("Amount", "5"));
             var compare = project.Node("Compare Text", ("b", "world"), ("Sensitive", "False"));
@@ -174,12 +174,14 @@ namespace Tests
             Wire(substring, "Result", compare, "a");
             Wire(toNumber, "Number", toText, "Number");
             Wire(combine, "Result", setText, "Text");
+            var phrase = project.Variable("Text", "phrase", "a-b-c");
+            Wire(phrase, "Text", replace, "Source");
 
             Player.Play(server, project);
             Engine.RunFrames(3);
 
             Assert.Equal(new[] { "Hello, World", "7", "a+b+c", "True", "World", "True", "12", "True", "12.5", "12.5", "4", "(1.0000, 2.0000, 3.0000)" },
-                new[] { Data(combine, "Result"), Data(find, "Result"), Data(replace, "Source"), Data(contains, "Result"), Data(substring, "Result"), Data(compare, "Result"),
+                new[] { Data(combine, "Result"), Data(find, "Result"), Data(phrase, "Text"), Data(contains, "Result"), Data(substring, "Result"), Data(compare, "Result"),
                     Data(length, "Length"), Data(empty, "Result"), Data(toNumber, "Number"), Data(toText, "Result"), Data(toText, "Length"), Data(fromText, "Vector") });
             Assert.Matches("^[a-z0-9]{8}$", Data(randomId, "Result"));
             Assert.Equal("Hello, World", Text(label));

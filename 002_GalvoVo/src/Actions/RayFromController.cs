@@ -43,6 +43,7 @@ namespace GalvoVo.Actions
 				Console.Log("found controller " + targetController.gameObject.name, this, LogLevel.Everything);
 
 				RaycastHit[] hits = targetController.RayFromController(distance, offset);
+				System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
 				BasicObject[] foundObjects = targetController.GetObjectsFromRaycastHits(hits);
 
@@ -53,7 +54,7 @@ namespace GalvoVo.Actions
 
 					LogicUtilities.AddReferencedObject(parentCondition, target.gameObject);
 					parameters.SetSocketData(OBJECT, target.objectId, parentCondition);
-					parameters.SetSocketData(POINT, hits[0].point.ToString("F4"));
+					parameters.SetSocketData(POINT, System.Array.Find(hits, h => SceneUtilities.CheckForBasicObject(h.collider.gameObject) == target).point.ToString("F4"));
 				} else {
 					Console.Log("controller hit nothing", this, LogLevel.Everything);
 					parameters.SetSocketData(OBJECT, string.Empty);

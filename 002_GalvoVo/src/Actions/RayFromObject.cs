@@ -28,6 +28,7 @@ namespace GalvoVo.Actions
             {
                 RaycastHit[] hits = ShootRay(_shootingObjects[0].transform.position + offset, 
                     _shootingObjects[0].transform.forward, distance);
+                Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
                 BasicObject[] receivingObjects = GetObjectsFromRay(hits);
 
@@ -38,7 +39,7 @@ namespace GalvoVo.Actions
                     LogicUtilities.AddReferencedObject(parentCondition, receivingObject.gameObject);
 
                     parameters.SetSocketData(OBJECT_HIT, receivingObject.objectId, parentCondition);
-                    parameters.SetSocketData(POINT, hits[0].point.ToString("F4"));
+                    parameters.SetSocketData(POINT, Array.Find(hits, h => SceneUtilities.CheckForBasicObject(h.collider.gameObject) == receivingObject).point.ToString("F4"));
                 }
                 else
                 {
