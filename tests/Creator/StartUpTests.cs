@@ -6,8 +6,8 @@ using ZenneTra.Creator;
 
 namespace Tests
 {
-    // C1: started with no region chosen, the Creator offers the regions of its settings; the chosen one's server gives the metadata
-    // and the log-in window opens.
+    // C1: started with no region chosen, the Creator offers the regions of its settings; the chosen one's server gives the metadata,
+    // its language is the editor's and the log-in window opens.
     [Collection("server")]
     public class StartUpTests
     {
@@ -23,10 +23,11 @@ namespace Tests
             Button[] regions = CreatorApp.Open<RegionSelectionWindow>().GetComponentsInChildren<Button>();
             Assert.Equal(new[] { "US", "Europe", "Asia Pacific" }, regions.Select(b => b.GetComponentInChildren<Text>().text));
             Assert.False(CreatorApp.Shown(LoginWindow.instance));
-            regions[1].onClick.Invoke();
+            regions[2].onClick.Invoke();
             CreatorApp.Run(() => CreatorApp.Shown(LoginWindow.instance), "the log-in window did not open");
 
-            Assert.Equal(("Europe", server.Url, 1), (main.regionText.text, main.communicationManager.domainName, PlayerPrefs.GetInt("region")));
+            Assert.Equal(("Asia Pacific", server.Url, 2, 1), (main.regionText.text, main.communicationManager.domainName, PlayerPrefs.GetInt("region"),
+                OMap.Get<Creator.Localisation.LocalisationDatabase>().language));
             Assert.Equal(CommunicationManager.ServerType.production, main.communicationManager.serverType);
             Assert.Equal("0.001", main.versionText.text);
             Assert.Null(CreatorApp.Open<RegionSelectionWindow>());
