@@ -33,7 +33,8 @@
 //                                          sets "published": false. A new project gets a Guid id and an empty items.json.
 //   projects/<projectId>/library.json      ProjectMedia {"Dirs":[{DirId,DirName,ParentId}],"Files":[{FileId,FileName,FileType,FileStatus,ParentId}]};
 //                                          an uploaded file's FileId is its itemID in items.json (itemName = FileName), its bytes go to items/
-//                                          (a model's as the player's ".wa" item).
+//                                          (a model's as the player's ".wa" item, its bundle: a zip holding the model as "model" and,
+//                                          once Reprocess has sent them to files/settings, its animation settings as "settings").
 //   projects/<projectId>/backups/<backupId>.json  a ProjectBackup {Id, CreationDate, CreatorVersion, ProjectFile} for every save.
 //   projects/<projectId>/screenshots/<index><ext> the settings' banner (1) and screenshots, served at /screenshots/<projectId>/<file>.
 //   imagetargets/<targetId>.json + imagetargets/<targetId><ext>   a TargetImage with its Owner and picture File.
@@ -48,11 +49,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -70,14 +73,20 @@ if (!opt.ContainsKey("data") || !opt.ContainsKey("user") || !opt.ContainsKey("pa
 string port = opt.GetValueOrDefault("port", "5080"), user = opt["user"], password = opt["password"];
 string data = Path.GetFullPath(opt["data"]), projects = Path.Combine(data, "projects");
 var tokens = new ConcurrentDictionary<string, string>(); // bearer token -> user, for the Creator's calls
-var gate = new object();
+var gate = new SemaphoreSlim(1); // one request at a time, in the order they came: no request reads a data file that another is writing
 var readOptions = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
 var builder = WebApplication.CreateBuilder();
 builder.Logging.ClearProviders();
 builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 var app = builder.Build();
-app.Use(async (c, next) => { await next(); Console.WriteLine($"{c.Request.Method} {c.Request.Path}{c.Request.QueryString} -> {c.Response.StatusCode}"); });
+app.Use(async (c, next) =>
+{
+    await gate.WaitAsync();
+    try { await next(); }
+    finally { gate.Release(); }
+    Console.WriteLine($"{c.Request.Method} {c.Request.Path}{c.Request.QueryString} -> {c.Response.StatusCode}");
+});
 
 bool Safe(string name) => !string.IsNullOrEmpty(name) && name == Path.GetFileName(name) && name != "." && name != "..";
 string Q(HttpRequest r, string key) => r.Query[key].ToString();
@@ -137,24 +146,18 @@ IResult ChangeSearchItem(string id, Func<JsonObject, IResult> change)
 {
     string path = Path.Combine(projects, id, "searchitem.json");
     if (!Safe(id) || !File.Exists(path)) return Results.NotFound();
-    lock (gate)
-    {
-        var s = Read(path);
-        var result = change(s);
-        Write(path, s);
-        return result;
-    }
+    var s = Read(path);
+    var result = change(s);
+    Write(path, s);
+    return result;
 }
 
 IResult Log(string file, HttpRequest r, string evt)
 {
     var line = new JsonObject { ["event"] = evt, ["time"] = DateTime.UtcNow.ToString("o") };
     foreach (var kv in r.Query) line[kv.Key] = kv.Value.ToString();
-    lock (gate)
-    {
-        Directory.CreateDirectory(Path.Combine(data, "log"));
-        File.AppendAllText(Path.Combine(data, "log", file), line.ToJsonString() + "\n");
-    }
+    Directory.CreateDirectory(Path.Combine(data, "log"));
+    File.AppendAllText(Path.Combine(data, "log", file), line.ToJsonString() + "\n");
     return Results.Ok();
 }
 
@@ -452,19 +455,16 @@ async Task<IResult> Create(HttpRequest r, bool asLink)
     string templateId = Q(r, "templateId");
     var template = Templates().FirstOrDefault(t => t["ProjectToTemplateId"]?.ToString() == templateId);
     if (templateId != "" && templateId != "0" && (template == null || ProjectRecord((string)template["TemplateProjectId"]) == null)) return Message("No such template.", 404);
-    lock (gate)
-    {
-        var p = NewProject(Bearer(r), f["name"], f["description"], int.TryParse(f["type"], out int type) ? type : 0, f["creatorVersion"]);
-        if (template != null) CopyContent((string)template["TemplateProjectId"], (string)p["Id"]);
-        return Json(ProjectAnswer(r, (string)p["Id"], asLink));
-    }
+    var p = NewProject(Bearer(r), f["name"], f["description"], int.TryParse(f["type"], out int type) ? type : 0, f["creatorVersion"]);
+    if (template != null) CopyContent((string)template["TemplateProjectId"], (string)p["Id"]);
+    return Json(ProjectAnswer(r, (string)p["Id"], asLink));
 }
 creator.MapPost("/project/create", (HttpRequest r) => Create(r, false));
 creator.MapPost("/project/createwithjsonfile", (HttpRequest r) => Create(r, true));
 creator.MapGet("/project/delete", (HttpRequest r) =>
 {
     if (Owned(r, Q(r, "id")) == null) return Results.NotFound();
-    lock (gate) Directory.Delete(Path.Combine(projects, Q(r, "id")), true);
+    Directory.Delete(Path.Combine(projects, Q(r, "id")), true);
     return Results.Ok();
 });
 // Every save is also kept as a backup; projectDataBackup is kept only as a backup.
@@ -476,15 +476,12 @@ creator.MapPost("/project/save", async (HttpRequest r) =>
     var f = await r.ReadFormAsync();
     string projectData = f["projectData"], content = string.IsNullOrEmpty(projectData) ? (string)f["projectDataBackup"] : projectData;
     if (string.IsNullOrEmpty(content)) return Message("No project data was sent.");
-    lock (gate)
-    {
-        if (!string.IsNullOrEmpty(projectData)) File.WriteAllText(ProjectFile(id, "projectdata.json"), projectData);
-        if (f.ContainsKey("projectdataviewer")) File.WriteAllText(ProjectFile(id, "viewer.json"), f["projectdataviewer"]);
-        p["NodeCount"] = int.TryParse(f["nodecount"], out int nodes) ? nodes : 0;
-        p["CreatorVersion"] = (string)f["creatorVersion"];
-        Write(ProjectFile(id, "project.json"), p);
-        AddBackup(id, content, f["creatorVersion"]);
-    }
+    if (!string.IsNullOrEmpty(projectData)) File.WriteAllText(ProjectFile(id, "projectdata.json"), projectData);
+    if (f.ContainsKey("projectdataviewer")) File.WriteAllText(ProjectFile(id, "viewer.json"), f["projectdataviewer"]);
+    p["NodeCount"] = int.TryParse(f["nodecount"], out int nodes) ? nodes : 0;
+    p["CreatorVersion"] = (string)f["creatorVersion"];
+    Write(ProjectFile(id, "project.json"), p);
+    AddBackup(id, content, f["creatorVersion"]);
     return Results.Ok();
 });
 creator.MapPost("/project/settings", async (HttpRequest r) =>
@@ -493,14 +490,11 @@ creator.MapPost("/project/settings", async (HttpRequest r) =>
     var p = Owned(r, id);
     if (p == null) return Results.NotFound();
     var f = await r.ReadFormAsync();
-    lock (gate)
-    {
-        p["Name"] = (string)f["name"];
-        p["Description"] = (string)f["description"];
-        p["Category"] = (string)f["category"];
-        p["Keywords"] = (string)f["keywords"];
-        Write(ProjectFile(id, "project.json"), p);
-    }
+    p["Name"] = (string)f["name"];
+    p["Description"] = (string)f["description"];
+    p["Category"] = (string)f["category"];
+    p["Keywords"] = (string)f["keywords"];
+    Write(ProjectFile(id, "project.json"), p);
     if (File.Exists(ProjectFile(id, "searchitem.json")))
         ChangeSearchItem(id, s =>
         {
@@ -520,12 +514,9 @@ creator.MapPost("/project/uploadscreenshot", async (HttpRequest r) =>
     if (f.Files["fileupload"] == null || !int.TryParse(f["index"], out int index) || index < 1) return Message("A picture and its index are needed.");
     var bytes = new MemoryStream();
     await f.Files["fileupload"].CopyToAsync(bytes);
-    lock (gate)
-    {
-        Directory.CreateDirectory(ProjectFile(id, "screenshots"));
-        foreach (string old in Directory.GetFiles(ProjectFile(id, "screenshots"), index + ".*")) File.Delete(old);
-        File.WriteAllBytes(Path.Combine(ProjectFile(id, "screenshots"), index + ext), bytes.ToArray());
-    }
+    Directory.CreateDirectory(ProjectFile(id, "screenshots"));
+    foreach (string old in Directory.GetFiles(ProjectFile(id, "screenshots"), index + ".*")) File.Delete(old);
+    File.WriteAllBytes(Path.Combine(ProjectFile(id, "screenshots"), index + ext), bytes.ToArray());
     return Results.Text($"{Base(r)}/screenshots/{id}/{index}{ext}");
 });
 creator.MapGet("/project/deletescreenshot", (HttpRequest r) =>
@@ -565,31 +556,28 @@ creator.MapGet("/project/publish", (HttpRequest r) =>
     bool isPublic = !bool.TryParse(Q(r, "isPublic"), out bool b) || b;
     if (!isPublic && password.Length < 4) return Message("The password must be at least 4 characters long.");
     if (!File.Exists(ProjectFile(id, "viewer.json"))) return Message("Save the project before publishing it.");
-    lock (gate)
-    {
-        string viewer = File.ReadAllText(ProjectFile(id, "viewer.json"));
-        File.WriteAllText(Path.Combine(projects, id, "items", id + "viewer.obj"), viewer);
-        var items = new JsonArray((Items(id) ?? new JsonArray()).Where(i => (string)i["itemType"] != "viewer.obj").Select(i => i.DeepClone()).ToArray());
-        items.Insert(0, new JsonObject { ["itemID"] = id, ["itemType"] = "viewer.obj", ["itemName"] = "viewer.obj" });
-        Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = items });
-        var s = File.Exists(ProjectFile(id, "searchitem.json")) ? Read(ProjectFile(id, "searchitem.json")) : new JsonObject { ["viewCount"] = 0, ["likeCount"] = 0 };
-        s["projectId"] = id;
-        s["projectName"] = (string)p["Name"];
-        s["projectDescription"] = (string)p["Description"];
-        s["projectType"] = p["Type"].ToString();
-        s["creatorVersion"] = (string)p["CreatorVersion"];
-        s["categoryName"] = (string)p["Category"];
-        s["keywords"] = (string)p["Keywords"];
-        s["published"] = true;
-        s["isPasswordProtected"] = !isPublic;
-        s["targetImages"] = new JsonArray(Targets(r).Where(t => t["ProjectList"].AsArray().Any(x => (string)x == id)).Select(t => (JsonNode)(string)t["Id"]).ToArray());
-        Write(ProjectFile(id, "searchitem.json"), s);
-        p["Published"] = true;
-        p["IsPasswordProtected"] = !isPublic;
-        p["ProjectPassword"] = isPublic ? "" : password;
-        p["PublishedViewer"] = Hash(viewer);
-        Write(ProjectFile(id, "project.json"), p);
-    }
+    string viewer = File.ReadAllText(ProjectFile(id, "viewer.json"));
+    File.WriteAllText(Path.Combine(projects, id, "items", id + "viewer.obj"), viewer);
+    var items = new JsonArray((Items(id) ?? new JsonArray()).Where(i => (string)i["itemType"] != "viewer.obj").Select(i => i.DeepClone()).ToArray());
+    items.Insert(0, new JsonObject { ["itemID"] = id, ["itemType"] = "viewer.obj", ["itemName"] = "viewer.obj" });
+    Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = items });
+    var s = File.Exists(ProjectFile(id, "searchitem.json")) ? Read(ProjectFile(id, "searchitem.json")) : new JsonObject { ["viewCount"] = 0, ["likeCount"] = 0 };
+    s["projectId"] = id;
+    s["projectName"] = (string)p["Name"];
+    s["projectDescription"] = (string)p["Description"];
+    s["projectType"] = p["Type"].ToString();
+    s["creatorVersion"] = (string)p["CreatorVersion"];
+    s["categoryName"] = (string)p["Category"];
+    s["keywords"] = (string)p["Keywords"];
+    s["published"] = true;
+    s["isPasswordProtected"] = !isPublic;
+    s["targetImages"] = new JsonArray(Targets(r).Where(t => t["ProjectList"].AsArray().Any(x => (string)x == id)).Select(t => (JsonNode)(string)t["Id"]).ToArray());
+    Write(ProjectFile(id, "searchitem.json"), s);
+    p["Published"] = true;
+    p["IsPasswordProtected"] = !isPublic;
+    p["ProjectPassword"] = isPublic ? "" : password;
+    p["PublishedViewer"] = Hash(viewer);
+    Write(ProjectFile(id, "project.json"), p);
     return Results.Ok();
 });
 // Unpublish: the player can no longer find or download the project.
@@ -598,14 +586,11 @@ creator.MapGet("/project/unpublish", (HttpRequest r) =>
     string id = Q(r, "id");
     var p = Owned(r, id);
     if (p == null) return Results.NotFound();
-    lock (gate)
-    {
-        p["Published"] = false;
-        p.Remove("PublishedViewer");
-        Write(ProjectFile(id, "project.json"), p);
-        Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = new JsonArray((Items(id) ?? new JsonArray()).Where(i => (string)i["itemType"] != "viewer.obj").Select(i => i.DeepClone()).ToArray()) });
-        File.Delete(Path.Combine(projects, id, "items", id + "viewer.obj"));
-    }
+    p["Published"] = false;
+    p.Remove("PublishedViewer");
+    Write(ProjectFile(id, "project.json"), p);
+    Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = new JsonArray((Items(id) ?? new JsonArray()).Where(i => (string)i["itemType"] != "viewer.obj").Select(i => i.DeepClone()).ToArray()) });
+    File.Delete(Path.Combine(projects, id, "items", id + "viewer.obj"));
     if (File.Exists(ProjectFile(id, "searchitem.json"))) ChangeSearchItem(id, s => { s["published"] = false; return Results.Ok(); });
     return Results.Ok();
 });
@@ -622,12 +607,9 @@ IResult Copy(HttpRequest r, string id, string owner, string name)
 {
     var p = Owned(r, id);
     if (p == null) return Results.NotFound();
-    lock (gate)
-    {
-        var copy = NewProject(owner, name, (string)p["Description"], (int)p["Type"], (string)p["CreatorVersion"]);
-        CopyContent(id, (string)copy["Id"]);
-        return Json(ProjectAnswer(r, (string)copy["Id"], false));
-    }
+    var copy = NewProject(owner, name, (string)p["Description"], (int)p["Type"], (string)p["CreatorVersion"]);
+    CopyContent(id, (string)copy["Id"]);
+    return Json(ProjectAnswer(r, (string)copy["Id"], false));
 }
 creator.MapGet("/project/copy", (HttpRequest r) => string.IsNullOrWhiteSpace(Q(r, "newProjectName")) ? Message("The copy needs a name.") : Copy(r, Q(r, "id"), Bearer(r), Q(r, "newProjectName")));
 // A copy for another account is kept under that account (the invitation is written to log/invitations.jsonl).
@@ -662,11 +644,8 @@ creator.MapPost("/analytics/{evt}", async (string evt, HttpRequest r) =>
 {
     var line = new JsonObject { ["event"] = evt, ["time"] = DateTime.UtcNow.ToString("o"), ["user"] = Bearer(r) };
     foreach (var kv in await r.ReadFormAsync()) line[kv.Key] = kv.Value.ToString();
-    lock (gate)
-    {
-        Directory.CreateDirectory(Path.Combine(data, "log"));
-        File.AppendAllText(Path.Combine(data, "log", "creator.jsonl"), line.ToJsonString() + "\n");
-    }
+    Directory.CreateDirectory(Path.Combine(data, "log"));
+    File.AppendAllText(Path.Combine(data, "log", "creator.jsonl"), line.ToJsonString() + "\n");
     return Results.Ok();
 });
 
@@ -715,31 +694,24 @@ creator.MapPost("/files/upload", async (HttpRequest r) =>
     if (upload == null) return Message("No file was sent.");
     string ext = Path.GetExtension(upload.FileName).ToLowerInvariant(), type = FileType(ext), fileId = NewId();
     if (type == "Other") return Message("Files of type " + ext + " are not supported.");
-    string itemType = type == "Model" ? ".wa" : ext; // models are served to the player as asset bundles
-    var bytes = new MemoryStream();
-    await upload.CopyToAsync(bytes);
-    lock (gate)
-    {
-        File.WriteAllBytes(Path.Combine(projects, id, "items", fileId + itemType), bytes.ToArray());
-        var items = Items(id) ?? new JsonArray();
-        items.Add(new JsonObject { ["itemID"] = fileId, ["itemType"] = itemType, ["itemName"] = upload.FileName, ["additionalData"] = "" });
-        Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = items.DeepClone() });
-        var library = Library(id);
-        library["Files"].AsArray().Add(new JsonObject { ["FileId"] = fileId, ["FileName"] = upload.FileName, ["FileType"] = type, ["FileStatus"] = "completed", ["ParentId"] = (string)f["parent"] });
-        Write(ProjectFile(id, "library.json"), library);
-    }
+    string itemType = type == "Model" ? ".wa" : ext, path = Path.Combine(projects, id, "items", fileId + itemType); // models are served as asset bundles
+    if (type == "Model") using (var bundle = ZipFile.Open(path, ZipArchiveMode.Create)) using (var model = bundle.CreateEntry("model").Open()) await upload.CopyToAsync(model);
+    else using (var file = File.Create(path)) await upload.CopyToAsync(file);
+    var items = Items(id) ?? new JsonArray();
+    items.Add(new JsonObject { ["itemID"] = fileId, ["itemType"] = itemType, ["itemName"] = upload.FileName, ["additionalData"] = "" });
+    Write(ProjectFile(id, "items.json"), new JsonObject { ["items"] = items.DeepClone() });
+    var library = Library(id);
+    library["Files"].AsArray().Add(new JsonObject { ["FileId"] = fileId, ["FileName"] = upload.FileName, ["FileType"] = type, ["FileStatus"] = "completed", ["ParentId"] = (string)f["parent"] });
+    Write(ProjectFile(id, "library.json"), library);
     return Json(new JsonObject { ["FileId"] = fileId, ["FileName"] = upload.FileName, ["FileType"] = type, ["FileStatus"] = "readyToUse", ["ParentId"] = (string)f["parent"] });
 });
 IResult ChangeLibrary(HttpRequest r, string listName, string idName, string id, Action<string, JsonObject> change)
 {
     string project = LibraryOwner(r, listName, idName, id);
     if (project == null) return Results.NotFound();
-    lock (gate)
-    {
-        var library = Library(project);
-        change(project, library);
-        Write(ProjectFile(project, "library.json"), library);
-    }
+    var library = Library(project);
+    change(project, library);
+    Write(ProjectFile(project, "library.json"), library);
     return Results.Ok();
 }
 void RemoveFile(string project, JsonObject library, string fileId)
@@ -772,7 +744,15 @@ creator.MapGet("/files/rename", (HttpRequest r) => ChangeLibrary(r, "Files", "Fi
 creator.MapPost("/files/settings", async (HttpRequest r) =>
 {
     string settings = (await r.ReadFormAsync())["settings"];
-    return ChangeLibrary(r, "Files", "FileId", Q(r, "id"), (p, l) => Entry(l, "Files", "FileId", Q(r, "id"))["Settings"] = settings);
+    return ChangeLibrary(r, "Files", "FileId", Q(r, "id"), (p, l) =>
+    {
+        Entry(l, "Files", "FileId", Q(r, "id"))["Settings"] = settings;
+        // baked into the model's bundle, where the Creator reads them back
+        using var bundle = ZipFile.Open(Path.Combine(projects, p, "items", Q(r, "id") + ".wa"), ZipArchiveMode.Update);
+        bundle.GetEntry("settings")?.Delete();
+        using var text = new StreamWriter(bundle.CreateEntry("settings").Open());
+        text.Write(settings);
+    });
 });
 creator.MapPost("/directory/create", async (HttpRequest r) =>
 {
@@ -780,13 +760,10 @@ creator.MapPost("/directory/create", async (HttpRequest r) =>
     string id = f["projectId"], parent = f["parentId"];
     if (Owned(r, id) == null) return Results.NotFound();
     var dir = new JsonObject { ["DirId"] = NewId(), ["DirName"] = (string)f["name"], ["ParentId"] = parent ?? "" };
-    lock (gate)
-    {
-        var library = Library(id);
-        if (!string.IsNullOrEmpty(parent) && !library["Dirs"].AsArray().Any(e => (string)e["DirId"] == parent)) return Message("No such parent folder.", 404);
-        library["Dirs"].AsArray().Add(dir);
-        Write(ProjectFile(id, "library.json"), library);
-    }
+    var library = Library(id);
+    if (!string.IsNullOrEmpty(parent) && !library["Dirs"].AsArray().Any(e => (string)e["DirId"] == parent)) return Message("No such parent folder.", 404);
+    library["Dirs"].AsArray().Add(dir);
+    Write(ProjectFile(id, "library.json"), library);
     return Json(dir);
 });
 creator.MapGet("/directory/move", (HttpRequest r) => ChangeLibrary(r, "Dirs", "DirId", Q(r, "id"), (p, l) =>

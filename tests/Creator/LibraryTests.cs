@@ -34,7 +34,7 @@ namespace Tests
             CreatorApp.Run(() => Library.assets.Count == count + 1 && Listed(Path.GetFileNameWithoutExtension(file)) != null, file + " was not uploaded");
         }
 
-        // The name field of the selected file's or folder's settings: typed in, then left.
+        // The name field of the selected file's or folder's settings: typed in, then left (the caller waits).
         static void Rename(string name, string newName)
         {
             Listed(name).OnClickCallback();
@@ -50,7 +50,6 @@ namespace Tests
                 settings.ChangeFileName();
                 settings.EndEditFileName();
             }
-            CreatorApp.Run(() => Listed(newName) != null && !CreatorApp.Shown(LoadingPopup.instance), name + " was not renamed");
         }
 
         static JObject Saved(ServerFixture server, string id, string file) { return JObject.Parse(CreatorApp.ServerFile(server, id, file)); }
@@ -76,16 +75,18 @@ namespace Tests
             dialog.textBox.text = "Pictures";
             dialog.InvokeCallback1();
             CreatorApp.Run(() => Listed("Pictures") != null, "the folder was not made");
+            // In the same frame, the folder and logo.png are renamed and points.csv is deleted from the edit menu, after confirming.
             Rename("Pictures", "Photos");
             Rename("logo", "brand");
-
-            // points.csv is selected and deleted from the edit menu, after confirming.
             Listed("points").OnClickCallback();
             OMap.Get<MainMenus>().OnDeleteButtonClicked();
             CreatorApp.Open<BinaryChooseWindow>().InvokeCallback1();
-            CreatorApp.Run(() => Library.assets.Count == 1 && Listed("points") == null && !CreatorApp.Shown(LoadingPopup.instance), "the file was not deleted");
+            CreatorApp.Run(() => Library.assets.Count == 1 && Listed("Photos") != null && Listed("brand") != null && Listed("points") == null
+                && !CreatorApp.Shown(LoadingPopup.instance), "the changes were not made");
 
-            CreatorApp.Run(() => { try { return Saved(server, id, "library.json").ToString().Contains("brand.png"); } catch (Exception) { return false; } }, "the server did not keep the rename");
+            // The server kept all three (a rename is not answered to the Creator: it is awaited on the server).
+            Func<string> kept = () => { try { return Saved(server, id, "library.json").ToString(); } catch (Exception) { return ""; } };
+            CreatorApp.Run(() => kept() is var l && l.Contains("Photos") && l.Contains("brand.png") && !l.Contains("points.csv"), "the server did not keep the changes");
             var library = Saved(server, id, "library.json");
             Assert.Equal("Photos", (string)library["Dirs"].Single()["DirName"]);
             Assert.Equal("brand.png", (string)library["Files"].Single()["FileName"]);
@@ -101,6 +102,43 @@ namespace Tests
             CreatorApp.Save();
             var widget = Saved(server, id, "projectdata.json")["scenes"][0]["widgetsOnStage"].Single(w => (string)w["widgetType"] == "Widget2DImage");
             Assert.Equal(imageId, (string)widget["properties"].Single(c => (string)c["categoryName"] == "image")["properties"][0]["data"]["mainData"]);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // A model's animation lines, sent by Reprocess, come back (from the model's bundle) when it is clicked after the library has reloaded.
+        [Fact]
+        public void ReprocessAModelsAnimations()
+        {
+            MainManager main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            CreatorApp.CreateProject("Animations job");
+            string disk = Directory.CreateTempSubdirectory("models-").FullName;
+            File.WriteAllText(Path.Combine(disk, "walker.obj"), "o walker\nv 0 0 0\n");
+            main.libraryTab.isOn = true;
+            Engine.RunFrames(1);
+            Upload(disk, "walker.obj");
+
+            Listed("walker").OnClickCallback();
+            var settings = (ModelSettings)Library.fileSettings.settingsObject;
+            CreatorApp.Run(() => CreatorApp.Shown(settings), "the model was not shown");
+            foreach (var (name, first, last, loop) in new[] { ("walk", "1", "20", true), ("wave", "21", "30", false) })
+            {
+                settings.OnPlusButtonClick();
+                AnimationLine line = settings.grid.GetComponentsInChildren<AnimationLine>().Last();
+                line.nameTextField.text = name;
+                line.startingFrameTextField.text = first;
+                line.endingFrameTextField.text = last;
+                line.loopToggle.isOn = loop;
+            }
+            string version = Library.assets.Values.Single().version;
+            settings.ReprocessButton.onClick.Invoke();
+            CreatorApp.Run(() => Library.assets.Values.Single() is var a && a.version != version && a.status == DataAsset.StatusType.readyToUse, "the library did not reload");
+
+            Listed("walker").OnClickCallback();
+            settings = (ModelSettings)Library.fileSettings.settingsObject;
+            CreatorApp.Run(() => CreatorApp.Shown(settings) && settings.grid.GetComponentsInChildren<AnimationLine>().Length == 2, "the animations did not come back");
+            Assert.Equal(new[] { "walk 1 20 True", "wave 21 30 False" }, settings.grid.GetComponentsInChildren<AnimationLine>()
+                .Select(l => $"{l.nameTextField.text} {l.startingFrameTextField.text} {l.endingFrameTextField.text} {l.loopToggle.isOn}"));
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -1,10 +1,12 @@
 // Stand-in for Unity's Resources.Load/UnloadUnusedAssets, AssetBundle, TextAsset and AsyncOperation (headless).
 // No Resources folder and no Unity asset bundle can be decoded here: Resources.Load gives a blank placeholder of the asked
 // type named after the file, and every AssetBundle holds one placeholder GameObject named "model" ("assets/model.prefab"),
-// the asset the runtime looks for.
+// the asset the runtime looks for; a bundle that is a zip with a "settings" entry (how the server stand-in bakes a model's settings
+// into its bundle) also holds that text as the TextAsset "settings".
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 
@@ -51,13 +53,25 @@ namespace UnityEngine
     {
         const string ModelPath = "assets/model.prefab";
         GameObject model;
+        string settings;
 
-        public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle { name = "Memory" };
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            var bundle = new AssetBundle { name = "Memory" };
+            try
+            {
+                var entry = new ZipArchive(new MemoryStream(binary)).GetEntry("settings");
+                if (entry != null) bundle.settings = new StreamReader(entry.Open()).ReadToEnd();
+            }
+            catch (InvalidDataException) { } // not a zip: a model alone
+            return bundle;
+        }
 
         public string[] GetAllAssetNames() => new[] { ModelPath };
 
         public Object LoadAsset(string name)
         {
+            if (name == "settings") return settings == null ? null : new TextAsset(settings) { name = name };
             if (!string.Equals(name, ModelPath, StringComparison.OrdinalIgnoreCase) && !string.Equals(name, "model", StringComparison.OrdinalIgnoreCase)) return null;
             if (model == null) model = new GameObject("model");
             return model;
