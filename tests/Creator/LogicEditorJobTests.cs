@@ -8,7 +8,8 @@ using ZenneTra.Logic;
 namespace Tests
 {
     // C12 from the Creator's start: a flow built in the logic editor with the mouse and keys (nodes found in the node search window and
-    // dragged onto the workspace, sockets connected, a value typed, a custom node made, entered and left, copy/paste, undo/redo) is saved.
+    // dragged onto the workspace, sockets connected, a value typed, a custom node made, entered and left, copy/paste, undo/redo, a node's
+    // tooltip) is saved; values chosen from the inputs' lists and a ticked flag are saved, and a custom node's prototype is deleted.
     [Collection("server")]
     public class LogicEditorJobTests
     {
@@ -116,6 +117,12 @@ namespace Tests
 
         internal static Socket Attribute(Node node, string name) { return node.attributes.Single(a => a.info.name == name); }
 
+        // Picks an item from the list that the open input offers.
+        static void Pick(string item)
+        {
+            LogicModule.inst.logicCanvas.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.transform.Find("Text")?.GetComponent<UnityEngine.UI.Text>().text == item).onClick.Invoke();
+        }
+
         [Fact]
         public void FlowBuiltWithTheMouseIsSaved()
         {
@@ -173,6 +180,10 @@ namespace Tests
             Keys(KeyCode.LeftControl, KeyCode.Z);
             Assert.Equal(1, Nodes().Count(n => n.info.nodeName == "Number To Text" && !n.isHidden));
 
+            // A node on the workspace shows its tooltip while the pointer rests on it.
+            Mouse(ScreenOf(add));
+            CreatorApp.Run(() => Object.FindObjectsOfType<Tooltip>().Any(t => t.text.text == add.info.nodeToolTip), "the node's tooltip did not show");
+
             CreatorApp.Save();
             var flow = JObject.Parse(CreatorApp.ServerFile(server, id, "projectdata.json"))["flows"][0]["nodeList"];
             Assert.Equal(new[] { "On Start", "Add", "Number To Text", "Custom 1" }, flow.Select(n => (string)n["nodeName"]));
@@ -187,6 +198,47 @@ namespace Tests
             Assert.Equal(new[] { "On Start", "Add", "Number To Text", "Custom 1" }, Nodes().Select(n => n.info.nodeName));
             Assert.Equal("Add", Attribute(Nodes()[2], "Number").inConnections.Single().GetNode().info.nodeName);
             Assert.Equal(new[] { "MyNumber1" }, Nodes()[3].attributes.Select(a => a.info.name));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // The values chosen from the inputs' lists (an option, a scene object, an option list and then its option) and a ticked flag are
+        // saved; a custom node's prototype is deleted with its delete button in the node list.
+        [Fact]
+        public void ValuesChosenFromListsAndTickedAreSavedAndAPrototypeIsDeleted()
+        {
+            MainManager main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            string id = CreatorApp.CreateProject("Logic inputs").projectID;
+            WidgetBase camera = StageManager.instance.stageWidgets.Single();
+            main.logicTab.isOn = true;
+            Node position = Drop("set position", "Set Position", 450f, 375f);
+            Node hide = Drop("hide", "Hide Object", 700f, 375f);
+            Node option = Drop("option", "Option", 950f, 375f);
+            Node flag = Drop("flag", "Flag", 700f, 600f);
+            Node custom = Drop("custom", "Custom", 450f, 600f);
+            Click(ScreenOf(Attribute(position, "WorldSpace")));
+            Pick("Local");
+            Click(ScreenOf(Attribute(hide, "Target")));
+            Pick(camera.widgetName);
+            Click(ScreenOf(option.attributes.Single()));
+            Pick("WorldSpace");
+            Pick("Local");
+            Click(ScreenOf(flag.attributes.Single()));
+            LogicModule.inst.logicCanvas.GetComponentInChildren<LogicInput_Toggle>().inputToggle.isOn = true;
+            Click(emptySpot);
+
+            MainManager.instance.topSearchBar.myText.text = "custom";
+            Engine.RunFrames(10);
+            LogicModule.inst.nodeSearch.ResultListRoot.GetComponentsInChildren<LogicDraggable>().Single(d => d.nodeName == custom.info.nodeName).deleteButton.onClick.Invoke();
+            CreatorApp.Open<BinaryChooseWindow>().InvokeCallback1();
+            Assert.DoesNotContain(Nodes(), n => n.info.nodeName == custom.info.nodeName);
+
+            CreatorApp.Save();
+            var saved = JObject.Parse(CreatorApp.ServerFile(server, id, "projectdata.json"));
+            var flow = saved["flows"][0]["nodeList"];
+            Assert.Equal(new[] { "Set Position", "Hide Object", "Option", "Flag" }, flow.Select(n => (string)n["nodeName"]));
+            Assert.Equal(("Local", "Local", "True"), ((string)flow[0]["attributes"][2]["data"], (string)flow[2]["attributes"][0]["data"], (string)flow[3]["attributes"][0]["data"]));
+            Assert.Equal(camera.guid.ToString(), (string)flow[1]["attributes"][0]["data"]);
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -46,7 +46,7 @@ namespace Tests
             explorer.showBothProjectsToggle.isOn = false;
             Assert.False(source.gameObject.activeSelf);
             explorer.showBothProjectsToggle.isOn = true;
-            Assert.True(source.gameObject.activeSelf);
+            Assert.Equal((true, "VR", "Template source"), (source.gameObject.activeSelf, source.typeText.text, source.nameText.text));
 
             ProjectManager projects = CreatorApp.CreateProject("From template", false, 7);
             Assert.NotEqual(sourceId, projects.projectID);

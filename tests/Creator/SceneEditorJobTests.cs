@@ -3,6 +3,7 @@ using GalvoVo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using ZenneTra.Creator;
@@ -10,8 +11,10 @@ using ZenneTra.Creator;
 namespace Tests
 {
     // C8 from the Creator's start: in a new scene, a widget of each type is dragged from the toolset onto the stage and one of its
-    // properties changed in the property panel; a widget is selected and dragged, undone and redone, copied, pasted and deleted; the
-    // template's scene is removed; the saved project is published and the player builds the widgets with the changed properties.
+    // properties changed in the property panel; a widget is selected and dragged, undone and redone, copied, pasted and deleted; a 2D
+    // image is resized by its gizmo's corner, a 3D model clicked and moved, turned and scaled by its gizmo's handles; the camera orbits,
+    // zooms and moves; the template's scene is removed; the saved project is published and the player builds the widgets with the
+    // changed properties.
     [Collection("server")]
     public class SceneEditorJobTests
     {
@@ -55,6 +58,15 @@ namespace Tests
             vector.OnValueChange();
         }
 
+        // Presses the mouse on a handle of the 3D gizmo, a pause after the last click, and drags it sideways.
+        static void DragHandle(string axis, float dx)
+        {
+            Engine.RunFrames(1, StageManager.DOUBLE_CLICK_INTERVAL);
+            Vector3 at = Camera.main.WorldToScreenPoint(GizmoManager.instance.gizmoObject.transform.Find(axis).GetComponent<Collider>().bounds.center);
+            CreatorApp.Mouse(at, true);
+            CreatorApp.Mouse(at + new Vector3(dx, 0f), false);
+        }
+
         static void ChooseScene(string name, bool delete = false)
         {
             StageManager.instance.sceneSelector.OpenSceneList();
@@ -87,6 +99,15 @@ namespace Tests
             Assert.Equal(("Stage", 0), (stage.sceneSelector.currentSceneLabel.text, stage.stageWidgets.Length));
 
             var image2D = CreatorApp.AddWidget<Widget2DImage>(400, 600);
+            // Its gizmo's top right corner, pressed and dragged by (20, 10), makes it as much larger.
+            Transform corner = GizmoManager.instance.gizmoObject.transform.Find("top right");
+            Vector3 cornerAt = corner.position - new Vector3(2f, 2f);
+            CreatorApp.Mouse(cornerAt);
+            UnityEngine.Input.SetMouseButton(0, true);
+            corner.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData(EventSystem.current) { position = cornerAt });
+            Engine.RunFrames(1);
+            CreatorApp.Mouse(cornerAt + new Vector3(20f, 10f), false);
+            Assert.Equal(new Vector2(120f, 110f), image2D.GetComponent<RectTransform>().sizeDelta);
             Type("rotation", "rotation", "30");
             var sound2D = CreatorApp.AddWidget<Widget2DSound>(500, 600);
             Slide("audio", "volume", 0.8f);
@@ -138,6 +159,42 @@ namespace Tests
             Assert.Contains(copy, stage.stageWidgets);
             Keys(KeyCode.LeftControl, KeyCode.Y);
             Assert.Equal(12, stage.stageWidgets.Length);
+
+            // The model, clicked on the stage, is moved along x, turned about y and scaled along x by its gizmo's handles.
+            CreatorApp.Mouse(Camera.main.WorldToScreenPoint(model.transform.position), true);
+            CreatorApp.Mouse(Camera.main.WorldToScreenPoint(model.transform.position), false);
+            Assert.Equal(model, stage.selectedWidget);
+            Vector3 modelAt = model.transform.localPosition;
+            DragHandle("x", 50f);
+            Assert.Equal((modelAt + Vector3.right).ToString(), model.transform.localPosition.ToString());
+            GizmoManager.instance.RotateButtonCallback();
+            DragHandle("y", 30f);
+            Assert.Equal("(0.0, 330.0, 0.0)", model.transform.localEulerAngles.ToString());
+            GizmoManager.instance.ScaleButtonCallback();
+            DragHandle("x", 50f);
+            Assert.Equal("(1.5, 1.0, 1.0)", model.transform.localScale.ToString());
+
+            // The camera: a right-drag orbits it, the wheel brings it no nearer than its limit, W (in the WASD mode) moves it forward.
+            Camera view = stage.cameraControlerManager.cam;
+            CreatorApp.Mouse(new Vector3(1000f, 150f));
+            UnityEngine.Input.SetMouseButton(1, true);
+            CreatorApp.Mouse(new Vector3(1100f, 150f));
+            UnityEngine.Input.SetMouseButton(1, false);
+            Assert.Equal("(45.0, 30.0, 0.0)", stage.cameraControlerManager.transform.eulerAngles.ToString());
+            for (int i = 0; i < 3; i++)
+            {
+                UnityEngine.Input.SetAxis("Mouse ScrollWheel", 1f);
+                Engine.RunFrames(1);
+            }
+            Assert.Equal(-1f, view.transform.localPosition.z);
+            stage.ToggleCameraType();
+            Vector3 viewAt = view.transform.position;
+            UnityEngine.Input.SetMouseButton(1, true);
+            UnityEngine.Input.SetKey(KeyCode.W, true);
+            Engine.RunFrames(1, 0.5f);
+            UnityEngine.Input.SetKey(KeyCode.W, false);
+            UnityEngine.Input.SetMouseButton(1, false);
+            Assert.Equal((viewAt + view.transform.forward * 1.5f).ToString(), view.transform.position.ToString());
 
             // The template's scene is chosen, the new one chosen again with its widgets, and the template's scene removed.
             ChooseScene("My First Scene");

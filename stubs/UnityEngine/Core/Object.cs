@@ -148,7 +148,7 @@ namespace UnityEngine
             if (value == null) return null;
             if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
             Type vt = value.GetType();
-            if (vt.Namespace == "UnityEngine.Events" && vt.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(vt);
+            if (value is Events.UnityEventBase unityEvent) return unityEvent.Copy(original => map.TryGetValue(original, out var copy) ? copy : original);
             if (value is Array arr)
             {
                 var copy = Array.CreateInstance(vt.GetElementType(), arr.Length);

@@ -1,5 +1,7 @@
-// Stand-in for Unity's UnityEngine.EventSystems (EventSystem, event data, handler interfaces); headless: no input module, RaycastAll asks the GraphicRaycasters.
+// Stand-in for Unity's UnityEngine.EventSystems (EventSystem, event data, handler interfaces, EventTrigger); headless: no input module, RaycastAll asks the GraphicRaycasters.
+using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -48,6 +50,28 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject { get; set; }
     }
+
+    // The scene's calls for the events that the EventSystem sends to its object (a pointer-down).
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers { get; set; } = new List<Entry>();
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            foreach (Entry entry in triggers) if (entry.eventID == EventTriggerType.PointerDown) entry.callback.Invoke(eventData);
+        }
+    }
+
+    public enum EventTriggerType { PointerDown = 2 }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
