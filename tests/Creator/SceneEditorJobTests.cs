@@ -21,6 +21,9 @@ namespace Tests
         readonly ServerFixture server;
         public SceneEditorJobTests(ServerFixture server) { this.server = server; }
 
+        // A button of the scene, pressed.
+        static void Click(Transform panel, string button) { panel.Find(button).GetComponent<Button>().onClick.Invoke(); }
+
         static void Keys(params KeyCode[] keys)
         {
             foreach (KeyCode key in keys) UnityEngine.Input.SetKey(key, true);
@@ -167,10 +170,10 @@ namespace Tests
             Vector3 modelAt = model.transform.localPosition;
             DragHandle("x", 50f);
             Assert.Equal((modelAt + Vector3.right).ToString(), model.transform.localPosition.ToString());
-            GizmoManager.instance.RotateButtonCallback();
+            Click(GizmoManager.instance.gizmoUI, "Rotate");
             DragHandle("y", 30f);
             Assert.Equal("(0.0, 330.0, 0.0)", model.transform.localEulerAngles.ToString());
-            GizmoManager.instance.ScaleButtonCallback();
+            Click(GizmoManager.instance.gizmoUI, "Scale");
             DragHandle("x", 50f);
             Assert.Equal("(1.5, 1.0, 1.0)", model.transform.localScale.ToString());
 
@@ -187,7 +190,7 @@ namespace Tests
                 Engine.RunFrames(1);
             }
             Assert.Equal(-1f, view.transform.localPosition.z);
-            stage.ToggleCameraType();
+            Click(stage.transform, "Camera Type");
             Vector3 viewAt = view.transform.position;
             UnityEngine.Input.SetMouseButton(1, true);
             UnityEngine.Input.SetKey(KeyCode.W, true);
