@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +29,7 @@ public class EditorSettingsBanner : MonoBehaviour
 
 		if (!string.IsNullOrEmpty(url))
 		{
-			StartCoroutine(_DownloadImage(url));
+			OMap.Get<MainManager>().StartCoroutine(_DownloadImage(url)); // the settings window is hidden while a project opens
 		}
 	}
 
@@ -45,6 +47,24 @@ public class EditorSettingsBanner : MonoBehaviour
 		{
 			Debug.LogError("Could not download the project's screenshot " + url + ": " + www.error);
 		}
+	}
+
+	public void BrowseForImage()
+	{
+		FileBrowserWindow _fileBrowserWindow = OMap.Get<PopupManager>().CreatePopup<FileBrowserWindow>();
+
+		Action<List<FileSystemInfo>> fileSelectedCallback = (fileSystemInfo) =>
+			{
+				file = (FileInfo)fileSystemInfo[0];
+				Texture2D texture = new Texture2D(2, 2);
+				texture.LoadImage(File.ReadAllBytes(file.FullName));
+				SetImage(texture);
+			};
+
+		List<AssetType> assetTypes = new List<AssetType>();
+		assetTypes.Add(AssetType.Image);
+
+		_fileBrowserWindow.OpenFileBrowser(fileSelectedCallback, assetTypes, false);
 	}
 
 	public void SetImage(Texture2D texture)

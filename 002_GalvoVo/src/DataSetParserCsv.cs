@@ -23,7 +23,7 @@ public class DataSetParserCsv : MonoBehaviour
         int name = header.IndexOf("name"), r = header.IndexOf("r"), g = header.IndexOf("g"), b = header.IndexOf("b"), size = header.IndexOf("size");
         if (x < 0 || y < 0 || z < 0)
         {
-            GalvoVo.Console.LogError("Data set has no x, y, z columns in its header: " + lines[0], this);
+            Debug.LogError("Data set has no x, y, z columns in its header: " + lines[0]);
             return points;
         }
 
@@ -38,7 +38,7 @@ public class DataSetParserCsv : MonoBehaviour
             points.Add(point);
         }
 
-        GalvoVo.Console.Log("Parsed " + points.Count + " points from data set", this, LogLevel.Scene);
+        Debug.Log("Parsed " + points.Count + " points from data set");
         return points;
     }
 

@@ -13,6 +13,8 @@ public class PointCloudMaker : MonoBehaviour
         foreach (GameObject old in _points)
             Destroy(old);
         _points.Clear();
+        if (ResourcesUtilities.pointMaterial == null)
+            ResourcesUtilities.LoadResources(); // the Creator has no PlatformManager to load them
 
         BasicObject owner = GetComponent<BasicObject>();
         foreach (WAPointCloud data in points)

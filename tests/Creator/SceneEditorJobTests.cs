@@ -176,5 +176,40 @@ namespace Tests
             Assert.Equal(45f, Played<BiObject>(10).transform.localEulerAngles.y, 3);
             Assert.Empty(Engine.Exceptions);
         }
+
+        // C8, the point cloud: a CSV of the user's own, uploaded to the library and chosen as the widget's data set, is shown as its
+        // points; they are there again after a scene switch, and the widget is saved with its data set.
+        [Fact]
+        public void PointCloudShowsItsDataSet()
+        {
+            MainManager main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            string id = CreatorApp.CreateProject("Point cloud job").projectID;
+            string disk = System.IO.Directory.CreateTempSubdirectory("data-").FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(disk, "cloud.csv"), "x,y,z\n0,0,0\n1,0,0\n0,1,0\n0,0,1\n1,1,1\n");
+            main.libraryTab.isOn = true;
+            Engine.RunFrames(1);
+            LibraryTests.Upload(disk, "cloud.csv");
+            main.sceneEditorTab.isOn = true;
+            Engine.RunFrames(1);
+            var cloud = CreatorApp.AddWidget<Widget3DPointCloud>(600, 300);
+            CreatorApp.ChooseAsset("inputs", "dataset", "cloud.csv");
+            CreatorApp.Run(() => cloud._maker.transform.childCount == 5, "the points are not shown");
+            Assert.Equal(new Vector3(1, 1, 1), cloud._maker.transform.GetChild(4).localPosition);
+
+            StageManager.instance.sceneSelector.OpenNewSceneDialog();
+            var dialog = CreatorApp.Open<BinaryChooseTextboxWindow>();
+            dialog.textBox.text = "Other";
+            dialog.InvokeCallback1();
+            ChooseScene("My First Scene");
+            cloud = StageManager.instance.stageWidgets.OfType<Widget3DPointCloud>().Single();
+            CreatorApp.Run(() => cloud._maker.transform.childCount == 5, "the points are not shown after the scene switch");
+
+            CreatorApp.Save();
+            var saved = JObject.Parse(CreatorApp.ServerFile(server, id, "projectdata.json"))["scenes"].SelectMany(s => s["widgetsOnStage"])
+                .Single(w => (string)w["guid"] == cloud.guid.ToString())["properties"].Single(c => (string)c["categoryName"] == "inputs");
+            Assert.Equal(OMap.Get<ZenneTra.Library.LibraryManager>().assets.Values.Single().id, (string)saved["properties"][0]["data"]["mainData"]);
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

@@ -8,15 +8,14 @@ using Xunit;
 
 namespace Tests
 {
-    // C7: the settings window: the project's name, description, category, keywords and banner saved to the server (a one-letter name
-    // refused), the scene's ambient colour from the colour picker, and the editor's region settings.
+    // C7: the settings window: the project's name, description, category, keywords and banner (chosen from disk, shown again when the
+    // project is reopened) saved to the server (a one-letter name and a picture of 2.5 MB refused), the scene's ambient colour from the
+    // colour picker, and the editor's region settings.
     [Collection("server")]
     public class SettingsTests
     {
         readonly ServerFixture server;
         public SettingsTests(ServerFixture server) { this.server = server; }
-
-        const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==";
 
         static void Type(ProjectSettings settings, string field, string text) { ((InputField)CreatorStart.Get(settings, field)).text = text; }
 
@@ -42,14 +41,21 @@ namespace Tests
             Type(settings, "_descriptionField", "A walk by the sea");
             ((Dropdown)CreatorStart.Get(settings, "_categoryDropdown")).value = 2;
             Type(settings, "_keywordsField", "sea harbour");
-            var banner = ((System.Collections.Generic.List<EditorSettingsBanner>)CreatorStart.Get(settings, "_banners"))[0];
-            string picture = Path.Combine(Directory.CreateTempSubdirectory("banner-").FullName, "banner.png");
-            File.WriteAllBytes(picture, Convert.FromBase64String(Png));
-            var texture = new Texture2D(2, 2);
-            texture.LoadImage(File.ReadAllBytes(picture));
-            banner.file = new FileInfo(picture);
-            banner.SetImage(texture);
+            // The banner's and a screenshot's pictures chosen from disk through their slots' buttons; the screenshot's is too big.
+            var banners = (System.Collections.Generic.List<EditorSettingsBanner>)CreatorStart.Get(settings, "_banners");
+            string disk = Directory.CreateTempSubdirectory("banner-").FullName;
+            File.WriteAllBytes(Path.Combine(disk, "banner.png"), TestAssets.Png(64, 32));
+            File.WriteAllBytes(Path.Combine(disk, "huge.png"), TestAssets.Png(64, 32).Concat(new byte[5 * 512 * 1024]).ToArray());
+            foreach (var (slot, file) in new[] { (0, "banner.png"), (1, "huge.png") })
+            {
+                banners[slot].transform.Find("Browse").GetComponent<Button>().onClick.Invoke();
+                CreatorApp.PickFile(disk, file);
+                Assert.Equal(64, banners[slot].display.texture.width);
+            }
             settings.SaveSettingsToServer();
+            Assert.Equal("The file exceeds the maximum size of 2.5 megabytes. Please choose a different image", CreatorApp.Alert());
+            CreatorApp.CloseAlert();
+            Assert.True(banners[1].isEmptyLocal);
             CreatorApp.Run(() => CreatorApp.Alert() != null, "the settings were not saved");
             Assert.Equal("Settings updated succesfully", CreatorApp.Alert());
             CreatorApp.CloseAlert();
@@ -57,7 +63,8 @@ namespace Tests
             var record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
             Assert.Equal(("Harbour walk", "A walk by the sea", "Entertainment", "sea harbour"),
                 ((string)record["Name"], (string)record["Description"], (string)record["Category"], (string)record["Keywords"]));
-            Assert.Equal(Convert.FromBase64String(Png), File.ReadAllBytes(Path.Combine(server.DataFolder, "projects", id, "screenshots", "1.png")));
+            Assert.Equal(new[] { "1.png" }, Directory.GetFiles(Path.Combine(server.DataFolder, "projects", id, "screenshots")).Select(Path.GetFileName));
+            Assert.Equal(TestAssets.Png(64, 32), File.ReadAllBytes(Path.Combine(server.DataFolder, "projects", id, "screenshots", "1.png")));
             Assert.Equal("Harbour walk", main.projectText.text);
 
             // The scene tab: the ambient colour from the colour picker, kept in the scene that is saved.
@@ -80,6 +87,15 @@ namespace Tests
             string saved = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "RegionDefinitions.json"));
             Assert.Equal("http://web.example", (string)JArray.Parse(saved)[2]["websiteDomain"]);
             Assert.True(Application.quitRequested);
+            Assert.Empty(Engine.Exceptions);
+
+            // Opened again from a new start, the settings window shows the banner from the server.
+            main = CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            CreatorApp.OpenProject("Harbour walk");
+            main.settingsTab.isOn = true;
+            banners = (System.Collections.Generic.List<EditorSettingsBanner>)CreatorStart.Get(OMap.Get<SettingsWindow>().projectSettings, "_banners");
+            CreatorApp.Run(() => banners[0].display.texture != null && banners[0].display.texture.width == 64, "the banner is not shown");
             Assert.Empty(Engine.Exceptions);
         }
     }
