@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     // C7: the settings window: the project's name, description, category, keywords and banner (chosen from disk, shown again when the
-    // project is reopened) saved to the server (a one-letter name and a picture of 2.5 MB refused), the scene's ambient colour from the
+    // project is reopened, taken off by its delete) saved to the server (a one-letter name and a picture of 2.5 MB refused), the scene's ambient colour from the
     // colour picker, and the editor's region settings.
     [Collection("server")]
     public class SettingsTests
@@ -96,6 +96,13 @@ namespace Tests
             main.settingsTab.isOn = true;
             banners = (System.Collections.Generic.List<EditorSettingsBanner>)CreatorStart.Get(OMap.Get<SettingsWindow>().projectSettings, "_banners");
             CreatorApp.Run(() => banners[0].display.texture != null && banners[0].display.texture.width == 64, "the banner is not shown");
+            // The slot's delete clears it, and the save takes the picture off the server.
+            banners[0].transform.Find("Delete").GetComponent<Button>().onClick.Invoke();
+            Assert.Null(banners[0].display.texture);
+            OMap.Get<SettingsWindow>().projectSettings.SaveSettingsToServer();
+            CreatorApp.Run(() => CreatorApp.Alert() != null, "the settings were not saved");
+            Assert.Equal("Settings updated succesfully", CreatorApp.Alert());
+            Assert.Empty(Directory.GetFiles(Path.Combine(server.DataFolder, "projects", id, "screenshots")));
             Assert.Empty(Engine.Exceptions);
         }
     }
