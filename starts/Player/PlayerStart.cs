@@ -30,6 +30,8 @@ public static class PlayerStart
         // The VR rig comes first: CameraUtilities.SetCamera switches it off in AR projects, and GetCamera() and Camera.main take the first active rig.
         GameObject vrRig = CameraRig<CameraMasterRift>();
         GameObject cameraRig = CameraRig<CameraMaster>();
+        // The AR camera draws every layer while its rig is on, none while it is off.
+        (cameraRig.GetComponent<CameraMaster>().onCullingMask.value, cameraRig.GetComponent<CameraMaster>().offCullingMask.value) = (~0, 0);
         new GameObject("PostProcessEffectsHandler").AddComponent<PostProcessEffectsHandler>().handledCameras = new[] { vrRig.GetComponent<Camera>(), cameraRig.GetComponent<Camera>() };
         // The VR rig's two Vive controllers (SteamVR devices 1 and 2), an Xbox pad and the barcode scanner.
         for (int i = 1; i <= 2; i++)

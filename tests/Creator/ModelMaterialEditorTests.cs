@@ -35,10 +35,10 @@ namespace Tests
             var model = CreatorApp.AddWidget<Widget3DModel>(700, 300);
             CreatorApp.ChooseAsset("model", "model", "statue.obj");
             CreatorApp.Run(() => OMap.Get<DataManager>().GetAsset(modelId, null, null) != null, "the model was not downloaded");
-            // The downloaded model's content (the engine stand-in's asset bundles hold an empty model): a renderer with the material
+            // The downloaded model's content (the engine stand-in's asset bundles hold a plain cube): its renderer's material made
             // "Body"; a second model shows it, and the first when it is chosen again.
             GameObject content = ((DataManager.ModelData)OMap.Get<DataManager>().GetAsset(modelId, null, null)).modelPrefab;
-            content.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Body", color = Color.red };
+            content.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Body", color = Color.red };
             var unedited = CreatorApp.AddWidget<Widget3DModel>(800, 300);
             CreatorApp.ChooseAsset("model", "model", "statue.obj");
             CreatorApp.Select(model);

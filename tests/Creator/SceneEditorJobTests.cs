@@ -12,7 +12,7 @@ namespace Tests
 {
     // C8 from the Creator's start: in a new scene, a widget of each type is dragged from the toolset onto the stage and one of its
     // properties changed in the property panel; a widget is selected and dragged, undone and redone, copied, pasted and deleted; a 2D
-    // image is resized by its gizmo's corner, a 3D model clicked and moved, turned and scaled by its gizmo's handles; the camera orbits,
+    // image is resized by its gizmo's corner, a 3D model showing a model from the library clicked and moved, turned and scaled by its gizmo's handles; the camera orbits,
     // zooms and moves; the template's scene is removed; the saved project is published and the player builds the widgets with the
     // changed properties.
     [Collection("server")]
@@ -90,6 +90,11 @@ namespace Tests
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
             ProjectManager projects = CreatorApp.CreateProject("Scene editor job");
+            string disk = System.IO.Directory.CreateTempSubdirectory("models-").FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(disk, "statue.obj"), "o statue\nv 0 0 0\n");
+            main.libraryTab.isOn = true;
+            Engine.RunFrames(1);
+            LibraryTests.Upload(disk, "statue.obj");
             main.logicTab.isOn = true;
             main.sceneEditorTab.isOn = true;
             Engine.RunFrames(1);
@@ -123,6 +128,8 @@ namespace Tests
             var video3D = CreatorApp.AddWidget<Widget3DVideo>(600, 300);
             Tick("video", "transparent");
             var model = CreatorApp.AddWidget<Widget3DModel>(700, 300);
+            CreatorApp.ChooseAsset("model", "model", "statue.obj");
+            CreatorApp.Run(() => model.anchor.GetComponent<Renderer>() != null, "the model was not loaded");
             Tick("light", "shadow cast");
             var sound3D = CreatorApp.AddWidget<Widget3DSound>(800, 300);
             Type("audio", "range", "12");

@@ -217,9 +217,9 @@ namespace Tests
             Then(wait2, setCustom, "done");
 
             Player.Play(server, project);
-            // m1's model content: a renderer with the material "Body"; and a picture the device saved as the custom texture "c1"
+            // m1's model content: its renderer with the material "Body"; and a picture the device saved as the custom texture "c1"
             var body = new Material(Shader.Find("Standard")) { name = "Body" };
-            PlatformManager.instance.prototypeObjects[statue.guid].GetComponent<MeshObject>().asset.AddComponent<MeshRenderer>().sharedMaterial = body;
+            PlatformManager.instance.prototypeObjects[statue.guid].GetComponent<MeshObject>().asset.GetComponent<MeshRenderer>().sharedMaterial = body;
             File.WriteAllBytes(Application.persistentDataPath + "/custom.png", TestAssets.Png(8, 8));
             PlayerPrefs.SetString(project.Id + "_c1", "/custom.png");
 

@@ -95,7 +95,7 @@ namespace Tests
             var setSpin = project.Node("Set Angular Velocity", ("Object", crate.guid), ("AngularVelocity", "(0,2,0)"));
             var getSpin = project.Node("Get Angular Velocity", ("Object", crate.guid));
             var ray = project.Node("Ray From Object", ("Object", gun.guid), ("Offset", "(0,0,0)"), ("Distance", "20"));
-            var rayController = project.Node("Ray From Controller", ("ControllerIndex", "1"), ("Offset", "(0,0,-1)"), ("Distance", "20"));
+            var rayController = project.Node("Ray From Controller", ("ControllerIndex", "1"), ("Offset", "(0,0,1)"), ("Distance", "20"));
             var explode = project.Node("Explosion Force", ("Force", "40"), ("Position", "(0,0,4)"), ("Radius", "10"));
             var rayLine = project.Node("Create Ray Line", ("StartPoint", "(0,0,0)"), ("StartWidth", "0.1"), ("EndWidth", "0.2"), ("StartColor", "(1,0,0,1)"), ("EndColor", "(0,0,1,1)"));
             var line = project.Node("Create Line", ("Object", gun.guid), ("Offset", "(0,1,0)"), ("Distance", "2"), ("StartWidth", "1"), ("EndWidth", "1"));
@@ -110,7 +110,7 @@ namespace Tests
             Assert.Equal("(0.0000, 2.0000, 0.0000)", Out(getSpin, "AngularVelocity"));
             Assert.Equal(crate.guid, Out(ray, "Other"));
             Assert.Equal("(0.0000, 0.0000, 4.5000)", Out(ray, "Point"));
-            Assert.Equal((crate.guid, "(0.0000, 0.0000, 4.5000)"), (Out(rayController, "Object"), Out(rayController, "Point"))); // from 1 behind the start's Vive controller 1 at the origin, through the controllers' spheres
+            Assert.Equal((crate.guid, "(0.0000, 0.0000, 4.5000)"), (Out(rayController, "Object"), Out(rayController, "Point"))); // from 1 before the start's Vive controller 1 at the origin, past the gun's model
             var body = Player.Object<MeshObject>(crate).GetComponent<Rigidbody>();
             Assert.Equal(1f, body.velocity.x, 3);
             Assert.Equal(40f * 0.9f / 60f / 4f, body.velocity.z, 3); // the blast, 1 from the crate in a radius of 10, for one step

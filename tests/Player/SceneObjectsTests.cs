@@ -112,6 +112,7 @@ namespace Tests
 
             var rig = (CameraMaster)CameraUtilities.GetCamera(ProjectType.AugmentedReality);
             Assert.Same(rig, CameraUtilities.GetCamera()); // the camera nodes' rig: the VR rig is off
+            Assert.NotEqual(0, rig.usedCamera.cullingMask & (1 << statue.gameObject.layer));
             Assert.Equal(new Vector3(0, 1.5f, -4), rig.transform.localPosition);
             Assert.True(rig.transform.localEulerAngles == new Vector3(10, 20, 0));
             Assert.Equal((CameraClearFlags.SolidColor, new Color(0, 0, 1, 1)), (rig.usedCamera.clearFlags, rig.usedCamera.backgroundColor));

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Resources.Load/UnloadUnusedAssets, AssetBundle, TextAsset and AsyncOperation (headless).
 // No Resources folder and no Unity asset bundle can be decoded here: Resources.Load gives a blank placeholder of the asked
 // type named after the file, and every AssetBundle holds one placeholder GameObject named "model" ("assets/model.prefab"),
-// the asset the runtime looks for; a bundle that is a zip with a "settings" entry (how the server stand-in bakes a model's settings
+// the asset the runtime looks for: a unit cube's mesh and renderer with a plain material, and no collider; a bundle that is a zip with a "settings" entry (how the server stand-in bakes a model's settings
 // into its bundle) also holds that text as the TextAsset "settings".
 using System;
 using System.Collections.Generic;
@@ -73,7 +73,12 @@ namespace UnityEngine
         {
             if (name == "settings") return settings == null ? null : new TextAsset(settings) { name = name };
             if (!string.Equals(name, ModelPath, StringComparison.OrdinalIgnoreCase) && !string.Equals(name, "model", StringComparison.OrdinalIgnoreCase)) return null;
-            if (model == null) model = new GameObject("model");
+            if (model == null)
+            {
+                model = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                model.name = "model";
+                DestroyImmediate(model.GetComponent<BoxCollider>());
+            }
             return model;
         }
 
