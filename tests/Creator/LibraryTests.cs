@@ -34,6 +34,16 @@ namespace Tests
             CreatorApp.Run(() => Library.assets.Count == count + 1 && Listed(Path.GetFileNameWithoutExtension(file)) != null, file + " was not uploaded");
         }
 
+        // A file of the user's own with this text, written to a new folder and uploaded from the library tab.
+        internal static void Upload(MainManager main, string file, string text)
+        {
+            string disk = Directory.CreateTempSubdirectory("upload-").FullName;
+            File.WriteAllText(Path.Combine(disk, file), text);
+            main.libraryTab.isOn = true;
+            Engine.RunFrames(1);
+            Upload(disk, file);
+        }
+
         // The name field of the selected file's or folder's settings: typed in, then left (the caller waits).
         static void Rename(string name, string newName)
         {
@@ -112,11 +122,7 @@ namespace Tests
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
             CreatorApp.CreateProject("Animations job");
-            string disk = Directory.CreateTempSubdirectory("models-").FullName;
-            File.WriteAllText(Path.Combine(disk, "walker.obj"), "o walker\nv 0 0 0\n");
-            main.libraryTab.isOn = true;
-            Engine.RunFrames(1);
-            Upload(disk, "walker.obj");
+            Upload(main, "walker.obj", "o walker\nv 0 0 0\n");
 
             Listed("walker").OnClickCallback();
             var settings = (ModelSettings)Library.fileSettings.settingsObject;

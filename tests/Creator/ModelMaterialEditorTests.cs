@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -23,11 +22,7 @@ namespace Tests
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
             string id = CreatorApp.CreateProject("Material job").projectID;
-            string disk = Directory.CreateTempSubdirectory("models-").FullName;
-            File.WriteAllText(Path.Combine(disk, "statue.obj"), "o statue\nv 0 0 0\n");
-            main.libraryTab.isOn = true;
-            Engine.RunFrames(1);
-            LibraryTests.Upload(disk, "statue.obj");
+            LibraryTests.Upload(main, "statue.obj", "o statue\nv 0 0 0\n");
             string modelId = OMap.Get<LibraryManager>().assets.Values.Single().id;
 
             main.sceneEditorTab.isOn = true;

@@ -90,11 +90,7 @@ namespace Tests
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
             ProjectManager projects = CreatorApp.CreateProject("Scene editor job");
-            string disk = System.IO.Directory.CreateTempSubdirectory("models-").FullName;
-            System.IO.File.WriteAllText(System.IO.Path.Combine(disk, "statue.obj"), "o statue\nv 0 0 0\n");
-            main.libraryTab.isOn = true;
-            Engine.RunFrames(1);
-            LibraryTests.Upload(disk, "statue.obj");
+            LibraryTests.Upload(main, "statue.obj", "o statue\nv 0 0 0\n");
             main.logicTab.isOn = true;
             main.sceneEditorTab.isOn = true;
             Engine.RunFrames(1);
@@ -252,11 +248,7 @@ namespace Tests
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
             string id = CreatorApp.CreateProject("Point cloud job").projectID;
-            string disk = System.IO.Directory.CreateTempSubdirectory("data-").FullName;
-            System.IO.File.WriteAllText(System.IO.Path.Combine(disk, "cloud.csv"), "x,y,z\n0,0,0\n1,0,0\n0,1,0\n0,0,1\n1,1,1\n");
-            main.libraryTab.isOn = true;
-            Engine.RunFrames(1);
-            LibraryTests.Upload(disk, "cloud.csv");
+            LibraryTests.Upload(main, "cloud.csv", "x,y,z\n0,0,0\n1,0,0\n0,1,0\n0,0,1\n1,1,1\n");
             main.sceneEditorTab.isOn = true;
             Engine.RunFrames(1);
             var cloud = CreatorApp.AddWidget<Widget3DPointCloud>(600, 300);
