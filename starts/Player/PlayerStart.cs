@@ -31,7 +31,8 @@ public static class PlayerStart
         GameObject vrRig = CameraRig<CameraMasterRift>();
         GameObject cameraRig = CameraRig<CameraMaster>();
         // The AR camera draws every layer while its rig is on, none while it is off.
-        (cameraRig.GetComponent<CameraMaster>().onCullingMask.value, cameraRig.GetComponent<CameraMaster>().offCullingMask.value) = (~0, 0);
+        CameraMaster arCamera = cameraRig.GetComponent<CameraMaster>();
+        (arCamera.onCullingMask.value, arCamera.offCullingMask.value) = (~0, 0);
         new GameObject("PostProcessEffectsHandler").AddComponent<PostProcessEffectsHandler>().handledCameras = new[] { vrRig.GetComponent<Camera>(), cameraRig.GetComponent<Camera>() };
         // The VR rig's two Vive controllers (SteamVR devices 1 and 2), an Xbox pad and the barcode scanner.
         for (int i = 1; i <= 2; i++)
