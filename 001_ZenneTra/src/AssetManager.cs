@@ -6,6 +6,7 @@ using System.IO;
 using GalvoVo;
 using System.Text;
 using System.Threading;
+using System.Globalization;
 using BestHTTP;
 using Newtonsoft.Json;
 
@@ -816,7 +817,7 @@ public class AssetManager : MonoBehaviour
         }
         else
         {
-            RaiseOnError(this, new ProjectErrorEventArgs(job.item.projectId, "Attempting to load a file which doesn't exist", ProjectErrorEventArgs.ProjectErrorOrigin.LoadingProjectItemFromMemory));
+            EnqueueEvent(new ProjectErrorEventArgs(job.item.projectId, "Attempting to load a file which doesn't exist", ProjectErrorEventArgs.ProjectErrorOrigin.LoadingProjectItemFromMemory));
         }
     }
 
@@ -1198,13 +1199,17 @@ public class AssetManager : MonoBehaviour
                 if (DoesCacheFileExist(projectId))
                 {
                     jsonData = File.ReadAllText(GetCachePath(projectId));
+                    pdata = JsonConvert.DeserializeObject<ProjectData>(jsonData);
                 }
-
-                pdata = JsonConvert.DeserializeObject<ProjectData>(jsonData);
             }
             catch (IOException ex)
             {
                 Debug.Log("Error trying to load cached object for project: " + projectId + " " + ex.Message.ToString());
+            }
+
+            if (pdata == null)
+            {
+                return null;
             }
 
             this.FixStorageLinksForProject(pdata);
@@ -1396,8 +1401,8 @@ public class AssetManager : MonoBehaviour
 
     public void SearchByLocation(float lat, float lng, float radius)
     {
-        string[] parameters = { lat.ToString().PerformPercentEncoding(), EscapeArgument(lng.ToString()),
-                                                                  EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(this.projectType)), EscapeArgument(GetDeviceID()) };
+        string[] parameters = { lat.ToString(CultureInfo.InvariantCulture).PerformPercentEncoding(), EscapeArgument(lng.ToString(CultureInfo.InvariantCulture)),
+                                                                  EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString(CultureInfo.InvariantCulture)), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(this.projectType)), EscapeArgument(GetDeviceID()) };
         string generatedUrl = string.Format(_serviceSearchByLocationUrl, parameters[0], parameters[1], parameters[2], parameters[3], parameters[4], parameters[5], parameters[6]);
 
         if (_globalSearchRequest != null)
@@ -1411,8 +1416,8 @@ public class AssetManager : MonoBehaviour
 
     public void SearchByKeywords(string keywords, float lat, float lng, float radius)
     {
-        string[] parameters = { EscapeArgument(keywords), EscapeArgument(lat.ToString()), EscapeArgument(lng.ToString()),
-                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString()), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Both)), EscapeArgument(GetDeviceID())
+        string[] parameters = { EscapeArgument(keywords), EscapeArgument(lat.ToString(CultureInfo.InvariantCulture)), EscapeArgument(lng.ToString(CultureInfo.InvariantCulture)),
+                                                                 EscapeArgument(maxSearchResults.ToString()), EscapeArgument(radius.ToString(CultureInfo.InvariantCulture)), EscapeArgument(DeveloperToken), EscapeArgument(GetProjectTypeID(ProjectType.Both)), EscapeArgument(GetDeviceID())
                                                                };
         string generatedUrl = string.Format(_serviceSearchByKeywordUrl, parameters[0], parameters[1], parameters[2], parameters[3], parameters[4], parameters[5], parameters[6], parameters[7]);
 
@@ -1811,6 +1816,11 @@ public class AssetManager : MonoBehaviour
 
         if (response == null)
         {
+            if (request.State != HTTPRequestStates.Aborted && projectBeingDownloaded != null)
+            {
+                EnqueueEvent(new ProjectErrorEventArgs(item.projectId, "Project item download failed: " + request.State, ProjectErrorEventArgs.ProjectErrorOrigin.DownloadProjectItemBinary, request));
+                this.StopProjectDownload();
+            }
             return;
         }
 
@@ -1828,6 +1838,21 @@ public class AssetManager : MonoBehaviour
                 }
                 item.httpReqObject = null;
                 EnqueueEvent(new ProjectErrorEventArgs(item.projectId, "Invalid file name for project item: " + item.itemID, ProjectErrorEventArgs.ProjectErrorOrigin.DownloadProjectItemBinary, request));
+                return;
+            }
+
+            if (response.StatusCode < 200 || response.StatusCode >= 300)
+            {
+                if (request.State < HTTPRequestStates.Finished)
+                {
+                    request.Abort();
+                }
+                item.httpReqObject = null;
+                if (projectBeingDownloaded != null)
+                {
+                    EnqueueEvent(new ProjectErrorEventArgs(item.projectId, response.Message, ProjectErrorEventArgs.ProjectErrorOrigin.DownloadProjectItemBinary, request));
+                    this.StopProjectDownload();
+                }
                 return;
             }
 
@@ -1915,7 +1940,13 @@ public class AssetManager : MonoBehaviour
 
                 if (totalItemsNotDownloadedYet == 0)
                 {
-                    EnqueueEvent(new ProjectDownloadEventArgs(this.LoadCachedDataForProjectInternal(projectBeingDownloaded.id)));
+                    ProjectData finalData = this.LoadCachedDataForProjectInternal(projectBeingDownloaded.id);
+
+                    if (finalData != null)
+                    {
+                        this.FixStorageLinksForProject(finalData);
+                        EnqueueEvent(new ProjectDownloadEventArgs(finalData));
+                    }
 
                     projectBeingDownloaded = null;
                 }
