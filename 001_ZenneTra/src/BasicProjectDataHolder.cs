@@ -39,8 +39,9 @@ public class BasicProjectDataHolder : MonoBehaviour {
         WWW screenshotDownload = new WWW(screenshotUrl);
         yield return screenshotDownload;
 
-        if (string.IsNullOrEmpty(screenshotDownload.error) && screenshotDownload.texture != null) {
-            screenshot.sprite = Sprite.Create(screenshotDownload.texture, new Rect(Vector2.zero, new Vector2(screenshotDownload.texture.width, screenshotDownload.texture.height)), Vector2.one * 0.5f);
+        Texture2D screenshotTexture = string.IsNullOrEmpty(screenshotDownload.error) ? screenshotDownload.texture : null;
+        if (screenshotTexture != null) {
+            screenshot.sprite = Sprite.Create(screenshotTexture, new Rect(Vector2.zero, new Vector2(screenshotTexture.width, screenshotTexture.height)), Vector2.one * 0.5f);
         }
     }
 
