@@ -8,8 +8,8 @@ public static class BoundsManager
    public static Bounds CalculateBounds(GameObject model)
    {
       Renderer[] renderers = model.GetComponentsInChildren<Renderer>(true);
-      Bounds bounds = new Bounds(model.transform.position, Vector3.zero);
-      for (int i = 0; i < renderers.Length; i++)
+      Bounds bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds(model.transform.position, Vector3.zero);
+      for (int i = 1; i < renderers.Length; i++)
       {
          bounds.Encapsulate(renderers[i].bounds);
       }
