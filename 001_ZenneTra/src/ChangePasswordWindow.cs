@@ -58,7 +58,7 @@ public class ChangePasswordWindow : PopupBase
 		string receivedData = requestData.data.Replace ("\"", string.Empty);
 
 		// Empty data means successful operation
-		if (string.IsNullOrEmpty(receivedData))
+		if (string.IsNullOrEmpty(requestData.error) && string.IsNullOrEmpty(receivedData))
 		{
 			OMap.Get<PopupManager> ().ShowAlertDialog (OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (164, "Success", -1), OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (166, "Password changed succesfully", -1), OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (63, "Ok", -1));
 			OMap.Get<PopupManager> ().Hide (LoadingPopup.instance);
@@ -69,7 +69,7 @@ public class ChangePasswordWindow : PopupBase
 		}
 		else //Error occured
 		{
-			OMap.Get<PopupManager> ().ShowAlertDialog (OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (150, "Error", -1), receivedData, OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (63, "Ok", -1));
+			OMap.Get<PopupManager> ().ShowAlertDialog (OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (150, "Error", -1), string.IsNullOrEmpty(receivedData) ? requestData.error : receivedData, OMap.Get<Creator.Localisation.LocalisationDatabase> ().Get (63, "Ok", -1));
 			Debug.Log (requestData.error + requestData.data);
 		}
 	}
