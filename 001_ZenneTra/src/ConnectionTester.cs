@@ -25,12 +25,17 @@ public class ConnectionTester : MonoBehaviour
 
     private void Update()
     {
-        TestConnection();
+        TestConnection(false);
     }
 
     public void TestConnection()
     {
-        ConnectionTesterStatus status = Network.TestConnection(forceTest: true);
+        TestConnection(true);
+    }
+
+    private void TestConnection(bool forceTest)
+    {
+        ConnectionTesterStatus status = Network.TestConnection(forceTest: forceTest);
 
         //if only status has changed test whether internet connection is available
         if (status != _connectionStatus && status != ConnectionTesterStatus.Undetermined)
@@ -52,7 +57,8 @@ public class ConnectionTester : MonoBehaviour
             }
          }
 
+        if (status != _connectionStatus)
+            Debug.Log(status);
         _connectionStatus = status;
-        Debug.Log(status);
     }
 }
