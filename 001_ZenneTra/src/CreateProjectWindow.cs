@@ -108,7 +108,7 @@ public class CreateProjectWindow : PopupBase
 
 		foreach (TemplatesAndType template in _templates)
 		{
-			if (template.projectType.Value == (int)projectType)
+			if (template.projectType == (int)projectType)
 			{
 				CreateProjectItem item = _CreateProjectItem(projectType, template.TemplateName, template.ProjectToTemplateId);
 				if (selectedID == item.templateID)
@@ -184,6 +184,13 @@ public class CreateProjectWindow : PopupBase
 				{
 					Debug.Log("json = " + jsonDownloader.text);
 					Debug.Log("Error in json download: " + jsonDownloader.error);
+					if (templateID != 0)
+					{
+						OMap.Get<PopupManager>().ShowAlertDialog(OMap.Get<LocalisationDatabase>().Get(150, "Error"), OMap.Get<LocalisationDatabase>().Get(180, "Error creating project : \n") + jsonDownloader.error, OMap.Get<LocalisationDatabase>().Get(63, "Ok"), null, null, TextAnchor.UpperCenter);
+						ViewingYourEntitiWindow.forceHide = false;
+						OMap.Get<PopupManager>().Hide(this);
+						yield break;
+					}
 				}
 
 			}
