@@ -411,7 +411,11 @@ public class DataManager : MonoBehaviour
                 InvokeProgressCallbacks(asset.id, 1, null);
                 if (!string.IsNullOrEmpty(assetDownloader.error) == true)
                 {
-
+                    _assetsBeingDownloadedList.Remove(asset);
+                    _NotifyWidgetsOfAssetDownload(asset, null);
+                    if (progressCallback != null)
+                        _assetDownloadProgressCallbacks.Remove(progressCallback);
+                    yield break;
                 }
                 else
                 {
@@ -437,11 +441,14 @@ public class DataManager : MonoBehaviour
 
                 case AssetType.Video:
                     WWW thumbnailDownloader = null;
-                    do {
+                    Texture2D thumbnail = null;
+                    if (!string.IsNullOrEmpty((string) asset.additionalData)) {
                         thumbnailDownloader = new WWW((string) asset.additionalData);
                         yield return thumbnailDownloader;
-                    } while(!string.IsNullOrEmpty(thumbnailDownloader.error));
-                    _videoAssets[asset] = new VideoData(assetDownloader.movie, thumbnailDownloader.texture);
+                        if (string.IsNullOrEmpty(thumbnailDownloader.error))
+                            thumbnail = thumbnailDownloader.texture;
+                    }
+                    _videoAssets[asset] = new VideoData(assetDownloader.movie, thumbnail);
                     downloadedAsset = _videoAssets[asset];
                     break;
 
@@ -484,7 +491,7 @@ public class DataManager : MonoBehaviour
         {
             if (kvp.Value.assetId == assetID && kvp.Value.obj != null)
             {
-                kvp.Key(progress, param);
+                kvp.Key(progress, kvp.Value.param);
             }
         }
     }
