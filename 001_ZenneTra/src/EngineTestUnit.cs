@@ -182,6 +182,7 @@ public class EngineTestUnit : MonoBehaviour
     {
         for (int i = 0; i < projectIds.Length; i++)
         {
+            currentProjectIdIndex = i;
             yield return StartCoroutine(DoOpenDebugProject());
         }
     }
