@@ -32,7 +32,8 @@ public class ExportProjectWindow : PopupBase
 
 		Action<List<FileSystemInfo>> fileSelectedCallback = (fileSystemInfo) =>
 			{
-				_splashScreenFile = (FileInfo)fileSystemInfo[0];
+				if (fileSystemInfo != null && fileSystemInfo.Count > 0)
+					_splashScreenFile = (FileInfo)fileSystemInfo[0];
 			};
 
 		List<AssetType> assetTypes = new List<AssetType>();
