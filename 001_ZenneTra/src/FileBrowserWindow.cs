@@ -282,7 +282,18 @@ public class FileBrowserWindow : PopupBase
         _ClearFileExplorer();
 
         //Get all the files in the folder and add buttons
-        FileInfo[] subFiles = folder.GetFiles();
+        FileInfo[] subFiles = new FileInfo[0];
+
+        try
+        {
+            subFiles = folder.GetFiles();
+        }
+        catch (Exception e)
+        {
+            //Entities we aren't allowed to access, like system folders
+            Debug.LogException(e);
+        }
+
         for (int i = 0; i < subFiles.Length; i++)
         {
             string ext = subFiles[i].Extension.ToLower();
