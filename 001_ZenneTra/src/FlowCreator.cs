@@ -476,6 +476,8 @@ public class FlowCreator : MonoBehaviour
             if (info == null)
             {
                 Debug.LogError("Cancled loading flow - NodeInfo not found for: " + nodeData.variableName);
+                LogicModule.inst.ShowLoading(false);
+                LogicModule.inst.nodeSearch.ShowResultArea(true);
                 isLoading = false;
                 yield break;
             }
