@@ -74,7 +74,7 @@ public class GridGuiRenderer : MonoBehaviour {
             RectTransform _rt = new GameObject().AddComponent<RectTransform>();
             Image img5 = _rt.gameObject.AddComponent<Image>();
             _rt.SetParent(this.transform);
-            Utilities.FixUIChildFromPrefabBugg(_rt4);
+            Utilities.FixUIChildFromPrefabBugg(_rt);
             img5.sprite = shortLine;
             _rt.pivot = Vector2.zero;
             _rt.position = new Vector3((i + 1) * 100 * MainManager.instance.guiCanvas.scaleFactor + corners[0].x - 2, corners[0].y);
@@ -86,9 +86,9 @@ public class GridGuiRenderer : MonoBehaviour {
             RectTransform _rt = new GameObject().AddComponent<RectTransform>();
             Image img5 = _rt.gameObject.AddComponent<Image>();
             _rt.SetParent(this.transform);
-            Utilities.FixUIChildFromPrefabBugg(_rt4);
+            Utilities.FixUIChildFromPrefabBugg(_rt);
             img5.sprite = shortLine;
-            _rt4.Rotate(new Vector3(0, 0, 180));
+            _rt.Rotate(new Vector3(0, 0, 180));
             _rt.pivot = new Vector2(0, 1);
             _rt.position = new Vector3((i + 1) * 100 * MainManager.instance.guiCanvas.scaleFactor + corners[0].x - 2, corners[1].y);
             _rt.sizeDelta = new Vector2(shortLine.texture.width, shortLine.texture.height);
@@ -101,7 +101,7 @@ public class GridGuiRenderer : MonoBehaviour {
             RectTransform _rt = new GameObject().AddComponent<RectTransform>();
             Image img5 = _rt.gameObject.AddComponent<Image>();
             _rt.SetParent(this.transform);
-            Utilities.FixUIChildFromPrefabBugg(_rt4);
+            Utilities.FixUIChildFromPrefabBugg(_rt);
             img5.sprite = shortLine;
             _rt.Rotate(new Vector3(0, 0, 90));
             _rt.pivot = new Vector2(0, 1);
@@ -114,7 +114,7 @@ public class GridGuiRenderer : MonoBehaviour {
             RectTransform _rt = new GameObject().AddComponent<RectTransform>();
             Image img5 = _rt.gameObject.AddComponent<Image>();
             _rt.SetParent(this.transform);
-            Utilities.FixUIChildFromPrefabBugg(_rt4);
+            Utilities.FixUIChildFromPrefabBugg(_rt);
             img5.sprite = shortLine;
             _rt.Rotate(new Vector3(0, 0, -90));
             _rt.pivot = new Vector2(0, 1);
