@@ -27,7 +27,7 @@ public class HistoryRecSetObjectRef : HistoryRecBase
 
     protected void SetWidget(WidgetBase widget)
     {
-        if (_target.info.nodeType == NodeType.Variable)
+        if (_target.info.nodeType == NodeType.Variable && widget != null)
         {
             _target.SetName(widget.widgetName, true);
         }
