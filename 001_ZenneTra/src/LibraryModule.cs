@@ -81,7 +81,7 @@ public class LibraryModule : StateModule
     {
         if (_refreshLibraryCoroutine != null)
         {
-            StopCoroutine(_refreshLibraryCoroutine);
+            MainManager.instance.StopCoroutine(_refreshLibraryCoroutine);
         }
 
         _refreshLibraryCoroutine = _RefreshLibraryInterval();
