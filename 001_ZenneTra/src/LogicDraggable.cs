@@ -381,7 +381,7 @@ public class LogicDraggable : Draggable
                     break;
 
                 case SocketType.Attribute_Number:
-                    s.data = new Socket.NumberData(!string.IsNullOrEmpty(s.info.defaultValue) ? float.Parse(s.info.defaultValue) : 0);
+                    s.data = new Socket.NumberData(!string.IsNullOrEmpty(s.info.defaultValue) ? float.Parse(s.info.defaultValue, System.Globalization.CultureInfo.InvariantCulture) : 0);
                     break;
 
                 case SocketType.Attribute_Object:
