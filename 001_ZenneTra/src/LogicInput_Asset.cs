@@ -87,7 +87,7 @@ public class LogicInput_Asset : LogicInput_Base
         }
         else
             valueSelected = valueBeforeEdit;
-        Submit();
+        FinishUp();
     }
     private void SetInputValue(string value)
     {
