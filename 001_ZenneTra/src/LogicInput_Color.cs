@@ -20,7 +20,8 @@ public class LogicInput_Color : LogicInput_Base
     {
         Socket.ColorData color = (Socket.ColorData)inputSocket.data;
         Color vFrom = color.color;
-        Color vTo = new Color(float.Parse(inputVectorR.text), float.Parse(inputVectorG.text), float.Parse(inputVectorB.text), float.Parse(inputVectorA.text));
+        float r, g, b, a;
+        Color vTo = (float.TryParse(inputVectorR.text, out r) && float.TryParse(inputVectorG.text, out g) && float.TryParse(inputVectorB.text, out b) && float.TryParse(inputVectorA.text, out a)) ? new Color(r, g, b, a) : vFrom;
         if (vFrom != vTo)
         {
             color.color = vTo;
