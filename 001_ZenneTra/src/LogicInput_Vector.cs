@@ -14,7 +14,8 @@ public class LogicInput_Vector : LogicInput_Base
 	{
 		var vectorData = (Socket.VectorData)inputSocket.data;
 		Vector3 oldVector = vectorData.vector;
-		Vector3 newVector = new Vector3(float.Parse(inputVectorX.text), float.Parse(inputVectorY.text), float.Parse(inputVectorZ.text));
+		float x, y, z;
+		Vector3 newVector = new Vector3(float.TryParse(inputVectorX.text, out x) ? x : oldVector.x, float.TryParse(inputVectorY.text, out y) ? y : oldVector.y, float.TryParse(inputVectorZ.text, out z) ? z : oldVector.z);
 		if (oldVector != newVector)
 		{
 			vectorData.vector = newVector;
