@@ -117,7 +117,14 @@ public class LoginWindow : PopupBase
     {
         if (!string.IsNullOrEmpty(error))
         {
-            LoginError parsedMessage = JsonConvert.DeserializeObject<LoginError>(content);
+            LoginError parsedMessage = null;
+            try
+            {
+                parsedMessage = JsonConvert.DeserializeObject<LoginError>(content);
+            }
+            catch (JsonException)
+            {
+            }
 
             if (parsedMessage != null && parsedMessage.error != null && parsedMessage.error.Contains("invalid_grant"))
             {
