@@ -196,7 +196,9 @@ public class MainManager : MonoBehaviour
             
         if(!string.IsNullOrEmpty(req.error))
         {
-            throw new System.Exception("Error getting API url:\n" + req.error);
+            Debug.LogError("Error getting API url:\n" + req.error);
+            StartWorking();
+            yield break;
         }
 
         communicationManager.domainName = req.text;
@@ -208,7 +210,9 @@ public class MainManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(req.error))
         {
-            throw new System.Exception("Error getting MVC url:\n" + req.error);
+            Debug.LogError("Error getting MVC url:\n" + req.error);
+            StartWorking();
+            yield break;
         }
 
         LoginWindow.instance.baseWebsiteDomain = req.text;
@@ -247,7 +251,7 @@ public class MainManager : MonoBehaviour
     {
         PlayerPrefs.SetInt("didEditorCrash", 0);
 
-        if (canExitApplication || (OMap.Get<ProjectManager>().fullProjectData != null && OMap.Get<ProjectManager>().fullProjectData.guid == Guid.Empty))
+        if (canExitApplication || (OMap.Get<ProjectManager>().fullProjectData == null || OMap.Get<ProjectManager>().fullProjectData.guid == Guid.Empty))
         {
             CloseApplication();
         }
