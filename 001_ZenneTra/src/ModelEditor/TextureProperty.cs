@@ -36,6 +36,8 @@ namespace ModelEditor
             propertyLabel.text = _materialProperty.Name;
 
             textureID = data.texture;
+            offset = data.offset;
+            tiling = data.tiling;
             offsetFieldX.text = data.offset.x.ToString();
             offsetFieldY.text = data.offset.y.ToString();
 
