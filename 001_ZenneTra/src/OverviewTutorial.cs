@@ -88,7 +88,9 @@ public class OverviewTutorial : TutorialBase
 				createProjectButton.GetComponent<RectTransform> (), 3);
 		}
 		_waitForProjectToBeSelected = true;
-		while (_waitForProjectToBeSelected) {
+		_waitForProjectToBeLoaded = true;
+		OMap.Get<ProjectManager>().onProjectLoaded += _OnProjectLoaded;
+		while (_waitForProjectToBeSelected && _waitForProjectToBeLoaded) {
 			yield return new WaitForEndOfFrame ();
 		}
 
@@ -96,8 +98,6 @@ public class OverviewTutorial : TutorialBase
 		TutorialManager.instance.RemoveTooltip ("main1");
 
 		// Wait for project to be loaded (it takes about 1 second after opening it)
-		_waitForProjectToBeLoaded = true;
-		OMap.Get<ProjectManager>().onProjectLoaded += _OnProjectLoaded;
 		while (_waitForProjectToBeLoaded)
 			yield return new WaitForEndOfFrame ();
 		OMap.Get<ProjectManager>().onProjectLoaded -= _OnProjectLoaded;

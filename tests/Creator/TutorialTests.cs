@@ -24,7 +24,14 @@ namespace Tests
             File.WriteAllText(Path.Combine(server.DataFolder, "howdoi.json"), "[{\"id\":55,\"title\":\"Your developer token\",\"text\":\"Open your project in the viewer with it.\",\"url\":\"\"}]");
             MainManager main = CreatorApp.Start(server);
             CreatorApp.LogIn();
+            Assert.Empty(CreatorApp.Listed());
+            var welcome = OMap.Get<WelcomeWindow>();
+            welcome.OpenPopup();
+            welcome.StartOverviewTutorial();
             CreatorApp.CreateProject("Tour");
+            CreatorApp.Run(() => TooltipShows("This is the scene editor. Here you can create and manipulate objects that would \nappear in the scene"), "the tutorial did not go on after the new project");
+            TutorialManager.instance.StopTutorial();
+            Engine.RunFrames(10);
             CreatorApp.Save();
             CreatorApp.Open<ViewingYourEntitiWindow>().ShowTokenTutorial();
             var help = OMap.Get<HowDoIUI>();
@@ -32,7 +39,6 @@ namespace Tests
             Assert.Equal("Your developer token", help.titleText.text);
 
             // The welcome window starts the overview tutorial over the project explorer.
-            var welcome = OMap.Get<WelcomeWindow>();
             welcome.OpenPopup();
             welcome.StartOverviewTutorial();
             Assert.True(TutorialManager.instance.isTutorialRunning);
