@@ -124,7 +124,7 @@ public class PluginsListener : MonoBehaviour, IWAVideoHandler, IWA3DTextHandler,
         {
             foreach (var movie in playingMovies.Keys)
             {
-                if (!movie.isPlaying)
+                if (!movie.isPlaying && playingMovies[movie].status != VideoStatus.Paused)
                 {
                     PopMovieFinished(movie);
                     break;

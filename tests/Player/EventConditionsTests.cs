@@ -285,6 +285,7 @@ namespace Tests
             var sound = project.Widget("Widget2DSound", "Music", ("object", "visible", "true"), ("audio", "Auto play", "false"), ("audio", "sound", "s1"), ("audio", "volume", "1"), ("audio", "pitch", "1"));
             var video = project.Widget("Widget2DVideo", "Clip", ("object", "visible", "true"), ("position", "Anchor", "MiddleCenter"), ("position", "x", "0"), ("position", "y", "0"),
                 ("video", "Auto play", "false"), ("video", "transparent", "false"), ("video", "video", "v1"));
+            var still = project.Widget("Widget2DVideo", "Still", ("object", "visible", "true"), ("video", "Auto play", "false"), ("video", "video", "v1"));
             var labels = new[] { "AudioStarted", "AudioEnded", "VideoStarted", "VideoEnded" }.Select((name, i) => Label(project, name, i * 250 - 400)).ToArray();
             var audioStarted = project.Node("Audio Started");
             ShowOn(project, audioStarted, "Object", labels[0]);
@@ -292,7 +293,9 @@ namespace Tests
             ShowOn(project, project.Node("Video Started"), "Object", labels[2]);
             ShowOn(project, project.Node("Video Ended"), "Object", labels[3]);
             Chain(project.Node("On Start"), project.Node("Wait For Seconds", ("Seconds", "0.2")));
-            Then(project.Flow.nodeList.Last(), project.Node("Play Audio", ("Target", sound.guid)), "done");
+            Then(project.Flow.nodeList.Last(), project.Node("Play Video", ("Target", still.guid)), "done");
+            Then(project.Flow.nodeList.Last(), project.Node("Pause Video", ("Target", still.guid)));
+            Then(project.Flow.nodeList.Last(), project.Node("Play Audio", ("Target", sound.guid)));
             Then(project.Flow.nodeList.Last(), project.Node("Play Video", ("Target", video.guid)));
 
             Player.Play(server, project);
