@@ -32,8 +32,11 @@ public class ProjectExplorer : PopupBase
 
     [SerializeField]
     private InputField _createProjectName;
+    [SerializeField]
     private InputField _projectName;
+    [SerializeField]
     private InputField _projectDescription;
+    [SerializeField]
     private InputField _projectGuid;
     private BasicProjectData _currentProjectData;
     private ProjectType _createFormProjectType;
