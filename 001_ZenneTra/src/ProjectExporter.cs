@@ -27,7 +27,31 @@ public class ProjectExporter : ExporterBase
 
     public void Export(HeadsetType headsetType, string savePath, string splashScreenPath, bool isSync)
     {
-        StartCoroutine(_ExportCoroutine(headsetType, savePath, splashScreenPath, isSync));
+        StartCoroutine(_RunExport(_ExportCoroutine(headsetType, savePath, splashScreenPath, isSync)));
+    }
+
+    private IEnumerator _RunExport(IEnumerator export)
+    {
+        while (true)
+        {
+            bool hasNext;
+            try
+            {
+                hasNext = export.MoveNext();
+            }
+            catch (System.Exception e)
+            {
+                hasNext = false;
+                Debug.LogException(e);
+                OMap.Get<PopupManager>().Hide(LoadingPopup.instance);
+                OMap.Get<PopupManager>().ShowAlertDialog(OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(150, "Error", -1), OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(195, "An error occured while exporting, please make sure you are connected to the internet or try again later", -1), OMap.Get<Creator.Localisation.LocalisationDatabase>().Get(63, "Ok", -1), null, null, TextAnchor.UpperCenter);
+            }
+
+            if (!hasNext)
+                yield break;
+
+            yield return export.Current;
+        }
     }
 
     public IEnumerator _ExportCoroutine(HeadsetType headsetType, string savePath, string splashScreenSourcePath, bool isSync)
