@@ -102,7 +102,12 @@ public class ProjectManager : MonoBehaviour
     #region Private Methods
     private IEnumerator _DownloadAndLoadProject(string id, WWW projectDownloader, bool firstTimeProjectIsOpened, Action callback) {
         Debug.Log("Initial project json = " + projectDownloader.text);
-        _projectDetails = JsonConvert.DeserializeObject<Project>(projectDownloader.text);
+        _projectDetails = (string.IsNullOrEmpty(projectDownloader.error) && !string.IsNullOrEmpty(projectDownloader.text)) ? JsonConvert.DeserializeObject<Project>(projectDownloader.text) : null;
+        if (_projectDetails == null) {
+            Debug.LogError("Error in project download: " + projectDownloader.error);
+            PopupManager.instance.ShowAlertDialog(OMap.Get<LocalisationDatabase>().Get(198, "Error Loading Project"), projectDownloader.error ?? string.Empty, OMap.Get<LocalisationDatabase>().Get(63, "Ok"));
+            yield break;
+        }
         Uri uri;
         if (Uri.TryCreate(_projectDetails.ProjectData, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)) {
             Debug.Log("Project JSON url = " + _projectDetails.ProjectData);
@@ -116,6 +121,8 @@ public class ProjectManager : MonoBehaviour
             } else {
                 Debug.Log("Project data json = " + jsonDownloader.text);
                 Debug.Log("Error in json file download: " + jsonDownloader.error);
+                PopupManager.instance.ShowAlertDialog(OMap.Get<LocalisationDatabase>().Get(198, "Error Loading Project"), jsonDownloader.error, OMap.Get<LocalisationDatabase>().Get(63, "Ok"));
+                yield break;
             }
         } else {
             Debug.Log("Old school project data json INSIDE the project json detected! Alarm!");
@@ -131,10 +138,10 @@ public class ProjectManager : MonoBehaviour
                 try {
                     tempFullProjectData = JsonConvert.DeserializeObject<FullProjectData>(_projectDetails.ProjectData);
                 } catch (Exception ex) {
-                    Debug.LogError("Failed to deserialize JSON! Fallback to generic empty JSON...");
+                    Debug.LogError("Failed to deserialize JSON!");
                     Debug.LogException(ex);
 
-                    tempFullProjectData = CreateFullProjectData(id, (ProjectType)_projectDetails.Type);
+                    throw;
                 }
             }
             LoadProject(tempFullProjectData, firstTimeProjectIsOpened);
@@ -383,16 +390,26 @@ public class ProjectManager : MonoBehaviour
 
         LoadingPopup.instance.Label.text = OMap.Get<LocalisationDatabase>().Get(245, "Publishing Project...");
         PopupManager.instance.ShowPopup(LoadingPopup.instance);
-        SaveProject();
-        projectWebController.PublishProject(projectID, password, isPublic, (requestData) => {
-            if (string.IsNullOrEmpty(requestData.error)) {
-                _projectPublishStatus = ProjectPublishedStatus.Published;
-                if (onProjectPublishStatusChanged != null) { onProjectPublishStatusChanged(_projectPublishStatus); }
-            }
-            if (onComplete != null) { onComplete(requestData); }
+        Action publish = null;
+        Action<string> failed = null;
+        publish = () => {
+            onProjectSaveCompletedSuccesfuly -= publish;
+            onProjectCompletedError -= failed;
+            projectWebController.PublishProject(projectID, password, isPublic, (requestData) => {
+                if (string.IsNullOrEmpty(requestData.error)) {
+                    _projectPublishStatus = ProjectPublishedStatus.Published;
+                    if (onProjectPublishStatusChanged != null) { onProjectPublishStatusChanged(_projectPublishStatus); }
+                }
+                if (onComplete != null) { onComplete(requestData); }
 
-            if (onProjectPublished != null) { onProjectPublished(); }
-        });
+                if (onProjectPublished != null) { onProjectPublished(); }
+            });
+        };
+        failed = (error) => publish();
+        onProjectSaveCompletedSuccesfuly += publish;
+        onProjectCompletedError += failed;
+        SaveProject();
+        if (_isSaving == false) { publish(); }
     }
 
     public void UnpublishCurrentProject() {
