@@ -327,7 +327,7 @@ public class ProjectWebController : WebControllerBase
 
     public CommunicationManager.Request PublishProject(string projectId, string password, bool isPublic, Action<WWW> onComplete)
     {
-        var request = new CommunicationManager.Request(_serviceURL + "/" + publishURL + "?id=" + projectId + "&password=" + password + "&isPublic=" + isPublic,
+        var request = new CommunicationManager.Request(_serviceURL + "/" + publishURL + "?id=" + projectId + "&password=" + WWW.EscapeURL(password) + "&isPublic=" + isPublic,
             null,
             (www) =>
             {

@@ -61,6 +61,12 @@ namespace Tests
             Assert.Equal((true, true, "open sesame"), ((bool)record["Published"], (bool)record["IsPasswordProtected"], (string)record["ProjectPassword"]));
             window.Close();
 
+            Publish(false, "a&b+c #1");
+            CreatorApp.Run(() => ((GameObject)CreatorStart.Get(window, "_privateSuccessUI")).activeSelf, "the project was not published with its new password");
+            record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
+            Assert.Equal((true, "a&b+c #1"), ((bool)record["IsPasswordProtected"], (string)record["ProjectPassword"]));
+            window.Close();
+
             OMap.Get<MainMenus>().unpublishButton.onClick.Invoke();
             CreatorApp.Run(() => projects.projectPublishStatus == ProjectManager.ProjectPublishedStatus.Unpublished && !CreatorApp.Shown(LoadingPopup.instance), "the project was not unpublished");
             Assert.False((bool)JObject.Parse(CreatorApp.ServerFile(server, id, "searchitem.json"))["published"]);
