@@ -72,6 +72,9 @@ public class ResolutionEnforcer : MonoBehaviour {
         // Enforce fullscreen when in fullscreen mode
         if (Screen.fullScreen == true) {
             if (_lastFullScreen == false) {
+                _lastWindowedResolution.width = _lastWidth;
+                _lastWindowedResolution.height = _lastHeight;
+
                 Resolution resolution = Screen.resolutions[Screen.resolutions.Length - 1];
                 Screen.SetResolution(resolution.width, resolution.height, Screen.fullScreen);
                 InvokeOnChanged();
