@@ -13,7 +13,7 @@ public class SceneSettings : MonoBehaviour
         get
         {
             RGBColor color = new RGBColor();
-            color.FromStringWithAlpha(OMap.Get<GUISceneSelector>().GetCurrentScene().ambientColor = color.ToStringWithAlpha());
+            color.FromStringWithAlpha(OMap.Get<GUISceneSelector>().GetCurrentScene().ambientColor);
             return color.ToUnityColor();
         }
         set
