@@ -14,6 +14,7 @@ public class SearchEngine
 
     private ItemFoundDelegate _onItemFoundCallback;
     private System.Action _OnSearchCompleted;
+    private Coroutine _searchCoroutine;
 
 	public SearchEngine( ItemFoundDelegate onItemFoundCallback, System.Action OnSearchCompleted )
 	{
@@ -92,8 +93,12 @@ public class SearchEngine
 
     public void Search( string text )
     {
+        if (_searchCoroutine != null)
+        {
+            startCoroutine.StopCoroutine(_searchCoroutine);
+        }
 		foundItems.Clear();
-        startCoroutine.StartCoroutine(_Search(text));
+        _searchCoroutine = startCoroutine.StartCoroutine(_Search(text));
     }
 
 
