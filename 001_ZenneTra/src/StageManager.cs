@@ -555,6 +555,9 @@ public class StageManager : MonoBehaviour {
         }
       }
 
+      if (prefabBlueprint == null)
+        continue;
+
       prefabBlueprint.Load (widgetDataList [i]);
       prefabBlueprint.SaveState ();
     }
