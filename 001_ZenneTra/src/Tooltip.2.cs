@@ -88,6 +88,9 @@ public class Tooltip : MonoBehaviour
         else
         {
             gameObject.SetActive(enabled); 
+
+            if (destroy)
+                Destroy(gameObject);
         }
     }
 
