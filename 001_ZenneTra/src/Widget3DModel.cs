@@ -303,7 +303,7 @@ public void updateColliderOffset(Vector3 pos)
 									} else if (texProp.texture == "none") {
 										materials[matIx].SetTexture(propertyName, null);
 									} else {
-										_UpdateTextureData updateTextureData = new _UpdateTextureData(materials[matIx], propertyName, propertyValue);
+										_UpdateTextureData updateTextureData = new _UpdateTextureData(materials[matIx], propertyName, texProp.texture);
 										
 										object loadedDataAsset = OMap.Get<DataManager>().GetAsset(texProp.texture, gameObject, UpdateTextureOnDownload, null, updateTextureData);
 										
