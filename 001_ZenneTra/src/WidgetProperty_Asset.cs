@@ -68,6 +68,7 @@ public class WidgetProperty_Asset : WidgetProperty_Base {
         _propertyName = propertyName;
         _assetType = new List<AssetType> { assetType };
         _data = new ZenneTra.Serialization.PropertyData(string.Empty, null);
+        OMap.Get<LocalisationDatabase>().onLanguageChanged -= onLanguageChanged;
         OMap.Get<LocalisationDatabase>().onLanguageChanged += onLanguageChanged;
         onLanguageChanged();
     }
@@ -78,6 +79,7 @@ public class WidgetProperty_Asset : WidgetProperty_Base {
         _propertyName = propertyName;
         _assetType = assetTypes;
         _data = new ZenneTra.Serialization.PropertyData(string.Empty, null);
+        OMap.Get<LocalisationDatabase>().onLanguageChanged -= onLanguageChanged;
         OMap.Get<LocalisationDatabase>().onLanguageChanged += onLanguageChanged;
         onLanguageChanged();
     }
@@ -87,7 +89,11 @@ public class WidgetProperty_Asset : WidgetProperty_Base {
         if (!string.IsNullOrEmpty(data.mainData)) {
             string assetID = data.mainData;
             DataAsset asset = OMap.Get<ZenneTra.Library.LibraryManager>().GetAsset(assetID);
-            //no need to check if asset is null, if it was null there would not be a dataParameter
+            //the stored id may have no matching asset in the library
+            if (asset == null) {
+                _nameLabel.text = OMap.Get<LocalisationDatabase>().Get(347, "No asset was selected", -1);
+                return;
+            }
             switch(asset.status) {
                 case DataAsset.StatusType.readyToUse:
                     _nameLabel.text = asset.name;
@@ -102,6 +108,10 @@ public class WidgetProperty_Asset : WidgetProperty_Base {
         } else {
             _nameLabel.text = OMap.Get<LocalisationDatabase>().Get(347, "No asset was selected", -1);
         }
+    }
+
+    void OnDestroy() {
+        OMap.Get<LocalisationDatabase>().onLanguageChanged -= onLanguageChanged;
     }
 
     private void CallOnChangeCallback(DataAsset asset, object obj = null) {
