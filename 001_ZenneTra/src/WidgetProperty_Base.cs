@@ -66,7 +66,7 @@ public class WidgetProperty_Base : MonoBehaviour
 	
 	public WidgetPropertyData Serialize()
 	{
-		return new WidgetPropertyData(propertyName, data, _subItemType);
+		return new WidgetPropertyData(propertyName, data, propertyType);
 	}
 
 	/// <summary>
