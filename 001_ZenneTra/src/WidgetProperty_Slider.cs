@@ -136,6 +136,8 @@ public class WidgetProperty_Slider : WidgetProperty_Base
 		{
 			_externalOnChangeCallback(float.Parse(_data.mainData));
 		}
+
+		_blockUpdate = false;
 	}
 	
 }
