@@ -124,6 +124,11 @@ public class WidgetProperty_Vector3 : WidgetProperty_Base
 	
 	public override void OnValueChange()
 	{
+		if(_blockUpdate)
+		{
+			return;
+		}
+
 		float v1, v2, v3;
 		if(float.TryParse(vector3X.text, out v1) &&
 		   float.TryParse(vector3Y.text, out v2) &&
@@ -153,15 +158,16 @@ public class WidgetProperty_Vector3 : WidgetProperty_Base
 
 	public void OnDeselect()
 	{
-		if(float.Parse(vector3X.text) == 0)
+		float parsed;
+		if(!float.TryParse(vector3X.text, out parsed) || parsed == 0)
 		{
 			vector3X.text = "0";
 		}
-		if(float.Parse(vector3Y.text) == 0)
+		if(!float.TryParse(vector3Y.text, out parsed) || parsed == 0)
 		{
 			vector3Y.text = "0";
 		}
-		if(float.Parse(vector3Z.text) == 0)
+		if(!float.TryParse(vector3Z.text, out parsed) || parsed == 0)
 		{
 			vector3Z.text = "0";
 		}
