@@ -127,7 +127,7 @@ namespace ZenneTra.Creator.NodeLibraryEditor
 
         public void UpdateClassName()
         {
-            if (NodeLibraryUtilities.GetNodeByName(newNodeNameInput.text.Trim()) != null)
+            if (NodeLibraryUtilities.GetNodeByName(classNameInput.text.Trim()) != null && classNameInput.text.Trim() != currentNode.nodeName)
             {
                 OMap.Get<PopupManager>().CreatePopup<PopupAlert>(true).Setup("A node with that name already exists. Try another name.");
                 return;
