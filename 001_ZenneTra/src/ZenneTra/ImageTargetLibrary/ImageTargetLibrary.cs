@@ -369,6 +369,7 @@ namespace ZenneTra.ImageTargetLibrary
 					{
 						break;
 					}
+					yield return new WaitForSeconds(10f);
 				}
 				if (string.IsNullOrEmpty(downloader.error) && downloader.texture != null)
 				{
