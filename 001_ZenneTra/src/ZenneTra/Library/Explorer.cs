@@ -86,7 +86,11 @@ namespace ZenneTra.Library
 			{
 				if (id == _currentFolder.assets[i].id)
 				{
-					return explorerButtonsOnStage[_currentFolder.assets[i]];
+					ExplorerButton button;
+					if (explorerButtonsOnStage.TryGetValue(_currentFolder.assets[i], out button))
+					{
+						return button;
+					}
 				}
 			}
 
@@ -266,13 +270,14 @@ namespace ZenneTra.Library
 			folders = folders.OrderBy(x => x.nameText.text).ToList();
 			files = files.OrderBy(x => x.nameText.text).ToList();
 
+			int firstIndex = _currentFolder.parentFolder != null ? 1 : 0;
 			for (int i = 0; i < files.Count; i++)
 			{
-				files[i].transform.SetSiblingIndex(i);
+				files[i].transform.SetSiblingIndex(i + firstIndex);
 			}
 			for (int i = 0; i < folders.Count; i++)
 			{
-				folders[i].transform.SetSiblingIndex(i);
+				folders[i].transform.SetSiblingIndex(i + firstIndex);
 			}
 
 			// Deselect scroll bar if needed
