@@ -34,6 +34,7 @@ namespace ZenneTra.Library
 			if (settingsObject != null)
 			{
 				Destroy(settingsObject.gameObject);
+				settingsObject = null;
 			}
 			errorText.gameObject.SetActive(false);
 			_currentAsset = null;
