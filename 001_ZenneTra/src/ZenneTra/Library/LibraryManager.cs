@@ -126,7 +126,7 @@ namespace ZenneTra.Library
             string extension;
             extension = fileName.LastIndexOf(".") == -1 ? string.Empty : fileName.Substring(fileName.LastIndexOf("."));
             fileName = fileName.Substring(0, fileName.LastIndexOf(".") == -1 ? fileName.Length : fileName.LastIndexOf("."));
-            fileName = new Regex("[^a-zA-Z0-9 ()]_ -").Replace(fileName, string.Empty);
+            fileName = new Regex("[^a-zA-Z0-9 ()_ -]").Replace(fileName, string.Empty);
             fileName = fileName.Replace(".", string.Empty); // By security reasons, we don't want "." in the middle of the filename
             fileName += extension;
             file.name = fileName;
@@ -135,7 +135,7 @@ namespace ZenneTra.Library
         
         public string ChangeFolderName(LibraryFolder folder, string name)
         {
-            name = new Regex("[^a-zA-Z0-9 ()]_ -").Replace(name, string.Empty);
+            name = new Regex("[^a-zA-Z0-9 ()_ -]").Replace(name, string.Empty);
             name = name.Replace(".", string.Empty); // By security reasons, we don't want "." in the middle of the filename
             folder.name = name;
             return name;
