@@ -60,7 +60,7 @@ namespace ZenneTra.Library
                 }
                 if (newImage.width > maxsize.x && newImage.height > maxsize.y)
                 {
-                    if (newImage.height >= newImage.width)
+                    if (maxsize.y / newImage.height <= maxsize.x / newImage.width)
                     {
                         ratio = maxsize.y / newImage.height;
                     }
