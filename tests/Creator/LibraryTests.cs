@@ -102,6 +102,11 @@ namespace Tests
             Assert.Equal("brand.png", (string)library["Files"].Single()["FileName"]);
             string imageId = (string)library["Files"][0]["FileId"];
             Assert.Equal(new[] { "brand.png" }, Saved(server, id, "items.json")["items"].Select(i => (string)i["itemName"]).Where(n => n != null));
+            File.WriteAllBytes(Path.Combine(disk, "chime.aiff"), TestAssets.Wav());
+            Upload(disk, "chime.aiff");
+            Rename("chime", "bell");
+            CreatorApp.Run(() => kept().Contains("bell."), "the server did not rename chime.aiff");
+            Assert.Equal("bell.aiff", (string)Saved(server, id, "library.json")["Files"].Single(f => ((string)f["FileName"]).StartsWith("bell"))["FileName"]);
 
             // The scene editor: a 2D image shows the uploaded picture.
             main.sceneEditorTab.isOn = true;

@@ -35,7 +35,7 @@ namespace ZenneTra.Library
 		{
 			if (nameInputField.text.Replace(" ", string.Empty) == string.Empty) return;
 
-			string exCut = _file.name.LastIndexOf(".") == -1 ? string.Empty : _file.name.Substring(_file.name.LastIndexOf("."), Mathf.Min(4, _file.name.Length - _file.name.LastIndexOf(".")));
+			string exCut = _file.name.LastIndexOf(".") == -1 ? string.Empty : _file.name.Substring(_file.name.LastIndexOf("."));
 
 			string val = LibraryManager.instance.ChangeFileName(_file, nameInputField.text + exCut);
 			nameInputField.text = exCut == string.Empty ? val : val.Replace(exCut, string.Empty);
