@@ -24,6 +24,7 @@ namespace ZenneTra.Logic
         {
             if(other != null)
             {
+                this.socketInfoId = other.socketInfoId;
                 this.data = other.data;
 
                 this.guid = other.guid;
@@ -65,6 +66,7 @@ namespace ZenneTra.Logic
         {
             if(other != null)
             {
+                this.nodeInfoId = other.nodeInfoId;
                 this.nodeName = other.nodeName;
                 this.variableName = other.variableName;
                 this.nodeGuid = other.nodeGuid;
