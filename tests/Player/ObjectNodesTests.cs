@@ -36,6 +36,7 @@ namespace Tests
             var wheel = Model(project, "Wheel", 3, 0);
             var label = Label(project, "Label");
             var start = project.Node("On Start");
+            var createNothing = project.Node("Create Object", ("Prototype", "no-such-object"), ("Position", "(4,0,0)"));
             var create = project.Node("Create Object", ("Prototype", model.guid), ("Position", "(4,0,0)"), ("Name", "Clone"));
             var rename = project.Node("Rename Object", ("Name", "Twin"));
             var byName = project.Node("Get Object By Name", ("Name", "Twin"));
@@ -50,7 +51,7 @@ namespace Tests
             var ignore = project.Node("Ignore Touch", ("Object", label.guid), ("State", "true"));
             var destroy = project.Node("Destroy Object");
             var detach = project.Node("Detach From Parent", ("Child", wheel.guid));
-            Chain(start, create, rename, byName, getName, hide, visible);
+            Chain(start, createNothing, create, rename, byName, getName, hide, visible);
             Then(visible, show, "n");
             Chain(show, attach, parent, find, type);
             Then(type, ignore, "y");

@@ -17,6 +17,7 @@ namespace GalvoVo.Actions
             base.DoAction(parentCondition);
 
             _tempCreatedObject = null;
+            _targetObject = null;
 
             string objectId = parameters.GetSocketData(OBJECT);
 
@@ -67,6 +68,11 @@ namespace GalvoVo.Actions
                 action.sender = this;
                 action.sourceObject = _tempCreatedObject;
                 action.Delay();
+            }
+            else
+            {
+                parameters.SetSocketData(CREATED, string.Empty, parentCondition);
+                DoNext(parentCondition);
             }
         }
 
