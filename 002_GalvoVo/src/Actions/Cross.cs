@@ -25,7 +25,7 @@ namespace GalvoVo.Actions
             {
                 Vector3 result = Vector3.Cross(vector1.Value, vector2.Value);
                 
-                parameters.SetSocketData(OUTPUT, result.ToString(), null);
+                parameters.SetSocketData(OUTPUT, result.ToString("F4"), null);
             }
 
             DoNext(mainEvent);
