@@ -10,9 +10,9 @@ namespace GalvoVo.Actions
     {
       base.DoAction(parentCondition);
 
-      Vector3 worldPos = PlatformManager.instance.gameObject.transform.InverseTransformDirection(Camera.main.transform.position);
+      Vector3 worldPos = PlatformManager.instance.gameObject.transform.InverseTransformPoint(Camera.main.transform.position);
       Vector3 worldLookAt = PlatformManager.instance.gameObject.transform.InverseTransformDirection(Camera.main.transform.forward);
-      Vector3 resultVector = PlatformManager.instance.gameObject.transform.InverseTransformPoint(worldPos + worldLookAt);
+      Vector3 resultVector = worldPos + worldLookAt;
       parameters.SetSocketData(RESULT, resultVector.ToString());
 
       DoNext(mainEvent);
