@@ -67,6 +67,10 @@ namespace GalvoVo.Actions
             {
 				ActionDelayObject.Create(this, 0, null);
             }
+            else
+            {
+				DoNext(parentCondition);
+            }
 				
         }
 
