@@ -17,6 +17,7 @@ namespace GalvoVo.Actions
       string objectRef = parameters.GetSocketData(OBJECT, parentCondition);
       _targetObjects = LogicUtilities.GetValidObjects(parentCondition, objectRef);
       string animationName = parameters.GetSocketData(ANIMATION);
+      bool delayStarted = false;
 
       if (_targetObjects != null)
       {
@@ -55,8 +56,15 @@ namespace GalvoVo.Actions
 
             LogicUtilities.ClearReferencedObjects(parentCondition);
             delayHelper.Delay();
+            delayStarted = true;
           }
         }
+      }
+
+      if (!delayStarted)
+      {
+        chosenSelector = "+";
+        DoNext(parentCondition);
       }
     }
   }
