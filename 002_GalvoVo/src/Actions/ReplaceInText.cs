@@ -15,7 +15,8 @@ namespace GalvoVo.Actions
 			string source = parameters.GetSocketData(SOURCE);
             string from = parameters.GetSocketData(FROM);
             string to = parameters.GetSocketData(TO);
-            source = source.Replace(from, to);
+            if (!string.IsNullOrEmpty(source) && !string.IsNullOrEmpty(from))
+                source = source.Replace(from, to);
 
             parameters.SetSocketData(SOURCE, source);
 
