@@ -95,6 +95,7 @@ namespace Tests
             var box = ObjectNodesTests.Model(project, "Box", 0, 0);
             var mark = ObjectNodesTests.Model(project, "Mark", 10, 0);
             var wheel = ObjectNodesTests.Model(project, "Wheel", -10, 0);
+            var dial = ObjectNodesTests.Model(project, "Dial", 0, 0);
             var start = project.Node("On Start");
             var move = project.Node("Move And Wait", ("Target", box.guid), ("VectorType", "XYZ"), ("X", "2"), ("Y", "0"), ("Z", "0"), ("Speed", "4"));
             var rotate = project.Node("Rotate And Wait", ("Target", box.guid), ("VectorType", "Vector"), ("Rotation", "(0,90,0)"), ("Speed", "180"));
@@ -119,6 +120,13 @@ namespace Tests
             Chain(project.Node("On Start"), wait);
             Then(wait, stopMove, "done");
             Chain(stopMove, stopTurn);
+            // a third chain: turns a model at the origin back to no rotation, then shrinks it to nothing
+            var unturn = project.Node("Rotate And Wait", ("Target", dial.guid), ("VectorType", "Vector"), ("Rotation", "(0,0,0)"), ("Speed", "180"));
+            var shrink = project.Node("Scale And Wait", ("Object", dial.guid), ("Scale", "(0,0,0)"), ("Speed", "2"));
+            var dialRot = project.Node("Get Rotation", ("Object", dial.guid), ("WorldSpace", "Global"));
+            Chain(project.Node("On Start"), project.Node("Set Rotation", ("Object", dial.guid), ("VectorType", "Vector"), ("WorldSpace", "Local"), ("Rotation", "(0,90,0)")), unturn);
+            Then(unturn, shrink, "+");
+            Then(shrink, dialRot, "+");
 
             Player.Play(server, project);
             Engine.RunFrames(200);
@@ -130,6 +138,8 @@ namespace Tests
             Assert.Equal(new Vector3(2, 2, 2), t.localScale);
             Assert.InRange(Player.Object<MeshObject>(mark).transform.position.x, 4.5f, 5.5f);
             Assert.InRange(Player.Object<MeshObject>(wheel).transform.eulerAngles.y, 40f, 50f);
+            Assert.Equal("(0.0000, 0.0000, 0.0000)", Out(dialRot, "Rotation"));
+            Assert.Equal(Vector3.zero, Player.Object<MeshObject>(dial).transform.localScale);
             Assert.Empty(Engine.Exceptions);
         }
     }
