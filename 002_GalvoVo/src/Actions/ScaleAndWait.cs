@@ -31,15 +31,20 @@ namespace GalvoVo.Actions
 
             if (_targetObjects != null && _destination != null && _speed != 0) {
 				ActionDelayObject.Create(this);
+			} else {
+				chosenSelector = "+";
+				DoNext (parentCondition);
 			}
 		}
 
         public override void BeforeDoNext(BasicCondition parentCondition)
         {
+            bool waiting = false;
             for (int i = 0; i < _targetObjects.Length; i++)
             {
-                if (_targetObjects[i].transform.localPosition != _destination.Value)
+                if (_targetObjects[i].transform.localScale != _destination.Value)
                 {
+                    waiting = true;
                     var pDelayHelper = _targetObjects[i].AddComponent<DelayHelperGlobal>();
 
                     pDelayHelper.sender = this;
@@ -79,6 +84,12 @@ namespace GalvoVo.Actions
                         )
                     );
                 }
+            }
+
+            if (!waiting)
+            {
+                chosenSelector = "+";
+                DoNext(parentCondition);
             }
         }
 	}
