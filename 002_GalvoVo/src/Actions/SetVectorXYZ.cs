@@ -21,7 +21,7 @@ namespace GalvoVo.Actions {
             _destination = new Vector3(x, y, z);
 
             if (_destination.HasValue) {
-                parameters.SetSocketData(SET, _destination.Value.ToString(), null);
+                parameters.SetSocketData(SET, _destination.Value.ToString("F4"), null);
             }
 
             DoNext(mainEvent);
