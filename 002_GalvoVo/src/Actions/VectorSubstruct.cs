@@ -41,7 +41,7 @@ namespace GalvoVo.Actions
 
             Vector3 result = vector1 - vector2;
             
-            parameters.SetSocketData(OUTPUT, result.ToString(), null);
+            parameters.SetSocketData(OUTPUT, result.ToString("F4"), null);
             DoNext(mainEvent);
         }
     }
