@@ -47,6 +47,11 @@ namespace GalvoVo
                     //Assetbundling
                     Console.Log("Creating AssetBundle from read file bytes", this, LogLevel.Scene);
                     AssetBundle bundle = AssetBundle.LoadFromMemory(_fileBytes);
+                    if (bundle == null)
+                    {
+                        Console.LogError("AssetBundle Loading error from " + url, this);
+                        break;
+                    }
                     Console.Log("AssetBundle created successfully. RAM: " + ((GC.GetTotalMemory(false) * 0.000001).ToString("F2")), this, LogLevel.Scene);
 
                     //Loading raw asset from bundle
