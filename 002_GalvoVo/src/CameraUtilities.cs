@@ -12,6 +12,7 @@ namespace GalvoVo
             if (cameras.ContainsKey(type))
             {
                 Object.DestroyImmediate(camera);
+                return;
             }
 
             cameras.Add(type, camera);
