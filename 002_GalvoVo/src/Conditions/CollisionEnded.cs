@@ -17,8 +17,8 @@ namespace GalvoVo.Conditions {
             if (data1 is Collision) {
                 Console.Log("Collision ended Happend by " + sender.name, this);
                 var collision = (Collision)data1;
-                LogicUtilities.AddReferencedObject(this, collision.contacts[0].otherCollider.gameObject.GetComponent<MeshObjectCollider>().parentObject.gameObject);
-                parameters.SetSocketData(OTHER, collision.contacts[0].otherCollider.gameObject.GetComponent<MeshObjectCollider>().parentObject.objectId, this);
+                LogicUtilities.AddReferencedObject(this, collision.collider.gameObject.GetComponent<MeshObjectCollider>().parentObject.gameObject);
+                parameters.SetSocketData(OTHER, collision.collider.gameObject.GetComponent<MeshObjectCollider>().parentObject.objectId, this);
             }
             else {
                 if (data1 is Collider) {
