@@ -136,6 +136,12 @@ namespace GalvoVo
             //this is limited for classes only
             var args = command.Split(' ');
 
+            if (args.Length < 2 || (args[0].ToLower() == "run" && args.Length < 3))
+            {
+                Console.ConsoleLog("Invalid command " + command);
+                return;
+            }
+
             if (args[0].ToLower() =="run" )
             {
                 Type myT = Type.GetType("GalvoVo."+args[1]);
@@ -174,7 +180,16 @@ namespace GalvoVo
                 if (myT != null)
                 {
                     var myObj = OMap.Get(myT);
-                    Console.ConsoleLog(myT.GetField(args[1]).GetValue(myObj).ToString());
+                    var field = myT.GetField(args[1]);
+                    if (field == null)
+                    {
+                        Console.ConsoleLog("Could not find " + args[1] + " field in " + args[0]);
+                    }
+                    else
+                    {
+                        var value = field.GetValue(myObj);
+                        Console.ConsoleLog(value != null ? value.ToString() : "null");
+                    }
 
                 }
                 else
