@@ -201,7 +201,8 @@ public class ControllerObject : MonoBehaviour {
 
 	public RaycastHit[] RayFromController(float distance, Vector3 offset = default(Vector3)) {
 		if(rayOrigin == null) rayOrigin = gameObject;
-		RaycastHit[] hits = Physics.RaycastAll(rayOrigin.transform.position + offset, rayOrigin.transform.forward, distance, LayerMask.NameToLayer("Prototypes"));
+		int layer = LayerMask.NameToLayer("Prototypes");
+		RaycastHit[] hits = Physics.RaycastAll(rayOrigin.transform.position + offset, rayOrigin.transform.forward, distance, layer >= 0 ? 1 << layer : Physics.DefaultRaycastLayers);
 		return hits;
 	}
 
