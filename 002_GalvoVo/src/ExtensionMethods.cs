@@ -16,7 +16,9 @@ namespace GalvoVo
             {
                 if (!Utilities.IsCharAlphaNumeric(self[i]))
                 {
-                    stringBuilder.AppendFormat("%{0:X}", Convert.ToInt32(self[i]));
+                    string symbol = char.IsHighSurrogate(self[i]) && i + 1 < self.Length ? self.Substring(i++, 2) : self[i].ToString();
+                    foreach (byte b in Encoding.UTF8.GetBytes(symbol))
+                        stringBuilder.AppendFormat("%{0:X2}", b);
                 }
                 else
                 {
@@ -68,9 +70,9 @@ namespace GalvoVo
         {
             if (immediate)
             {
-                foreach (Transform child in self)
+                for (int i = self.childCount - 1; i >= 0; i--)
                 {
-                    GameObject.DestroyImmediate(child.gameObject);
+                    GameObject.DestroyImmediate(self.GetChild(i).gameObject);
                 }
             }
             else
