@@ -98,7 +98,13 @@ namespace GalvoVo
             else if (nodeInfo.nodeType == NodeType.Event)
             {
                 string idName = Expressions.ParseClassString(TrimSpaces(nodeInfo.nodeName));
-                BasicCondition e = (BasicCondition)System.Activator.CreateInstance(System.Type.GetType("GalvoVo.Conditions." + idName));
+                var TargetType = System.Type.GetType("GalvoVo.Conditions." + idName);
+                if (TargetType == null)
+                {
+                    Console.LogError("Error : Type nor found - " + "GalvoVo.Conditions." + idName, "[LogicUtilities]");
+                    return;
+                }
+                BasicCondition e = (BasicCondition)System.Activator.CreateInstance(TargetType);
                 e.parameters = nodeToLoad;
                 e.myName = nodeInfo.nodeName;
                 Console.Log("Successfuly added logic of node: " + e.ToString(), "[LogicUtilities]", LogLevel.Engine);
@@ -159,9 +165,9 @@ namespace GalvoVo
         public static void AddReferencedObject(BasicCondition parentCondition, UnityEngine.GameObject obj)
         {
             string key = obj.GetComponent<BasicObject>().objectId;
-            for (int i = 0; i < parentCondition.referencedObjects.Count; i++)
+            for (int i = parentCondition.referencedObjects.Count - 1; i >= 0; i--)
             {
-                if (parentCondition.referencedObjects[i].GetComponent<BasicObject>().objectId == key)
+                if (parentCondition.referencedObjects[i] != null && parentCondition.referencedObjects[i].GetComponent<BasicObject>().objectId == key)
                 {
                     parentCondition.referencedObjects.RemoveAt(i);
                 }
