@@ -31,6 +31,7 @@ namespace GalvoVo
                     mp.Type = prop.Type;
                     mp.MinValue = prop.MinValue;
                     mp.MaxValue = prop.MaxValue;
+                    mp.Value = prop.Value;
                     mp.properties = new List<ShaderProperty>();
                     foreach (ShaderProperty sp in prop.properties)
                     {
