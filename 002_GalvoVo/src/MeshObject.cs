@@ -787,7 +787,7 @@ namespace GalvoVo
             _isLoadingAsset = true;
             if (PlatformManager.projectData[asset] == null)
             {
-                Console.LogError("Could not find texture item " + asset + " in the project data files for object " + this.gameObject.name + "." + this.gameObject.transform.parent.gameObject.name, this);
+                Console.LogError("Could not find texture item " + asset + " in the project data files for object " + this.gameObject.name + "." + (this.gameObject.transform.parent != null ? this.gameObject.transform.parent.gameObject.name : string.Empty), this);
                 _isLoadingAsset = false;
                 yield break;
             }
