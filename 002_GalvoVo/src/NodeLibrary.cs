@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace GalvoVo
@@ -31,7 +32,7 @@ namespace GalvoVo
 
         private IEnumerator DoLoadFiles(float libraryVersion)
         {
-            string path = Expressions.MakeLocalLinkFile(Application.streamingAssetsPath + "/Libraries/" + libraryVersion + "/NodeLibrary.nib");
+            string path = Expressions.MakeLocalLinkFile(Application.streamingAssetsPath + "/Libraries/" + libraryVersion.ToString(CultureInfo.InvariantCulture) + "/NodeLibrary.nib");
             WWW www = new WWW(path);
             yield return www;
 
