@@ -22,6 +22,7 @@ namespace GalvoVo
         public static IWABarcodeScannerHandler barcodeScannerHandler;
         private GameObject _uiCanvas;
         private GameObject _prototypeContainer;
+        private Coroutine _openProjectRoutine;
         public LogLevel debugMode;
         public static string breakPoint = string.Empty;
         public ProjectInfo targetProject;
@@ -100,7 +101,8 @@ namespace GalvoVo
         public void ClearPlatformProject(bool traced = true)
         {
             LogicUtilities.RunConditionsOfType<Conditions.OnFinished>(null);
-            StopCoroutine("DoOpenProject");
+            if (_openProjectRoutine != null)
+                StopCoroutine(_openProjectRoutine);
             ClearPlatformScene();
             projectType = ProjectType.Native;
             targetProject = null;
@@ -171,10 +173,10 @@ namespace GalvoVo
 
             // in a case of Opening multiple projects 
 
-            basicObjects.Clear();
-            prototypeObjects.Clear();
             if (projectData != null)
                 return;
+            basicObjects.Clear();
+            prototypeObjects.Clear();
             Console.Log("Preparing project data...", this, LogLevel.Engine);
             ClearPlatformProject(false);
 
@@ -190,7 +192,7 @@ namespace GalvoVo
             }
 
             activityStatus = EngineActivityStatus.Loading;
-            StartCoroutine(DoOpenProject(json));
+            _openProjectRoutine = StartCoroutine(DoOpenProject(json));
         }
         private IEnumerator DoOpenProject(string json)
         {
@@ -358,7 +360,7 @@ namespace GalvoVo
         {
             yield return 0;
             GameObject[] sceneObjects = SceneUtilities.GetAllObjects();
-            StartCoroutine(CheckLoadingProgress());
+            Coroutine progressRoutine = StartCoroutine(CheckLoadingProgress());
             for (int i = 0; i < sceneObjects.Length; ++i)
             {
                 if (sceneObjects[i].GetComponent<BasicObject>() == null)
@@ -376,7 +378,7 @@ namespace GalvoVo
             if (OnEntitiFinishedLoading != null)
                 OnEntitiFinishedLoading();
 
-            StopCoroutine(CheckLoadingProgress());
+            StopCoroutine(progressRoutine);
             LogicUtilities.RunConditionsOfType<Conditions.BeforeStart>(null);
             CameraUtilities.SetCamera(projectType);
             Console.Log("Finished Loading", this, LogLevel.Engine);
