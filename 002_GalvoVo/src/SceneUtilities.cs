@@ -407,18 +407,18 @@ namespace GalvoVo
                         rectTransform.anchorMin = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchorMax = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchoredPosition3D = Vector3.zero;
-                        rectTransform.anchoredPosition = new Vector2(float.Parse(GetWidgetCategoryPropertyData("x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("y", currentCategory)));
+                        rectTransform.anchoredPosition = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("y", currentCategory)));
 
                         break;
                     case "rotation":
 
-                        rectTransform.localEulerAngles = new Vector3(0, 0, float.Parse(GetWidgetCategoryPropertyData("rotation", currentCategory)));
+                        rectTransform.localEulerAngles = new Vector3(0, 0, Expressions.StringToFloat(GetWidgetCategoryPropertyData("rotation", currentCategory)));
 
                         break;
                     case "scale":
 
                         rectTransform.localScale = Vector3.one;
-                        rectTransform.sizeDelta = new Vector2(float.Parse(GetWidgetCategoryPropertyData("scale x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("scale y", currentCategory)));
+                        rectTransform.sizeDelta = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale y", currentCategory)));
 
                         break;
                     case "image":
@@ -537,18 +537,18 @@ namespace GalvoVo
                         rectTransform.anchorMin = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchorMax = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchoredPosition3D = Vector3.zero;
-                        rectTransform.anchoredPosition = new Vector2(float.Parse(GetWidgetCategoryPropertyData("x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("y", currentCategory)));
+                        rectTransform.anchoredPosition = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("y", currentCategory)));
 
                         break;
                     case "rotation":
 
-                        rectTransform.localEulerAngles = new Vector3(0, 0, float.Parse(GetWidgetCategoryPropertyData("rotation", currentCategory)));
+                        rectTransform.localEulerAngles = new Vector3(0, 0, Expressions.StringToFloat(GetWidgetCategoryPropertyData("rotation", currentCategory)));
 
                         break;
                     case "scale":
 
                         rectTransform.localScale = Vector3.one;
-                        rectTransform.sizeDelta = new Vector2(float.Parse(GetWidgetCategoryPropertyData("scale x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("scale y", currentCategory)));
+                        rectTransform.sizeDelta = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale y", currentCategory)));
 
                         break;
                     case "video":
@@ -640,18 +640,18 @@ namespace GalvoVo
                         rectTransform.anchorMin = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchorMax = Expressions.AnchorToNumbers(GetWidgetCategoryPropertyData("Anchor", currentCategory));
                         rectTransform.anchoredPosition3D = Vector3.zero;
-                        rectTransform.anchoredPosition = new Vector2(float.Parse(GetWidgetCategoryPropertyData("x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("y", currentCategory)));
+                        rectTransform.anchoredPosition = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("y", currentCategory)));
 
                         break;
                     case "rotation":
 
-                        rectTransform.localEulerAngles = new Vector3(0, 0, float.Parse(GetWidgetCategoryPropertyData("rotation", currentCategory)));
+                        rectTransform.localEulerAngles = new Vector3(0, 0, Expressions.StringToFloat(GetWidgetCategoryPropertyData("rotation", currentCategory)));
 
                         break;
                     case "scale":
 
                         rectTransform.localScale = Vector3.one;
-                        rectTransform.sizeDelta = new Vector2(float.Parse(GetWidgetCategoryPropertyData("scale x", currentCategory)), float.Parse(GetWidgetCategoryPropertyData("scale y", currentCategory)));
+                        rectTransform.sizeDelta = new Vector2(Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale x", currentCategory)), Expressions.StringToFloat(GetWidgetCategoryPropertyData("scale y", currentCategory)));
 
                         break;
                     case "text":
