@@ -130,7 +130,7 @@ namespace GalvoVo{
         {
             if (sound != null && sound.clip != null)
             {
-                if (sound.isPlaying)
+                if (sound.isPlaying || isPaused)
                 {
                     isPaused = false;
                     sound.Stop();
