@@ -31,6 +31,8 @@ namespace GalvoVo.Actions {
                 && _sourceObject != null
                 && _speed != 0) {
                 ActionDelayObject.Create(this, 0f, null);
+            } else {
+                DoNext(parentCondition);
             }
         }
 
