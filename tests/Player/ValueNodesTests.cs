@@ -142,10 +142,10 @@ namespace Tests
             }
             finally { CultureInfo.CurrentCulture = culture; }
 
-            Assert.Equal(new[] { "(1.0, 2.0, 3.0)", "(1.0000, 2.0000, 3.0000)", "(1.5000, 2.0000, 1.7500)", "(0.5, 2.0, 1.8)", "(0.0, 0.0, 1.0)", "32", "4", "5", "(0.0, 0.0, 1.0)" },
+            Assert.Equal(new[] { "(1.0000, 2.0000, 3.0000)", "(1.0000, 2.0000, 3.0000)", "(1.5000, 2.0000, 1.7500)", "(0.5000, 2.0000, 1.7500)", "(0.0000, 0.0000, 1.0000)", "32", "4", "5", "(0.0000, 0.0000, 1.0000)" },
                 new[] { Data(xyz, "Set"), Data(set, "To"), Data(add, "Result"), Data(sub, "Result"), Data(cross, "Result"), Data(dot, "Result"), Data(distance, "Distance"),
                     Data(magnitude, "Magnitude"), Data(normalize, "NormalizedVector") });
-            Assert.Equal("(0.5, 2.0, 1.8)", Text(label));
+            Assert.Equal("(0.5000, 2.0000, 1.7500)", Text(label));
             Assert.Empty(Engine.Exceptions);
         }
 

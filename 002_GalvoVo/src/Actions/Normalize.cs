@@ -20,7 +20,7 @@ namespace GalvoVo.Actions
             if (vector1.HasValue)
             {
                 Vector3 result = Vector3.Normalize(vector1.Value);
-                parameters.SetSocketData(OUTPUT, result.ToString(), null);
+                parameters.SetSocketData(OUTPUT, result.ToString("F4"), null);
             }
 
             DoNext(mainEvent);
