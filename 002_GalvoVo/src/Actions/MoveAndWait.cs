@@ -57,6 +57,9 @@ namespace GalvoVo.Actions
 
 			if (_targetObjects != null && _destination != null && _speed != 0) {
 				ActionDelayObject.Create(this);
+			} else {
+				chosenSelector = "+";
+				DoNext (parentCondition);
 			}
 		}
 
