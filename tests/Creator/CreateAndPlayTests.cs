@@ -9,7 +9,7 @@ using static Tests.LogicEditorJobTests;
 
 namespace Tests
 {
-    // Issue 9's whole path: a scene and its flow built in the Creator from its start, saved, published, and played by the player:
+    // The whole path: a scene and its flow built in the Creator from its start, saved, published, and played by the player:
     // On Start -> Add (2 + 3.5) -> a custom node (Number To Text inside) -> Set Text on the scene's 2D text, which the player then shows as "5.5".
     [Collection("server")]
     public class CreateAndPlayTests

@@ -7,7 +7,7 @@ using ZenneTra;
 
 namespace Tests
 {
-    // C6: a VR project exported for the HTC Vive: the export window, the folder chosen in the file browser, and the player build folder
+    // A VR project exported for the HTC Vive: the export window, the folder chosen in the file browser, and the player build folder
     // that ProjectExporter makes (renamed executable and data folder, node library, runtime, project info, sync file, cached items).
     [Collection("server")]
     public class ExportTests

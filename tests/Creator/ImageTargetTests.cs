@@ -8,7 +8,7 @@ using ZenneTra.ImageTargetLibrary;
 
 namespace Tests
 {
-    // C11 from the Creator's start, in an AR project: the image target library (from the menu) lists the user's targets; two pictures
+    // From the Creator's start, in an AR project: the image target library (from the menu) lists the user's targets; two pictures
     // are uploaded as targets, assigned to the project, one deleted after confirming, the other unassigned, assigned again and previewed
     // on the stage's floor; the project is saved with its target on the server.
     [Collection("server")]

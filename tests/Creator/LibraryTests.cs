@@ -10,7 +10,7 @@ using ZenneTra.Library;
 
 namespace Tests
 {
-    // C10 from the Creator's start: in the library, files from the user's disk are uploaded through the file browser, a folder is
+    // From the Creator's start: in the library, files from the user's disk are uploaded through the file browser, a folder is
     // made and renamed, a file renamed and another deleted; the uploaded picture is shown by a 2D image widget and the project saved.
     [Collection("server")]
     public class LibraryTests

@@ -7,7 +7,7 @@ using ZenneTra.Logic;
 
 namespace Tests
 {
-    // C12 from the Creator's start: a flow built in the logic editor with the mouse and keys (nodes found in the node search window and
+    // From the Creator's start: a flow built in the logic editor with the mouse and keys (nodes found in the node search window and
     // dragged onto the workspace, sockets connected, a value typed, a custom node made, entered and left, copy/paste, undo/redo, a node's
     // tooltip) is saved; values chosen from the inputs' lists and a ticked flag are saved, and a custom node's prototype is deleted.
     [Collection("server")]

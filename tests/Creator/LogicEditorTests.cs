@@ -6,7 +6,7 @@ using static Tests.LogicEditorJobTests;
 
 namespace Tests
 {
-    // C12's rules under the job's path (LogicEditorJobTests), from the Creator's start: a connection is refused between sockets that
+    // The logic editor's rules under the job's path (LogicEditorJobTests), from the Creator's start: a connection is refused between sockets that
     // do not match, and an undone colour change puts back each of the colour variable's components.
     [Collection("server")]
     public class LogicEditorTests

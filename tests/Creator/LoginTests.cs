@@ -4,7 +4,7 @@ using ZenneTra;
 
 namespace Tests
 {
-    // C2: log in (and a refused password), log off, change the password, About.
+    // Log in (and a refused password), log off, change the password, About.
     [Collection("server")]
     public class LoginTests
     {

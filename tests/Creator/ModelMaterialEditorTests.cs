@@ -7,7 +7,7 @@ using ModelEditor;
 
 namespace Tests
 {
-    // C9 from the Creator's start: a model uploaded to the library is shown by a 3D model widget; its Select Materials button opens the
+    // From the Creator's start: a model uploaded to the library is shown by a 3D model widget; its Select Materials button opens the
     // model editor, where the model's material gets a new colour (through the colour picker) and smoothness; saved, the widget's
     // ModelMaterials JSON holds them and its model shows the colour.
     [Collection("server")]

@@ -9,7 +9,7 @@ using ZenneTra.Logic;
 
 namespace Tests
 {
-    // T1: the node library editor, from its start, loads the shipped library, edits a node, refuses to save a broken node, and saves;
+    // The node library editor, from its start, loads the shipped library, edits a node, refuses to save a broken node, and saves;
     // the saved library loads again in the tool and in the player.
     public class NodeLibraryEditorTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C15: CheckEncryptor's self-test in the running editor: PackageEncryptor encrypts the "code;guid;date" string to an escaped
+    // CheckEncryptor's self-test in the running editor: PackageEncryptor encrypts the "code;guid;date" string to an escaped
     // Base64 text, decrypts it back, and splits it into its three parts (with the placeholder key and salt as shipped).
     [Collection("server")]
     public class PackageEncryptorTests

@@ -8,7 +8,7 @@ using ZenneTra;
 
 namespace Tests
 {
-    // C3: the project explorer lists the user's projects (AR/VR filter), creates one from a template, opens it (the editor switches to
+    // The project explorer lists the user's projects (AR/VR filter), creates one from a template, opens it (the editor switches to
     // the scene editor, and the tabs switch modules), copies it to the user and to another account, and deletes it.
     [Collection("server")]
     public class ProjectExplorerTests

@@ -9,7 +9,7 @@ using ZenneTra;
 
 namespace Tests
 {
-    // C5: publishing from the publish window (public, or private with a password of 4 or more letters), the publish status that the
+    // Publishing from the publish window (public, or private with a password of 4 or more letters), the publish status that the
     // editor polls, unpublishing; the project published here is the one that the player downloads and plays.
     [Collection("server")]
     public class PublishTests

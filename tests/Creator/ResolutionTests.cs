@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C14: the editor keeps its window at 920 x 680 or larger and toggles the high-resolution canvas scaler with Ctrl+Alt+Shift+F;
+    // The editor keeps its window at 920 x 680 or larger and toggles the high-resolution canvas scaler with Ctrl+Alt+Shift+F;
     // the camera widget's post-process effects reach the player's camera through PostProcessEffectsHandler.
     [Collection("server")]
     public class ResolutionTests

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C4: the Save button sends the project (and its viewer JSON) to the server, every save is kept as a backup, an older backup is
+    // The Save button sends the project (and its viewer JSON) to the server, every save is kept as a backup, an older backup is
     // restored from the settings window, and closing the editor asks to save first.
     [Collection("server")]
     public class SaveProjectTests

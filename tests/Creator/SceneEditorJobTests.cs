@@ -10,7 +10,7 @@ using ZenneTra.Creator;
 
 namespace Tests
 {
-    // C8 from the Creator's start: in a new scene, a widget of each type is dragged from the toolset onto the stage and one of its
+    // From the Creator's start: in a new scene, a widget of each type is dragged from the toolset onto the stage and one of its
     // properties changed in the property panel; a widget is selected and dragged, undone and redone, copied, pasted and deleted; a 2D
     // image is resized by its gizmo's corner, a 3D model showing a model from the library clicked and moved, turned and scaled by its gizmo's handles; the camera orbits,
     // zooms and moves; the template's scene is removed; the saved project is published and the player builds the widgets with the
@@ -240,7 +240,7 @@ namespace Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // C8, the point cloud: a CSV of the user's own, uploaded to the library and chosen as the widget's data set, is shown as its
+        // The point cloud: a CSV of the user's own, uploaded to the library and chosen as the widget's data set, is shown as its
         // points; they are there again after a scene switch, and the widget is saved with its data set.
         [Fact]
         public void PointCloudShowsItsDataSet()

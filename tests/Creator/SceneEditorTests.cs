@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C8's rule under the job's copy and paste (SceneEditorJobTests), from the Creator's start: the pasted widget, loaded from what the
+    // The scene editor's rule under the job's copy and paste (SceneEditorJobTests), from the Creator's start: the pasted widget, loaded from what the
     // copied one saves, has each of its properties, its position taken from its anchor.
     [Collection("server")]
     public class SceneEditorTests

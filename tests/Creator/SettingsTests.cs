@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C7: the settings window: the project's name, description, category, keywords and banner (chosen from disk, shown again when the
+    // The settings window: the project's name, description, category, keywords and banner (chosen from disk, shown again when the
     // project is reopened, taken off by its delete) saved to the server (a one-letter name and a picture of 2.5 MB refused), the scene's ambient colour from the
     // colour picker, and the editor's region settings.
     [Collection("server")]

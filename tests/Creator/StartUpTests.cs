@@ -6,7 +6,7 @@ using ZenneTra.Creator;
 
 namespace Tests
 {
-    // C1: started with no region chosen, the Creator offers the regions of its settings; the chosen one's server gives the metadata,
+    // Started with no region chosen, the Creator offers the regions of its settings; the chosen one's server gives the metadata,
     // its language is the editor's and the log-in window opens.
     [Collection("server")]
     public class StartUpTests

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // C13: the welcome window's overview tutorial, the "viewing your project" window and its How Do I tutorial, a tool tip, the search bar.
+    // The welcome window's overview tutorial, the "viewing your project" window and its How Do I tutorial, a tool tip, the search bar.
     [Collection("server")]
     public class TutorialTests
     {

@@ -6,7 +6,7 @@ using Console = GalvoVo.Console;
 
 namespace Tests
 {
-    // P6: GalvoVo.Console in a played project: the log level filter, the bounded buffer, and commands run by name.
+    // GalvoVo.Console in a played project: the log level filter, the bounded buffer, and commands run by name.
     [Collection("server")]
     public class ConsoleTests
     {

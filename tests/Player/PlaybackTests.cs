@@ -7,7 +7,7 @@ using static Tests.ProjectBuilder;
 
 namespace Tests
 {
-    // P4 pause/resume, scene switching, clearing for another project; P5 breakpoints. Played from the player's start.
+    // Pause/resume, scene switching, clearing for another project; breakpoints. Played from the player's start.
     [Collection("server")]
     public class PlaybackTests
     {
@@ -131,7 +131,7 @@ namespace Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        // P5: an action's breakPoint (ticked on PlatformManager.actions, as in the inspector) stops its chain after the node;
+        // An action's breakPoint (ticked on PlatformManager.actions, as in the inspector) stops its chain after the node;
         // Space, or ContinueAfterBreakpoint, goes on to the next stop.
         [Fact]
         public void BreakpointsStopTheChainAndResumeStepByStep()

@@ -12,7 +12,7 @@ using static Tests.ProjectBuilder;
 
 namespace Tests
 {
-    // P2: the scene objects that each widget type builds, played from the player's start.
+    // The scene objects that each widget type builds, played from the player's start.
     [Collection("server")]
     public class SceneObjectsTests
     {
