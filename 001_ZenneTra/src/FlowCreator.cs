@@ -459,8 +459,8 @@ public class FlowCreator : MonoBehaviour
         float timePerFrameMax = 0.08f;
         float timeLoadStart = timeST;
         #region Nodes loading
-        int ien = flowData.nodeList.Count;
-		for (int i = 0; i < ien; ++i)
+        int nodeCount = flowData.nodeList.Count;
+		for (int i = 0; i < nodeCount; ++i)
 		{
 			NodeData nodeData = flowData.nodeList[i];
 
@@ -686,8 +686,7 @@ public class FlowCreator : MonoBehaviour
         #region Out nodes
 
         // Sockets are created hookup them together
-		int ieu = flowData.nodeList.Count;
-        for (int i = 0; i < ieu; ++i)
+        for (int i = 0; i < nodeCount; ++i)
         {
             NodeData nodeData = flowData.nodeList[i];
 
