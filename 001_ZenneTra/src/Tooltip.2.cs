@@ -113,9 +113,9 @@ public class Tooltip : MonoBehaviour
         Resize();
     }
 
-    void OnApplicationFocus(bool isPaused)
+    void OnApplicationFocus(bool hasFocus)
     {
-        if (isPaused)
+        if (hasFocus)
         {
             Hide(!LogicModule.inst.gameObject.activeInHierarchy);
         }
