@@ -291,7 +291,7 @@ public class DataManager : MonoBehaviour
         return null;
     }
 
-    public int isAssetOutdated(DataAsset ass)
+    public int isAssetUpToDate(DataAsset ass)
     {
         foreach (KeyValuePair<DataAsset, ModelData> asset in _meshAssets)
         {
