@@ -33,7 +33,7 @@ namespace Tests
             OMap.Get<ResolutionEnforcer>().OnChanged += () => changes++;
             Screen.SetResolution(800, 600, false);
             Engine.RunFrames(2);
-            Assert.Equal((920, 680), (Screen.width, Screen.height));
+            Assert.Equal((ResolutionEnforcer.MINIMUM_WIDTH, ResolutionEnforcer.MINIMUM_HEIGHT), (Screen.width, Screen.height));
             Assert.True(changes > 0);
             Screen.SetResolution(screen.width, screen.height, false);
 
