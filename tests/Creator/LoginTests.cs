@@ -34,22 +34,14 @@ namespace Tests
             Assert.True(CreatorApp.Shown(OMap.Get<AboutWindow>()));
             OMap.Get<AboutWindow>().Close();
 
-            // A wrong current password is refused by the server; then the password is changed and changed back.
+            // A stale session and a wrong current password are refused by the server; then the password is changed and changed back.
             var window = OMap.Get<ChangePasswordWindow>();
             OMap.Get<MainMenus>().OpenChangePasswordWindow();
             string access = main.communicationManager.token.access_token;
-            main.communicationManager.token.access_token = "stale";
-            ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_currentPasswordField")).text = ServerFixture.Password;
-            ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_newPasswordField")).text = "newsecret";
-            ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_confirmPasswordField")).text = "newsecret";
-            window.OnChangePasswordButtonClick();
-            CreatorApp.Run(() => CreatorApp.Alert() != null, "no answer to the password change");
-            Assert.Equal("401 Unauthorized", CreatorApp.Alert());
-            CreatorApp.CloseAlert();
-            main.communicationManager.token.access_token = access;
-            foreach (var (current, next, message) in new[] { ("bad", "newsecret", "Incorrect password."), (ServerFixture.Password, "newsecret", "Password changed succesfully"),
-                ("newsecret", ServerFixture.Password, "Password changed succesfully") })
+            foreach (var (token, current, next, message) in new[] { ("stale", ServerFixture.Password, "newsecret", "401 Unauthorized"), (access, "bad", "newsecret", "Incorrect password."),
+                (access, ServerFixture.Password, "newsecret", "Password changed succesfully"), (access, "newsecret", ServerFixture.Password, "Password changed succesfully") })
             {
+                main.communicationManager.token.access_token = token;
                 ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_currentPasswordField")).text = current;
                 ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_newPasswordField")).text = next;
                 ((UnityEngine.UI.InputField)CreatorStart.Get(window, "_confirmPasswordField")).text = next;

@@ -54,18 +54,15 @@ namespace Tests
             CreatorApp.Run(() => projects.projectPublishStatus == ProjectManager.ProjectPublishedStatus.RepublishRequired, "no republish asked");
             Assert.True(OMap.Get<MainMenus>().publishButton.gameObject.activeSelf && OMap.Get<MainMenus>().unpublishButton.gameObject.activeSelf);
 
-            Publish(false, "open sesame");
-            CreatorApp.Run(() => ((GameObject)CreatorStart.Get(window, "_privateSuccessUI")).activeSelf, "the project was not published with its password");
-            Assert.Equal("open sesame", ((Text)CreatorStart.Get(window, "_passwordLabel")).text);
-            var record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
-            Assert.Equal((true, true, "open sesame"), ((bool)record["Published"], (bool)record["IsPasswordProtected"], (string)record["ProjectPassword"]));
-            window.Close();
-
-            Publish(false, "a&b+c #1");
-            CreatorApp.Run(() => ((GameObject)CreatorStart.Get(window, "_privateSuccessUI")).activeSelf, "the project was not published with its new password");
-            record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
-            Assert.Equal((true, "a&b+c #1"), ((bool)record["IsPasswordProtected"], (string)record["ProjectPassword"]));
-            window.Close();
+            foreach (string password in new[] { "open sesame", "a&b+c #1" })
+            {
+                Publish(false, password);
+                CreatorApp.Run(() => ((GameObject)CreatorStart.Get(window, "_privateSuccessUI")).activeSelf, "the project was not published with its password");
+                Assert.Equal(password, ((Text)CreatorStart.Get(window, "_passwordLabel")).text);
+                var record = JObject.Parse(CreatorApp.ServerFile(server, id, "project.json"));
+                Assert.Equal((true, true, password), ((bool)record["Published"], (bool)record["IsPasswordProtected"], (string)record["ProjectPassword"]));
+                window.Close();
+            }
 
             OMap.Get<MainMenus>().unpublishButton.onClick.Invoke();
             CreatorApp.Run(() => projects.projectPublishStatus == ProjectManager.ProjectPublishedStatus.Unpublished && !CreatorApp.Shown(LoadingPopup.instance), "the project was not unpublished");
