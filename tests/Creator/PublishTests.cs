@@ -81,6 +81,16 @@ namespace Tests
             Engine.RunFrames(3);
             Assert.Contains(Object.FindObjectsOfType<Text2DObject>(), t => !t.isPrototype && t.GetComponent<Text>().text == "Second version");
             Assert.Empty(Engine.Exceptions);
+
+            // Locked on the server, the project opened again keeps its publish buttons off after a save.
+            string details = Path.Combine(server.DataFolder, "projects", id, "project.json");
+            File.WriteAllText(details, CreatorApp.ServerFile(server, id, "project.json").Replace("\"Locked\": false", "\"Locked\": true"));
+            CreatorApp.Start(server);
+            CreatorApp.LogIn();
+            CreatorApp.OpenProject("Published");
+            CreatorApp.Save();
+            Assert.Equal((false, false), (OMap.Get<MainMenus>().publishButton.interactable, OMap.Get<MainMenus>().unpublishButton.interactable));
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }

@@ -54,9 +54,12 @@ namespace ZenneTra
 		        unpublishButton.interactable = !OMap.Get<ProjectManager>().projectDetails.Locked;
 		        publishButton.interactable = !OMap.Get<ProjectManager>().projectDetails.Locked;
             }
+            else
+            {
+		        unpublishButton.interactable = true;
+		        publishButton.interactable = true;
+            }
 
-		    unpublishButton.interactable = true;
-		    publishButton.interactable = true;
 		    saveButton.interactable = true;
 
 		    saveButton.GetComponentsInChildren<Text>(true) [0].text = OMap.Get<LocalisationDatabase>().Get(5, "Save");
