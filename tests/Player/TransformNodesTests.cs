@@ -120,11 +120,17 @@ namespace Tests
             Chain(project.Node("On Start"), wait);
             Then(wait, stopMove, "done");
             Chain(stopMove, stopTurn);
-            // a third chain: turns a model at the origin back to no rotation, then shrinks it to nothing
+            // a third chain: a move at no speed and one to where the model is are passed by; turns a model at the origin back to no rotation, then shrinks it to nothing
+            var still = project.Node("Move And Wait", ("Target", dial.guid), ("VectorType", "XYZ"), ("X", "1"), ("Y", "0"), ("Z", "0"), ("Speed", "0"));
+            var stay = project.Node("Move And Wait", ("Target", dial.guid), ("VectorType", "XYZ"), ("X", "0"), ("Y", "0"), ("Z", "0"), ("Speed", "1"));
             var unturn = project.Node("Rotate And Wait", ("Target", dial.guid), ("VectorType", "Vector"), ("Rotation", "(0,0,0)"), ("Speed", "180"));
             var shrink = project.Node("Scale And Wait", ("Object", dial.guid), ("Scale", "(0,0,0)"), ("Speed", "2"));
             var dialRot = project.Node("Get Rotation", ("Object", dial.guid), ("WorldSpace", "Global"));
-            Chain(project.Node("On Start"), project.Node("Set Rotation", ("Object", dial.guid), ("VectorType", "Vector"), ("WorldSpace", "Local"), ("Rotation", "(0,90,0)")), unturn);
+            var setRotation = project.Node("Set Rotation", ("Object", dial.guid), ("VectorType", "Vector"), ("WorldSpace", "Local"), ("Rotation", "(0,90,0)"));
+            Chain(project.Node("On Start"), still);
+            Then(still, stay, "+");
+            Then(stay, setRotation, "+");
+            Chain(setRotation, unturn);
             Then(unturn, shrink, "+");
             Then(shrink, dialRot, "+");
 

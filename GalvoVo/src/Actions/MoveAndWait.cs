@@ -65,10 +65,12 @@ namespace GalvoVo.Actions
 
         public override void BeforeDoNext(BasicCondition parentCondition)
         {
+            bool waiting = false;
             for (int i = 0; i < _targetObjects.Length; i++)
             {
                 if (_targetObjects[i].transform.localPosition != _destination.Value)
                 {
+                    waiting = true;
                     var pDelayHelper = _targetObjects[i].AddComponent<DelayHelperGlobal>();
 
                     pDelayHelper.sender = this;
@@ -109,6 +111,12 @@ namespace GalvoVo.Actions
                         )
                     );
                 }
+            }
+
+            if (!waiting)
+            {
+                chosenSelector = "+";
+                DoNext(parentCondition);
             }
         }
 	}
